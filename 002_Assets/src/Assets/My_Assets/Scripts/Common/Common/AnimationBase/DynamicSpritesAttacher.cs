@@ -1,0 +1,6 @@
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public class DynamicSpritesAttacher : MonoBehaviour
+{
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Net.Sockets;
+using Pomelo.DotNetClient;
+using SimpleJson;
+
+
+public class AdvancedPomeloClient : PomeloClient
+{
+	private System.Action<string> onUnableConnectAction;
+	private System.Action<string> onLoseConnectAction;
+	
+	public AdvancedPomeloClient(string host, int port, System.Action<string> unableConnAct, System.Action<string> loseConnAct): base(host, port)
+	{
+		this.onUnableConnectAction = unableConnAct;
+	}
+	
+    // public method override
+    public bool connect(JsonObject user, Action<JsonObject> handshakeCallback)
+    {
+        try{
+		    base.connect(user, handshakeCallback);
+		    return true;
+        }
+        catch(System.Exception ex)
+        {
+	    	onUnableConnectAction(ex.ToString());
+            return false;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+public class BattleJumper : BaseTaskJumper
+{
+    public override void Jump()
+    {
+        UISystem.Instance.mainUI.ButtonArmyOnClick();
+    }
+}

@@ -1,0 +1,7 @@
+public class HeroJumper : BaseTaskJumper
+{
+    public override void Jump()
+    {
+        UISystem.Instance.mainUI.ButtonHeroOnClick();
+    }
+}

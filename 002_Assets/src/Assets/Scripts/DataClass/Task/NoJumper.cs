@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class NoJumper : BaseTaskJumper
+{
+    public override void Jump()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+public class ProduceJumper : BaseTaskJumper
+{
+    public override void Jump()
+    {
+        UISystem.Instance.mainUI.ButtonPopulationOnClick();
+    }
+}

@@ -1,0 +1,7 @@
+public class WorkshopJumper : BaseTaskJumper
+{
+    public override void Jump()
+    {
+        UISystem.Instance.mainUI.ButtonWorkshopOnClick();
+    }
+}

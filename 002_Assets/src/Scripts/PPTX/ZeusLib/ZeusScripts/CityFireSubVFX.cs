@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class CityFireSubVFX :MonoBehaviour {
+
+    public ParticleSystem  particle;
+    public NGUISetRenderQueue setRenderQueue;
+
+}
