@@ -754,7 +754,7 @@ public class AttackCityUI : BaseUI
                     int heroId = 0;
                     int troopId = Convert.ToInt32(item["troopid"]);
                     var heroSendDateArr = item["troop"] as JsonArray;
-                    int fightForce = GameSystem.CalculateArmyFightingForce(GameSystem.ConstructSolderList(heroSendDateArr, ConstructType.AttackCityMoveg));
+                    int fightForce = GameSystem.CalculateArmyFightingForce(GameSystem.ConstructSolderList(heroSendDateArr, ConstructType.AttackCityMoveg), ConstructType.AttackCityMoveg);
                     foreach (JsonObject sItem in heroSendDateArr)
                     {
                         var heroArr = sItem["heros"] as JsonArray;
@@ -2297,7 +2297,7 @@ public class AttackCityUI : BaseUI
         else
         {
             List<Soldier> tempList = GameSystem.ConstructSolderList(troopDatas, ConstructType.AttackCityMoveg);
-            fightingForceLabel.text = GameSystem.CalculateArmyFightingForce(tempList).ToString();
+            fightingForceLabel.text = GameSystem.CalculateArmyFightingForce(tempList, ConstructType.AttackCityMoveg).ToString();
         }
 
         for (int i = 0; i < troopTakeOut.Count; i++)

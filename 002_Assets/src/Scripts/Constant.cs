@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using SimpleJson;
-using Cell.Lib;
 using SLGSanGuo.DataClass;
 using SLGSanGuo.Data;
 

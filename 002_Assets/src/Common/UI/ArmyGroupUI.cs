@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameDataEditor;
 using SimpleJson;
 using System.Collections.Generic;
 public class ArmyGroupUI : BaseUI {

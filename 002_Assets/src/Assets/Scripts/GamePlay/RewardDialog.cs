@@ -1,4 +1,3 @@
-using TNetSdk;
 using UnityEngine;
 using GOLib.Common;
 using System.Collections;

@@ -1,12 +1,10 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using GameResource;
 using SimpleJson;
 using GOLib.Tool;
 using SLGSanGuo.DataClass;
 
-using ALDERIX.IO;
 using SLGSanGuo.Citys;
 
 public enum PropertyType

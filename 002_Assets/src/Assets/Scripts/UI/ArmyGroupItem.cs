@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GameStructType;
-using NewResourceSolution;
 using UnityEngine;
 
 public class ArmyGroupItem : MonoBehaviour

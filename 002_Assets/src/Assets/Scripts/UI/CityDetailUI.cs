@@ -668,7 +668,7 @@ public class CityDetailUI : BaseUI {
 	public void PreviewLevelUpButtonOnClick() {
 		SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
 		
-		UISystem.Instance.cityLevelUpUI.ShowCityLevelUpContent(City.CityLevel + 1, showButtonPreviewUpgrade: true);
+		UISystem.Instance.cityLevelUpUI.ShowCityLevelUpContent(City.CityLevel + 1, isPreview: true);
 	}
 	
 	public void GetSubCityInfoFinish(JsonObject data) {

@@ -1040,7 +1040,7 @@ public class CityUI : BaseUI, IDynamicUIRes {
 
             randomEventItem.RandomEvent = randomEvent;
 
-            randomEventTigerMachine.StartRoll(rollResult);
+            randomEventTigerMachine.StartRoll(rollResult, 1f);
             randomEventTigerMachine.gameObject.SetActive(true);
 
             UISystem.Instance.mainUI.EnableButtons(false);
@@ -2056,7 +2056,7 @@ public class CityUI : BaseUI, IDynamicUIRes {
         else if (!showOnlineRewardNameLabel)
         {
             ShowOnlineRewardNameLabel(true);
-            Activity.SetDataDirty();
+            Activity.SetDataDirty((int)ActivityId.OnlineReward, true);
             UISystem.Instance.activityUI.RefreshOnlineRewardItem();
         }
     }

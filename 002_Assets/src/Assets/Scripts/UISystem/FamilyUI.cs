@@ -1581,7 +1581,7 @@ public class FamilyUI : BaseUI {
                 member.teamScore = Convert.ToInt32(item["formpower"]);
                 
                 member.playerScore = Convert.ToInt32(item["heropower"]);
-                Hero playerHero = new Hero((HeroId)Convert.ToInt32(item["heroid"]), Convert.ToInt32(item["herolv"]));
+                Hero playerHero = new Hero((HeroId)Convert.ToInt32(item["heroid"]), Convert.ToInt32(item["herolv"]), true);
                 playerHero.ELevel = Convert.ToInt32(item["star"]);
                 playerHero.FinalForce = playerHero.BaseForce + Convert.ToInt32(item["sForce"]);
                 playerHero.FinalLeadership = playerHero.BaseLeadership + Convert.ToInt32(item["sLeader"]);

@@ -1,7 +1,3 @@
-using com.telnelor.common;
-using com.telnelor.giantessnight.dngLogic;
-using com.telnelor.giantessnight.logic;
-using com.telnelor.giantessnight.logic.bulletSheet.logic;
 using GOLib.Common;
 using SimpleJson;
 using System;

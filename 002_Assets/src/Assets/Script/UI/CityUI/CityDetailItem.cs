@@ -1,5 +1,3 @@
-using com.telnelor.common;
-using com.telnelor.giantessnight.logic;
 using UnityEngine;
 
 public class CityDetailItem : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using com.telnelor.giantessnight;
 
 public class CityFireVFX : MonoBehaviour {
     //所有可用着火的地方

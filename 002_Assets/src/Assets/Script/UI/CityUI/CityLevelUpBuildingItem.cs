@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.telnelor.common;
 
 public class CityLevelUpBuildingItem : MonoBehaviour {
     public UISprite buildingSprite;

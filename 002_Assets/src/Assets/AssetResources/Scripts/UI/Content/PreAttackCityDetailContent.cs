@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using SimpleJson;
-using DataTable;
 
 public class PreAttackCityDetailContent : MonoBehaviour
 {

@@ -162,7 +162,7 @@ public class PlayerInfoUI : BaseUI
     public void ButtonNoticeOnClick()
     {
         SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_button_press);
-        UISystem.Instance.noticeUI.Show();
+        UISystem.Instance.noticeUI.Show(true, false);
     }
     public void ButtonChangeHeadIconOnClick()
     {
