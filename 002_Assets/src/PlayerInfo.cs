@@ -9,7 +9,10 @@ public enum FamilyRole
 	Free,
 	Common,
 	Deputy,
-	Chief
+	Chief,
+	Member = Common,
+	ViceOwner = Deputy,
+	Owner = Chief
 }
 
 public class PlayerInfo

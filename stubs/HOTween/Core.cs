@@ -3,11 +3,13 @@ namespace Holoville.HOTween.Core
 {
 	public abstract class ABSTweenComponent
 	{
-		// Nothing is left running, so playing, pausing and killing change nothing.
+		internal bool killed;
+
+		// A tween runs whole on the frame after it is made, so playing and pausing change nothing.
 		public void Play() { }
 
 		public void Pause() { }
 
-		public void Kill() { }
+		public void Kill() { killed = true; }
 	}
 }

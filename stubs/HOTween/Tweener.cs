@@ -1,4 +1,4 @@
-// Stand-in for Holoville.HOTween.Tweener and Sequence: a tween is over as soon as it is made (a looping one never ends).
+// Stand-in for Holoville.HOTween.Tweener and Sequence: a tween is over on the frame after it is made (a looping one never ends).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -131,7 +131,7 @@ namespace Holoville.HOTween
 		}
 	}
 
-	// Its tweens have already ended when they are appended.
+	// Its tweens run on their own on the next frame.
 	public class Sequence : ABSTweenComponent
 	{
 		readonly List<ABSTweenComponent> items = new List<ABSTweenComponent>();

@@ -147,7 +147,7 @@ namespace UnityEngine
 	}
 
 	// A data bundle is a JSON file: each asset's name holds its fields, and "$type" names its class when
-	// the name does not. Loading an asset that the file lacks gives a blank placeholder (missing art).
+	// the name does not (a class is found by its name in any namespace). Loading an asset that the file lacks gives a blank placeholder (missing art).
 	public class AssetBundle : Object
 	{
 		readonly JsonObject assets;
@@ -180,11 +180,14 @@ namespace UnityEngine
 			if (!assets.TryGetPropertyValue(name, out node) || !(node is JsonObject))
 				return Placeholder.Make(name, type);
 			string typeName = node["$type"] != null ? (string)node["$type"] : name;
-			Type assetType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
+			Type assetType = AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
+				.FirstOrDefault(t => t.FullName == typeName || t.Name == typeName);
 			if (assetType == null || !type.IsAssignableFrom(assetType))
 				return null;
 			var asset = (Object)node.Deserialize(assetType, JsonOptions);
 			asset.name = name;
+			if (asset is ISerializationCallbackReceiver)
+				((ISerializationCallbackReceiver)asset).OnAfterDeserialize();
 			return asset;
 		}
 
@@ -192,7 +195,13 @@ namespace UnityEngine
 
 		public void Unload(bool unloadAllLoadedObjects) { }
 
-		static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { IncludeFields = true, PropertyNameCaseInsensitive = true };
+		static IEnumerable<Type> Types(Assembly a)
+		{
+			try { return a.GetTypes(); }
+			catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
+		}
+
+		static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { IncludeFields = true };
 	}
 
 	// Reads a file:// URL or a path at once; other URLs fail, as this machine has no network.

@@ -22,6 +22,8 @@ namespace UnityEngine
 
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }

@@ -621,6 +621,24 @@ public class Constant
 
 	public const int PLAYER_UID_START = 10000;
 
+	public const int SERVER_BROADCAST_NEW_PLAYER = 1;
+
+	public const int SERVER_BROADCAST_CITY_UPGRADE = 2;
+
+	public const int SERVER_BROADCAST_BUILDING_UPGRADE = 3;
+
+	public const int SERVER_BROADCAST_RECRUIT_HERO = 4;
+
+	public const int SERVER_BROADCAST_CLEAR_FOG = 5;
+
+	public const int SERVER_BROADCAST_CONQUER = 6;
+
+	public const int SERVER_BROADCAST_SYSTEM = 7;
+
+	public const int SERVER_BROADCAST_HERO_UP = 8;
+
+	public const int SERVER_BROADCAST_FAMILY = 9;
+
 	public static Color  COLOR_S = new Color(0.9176f, 0.8588f, 0.0953f);
 
 	public static Color  COLOR_A = new Color(1f, 0.4275f, 0.9255f);

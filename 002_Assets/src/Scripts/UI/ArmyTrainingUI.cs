@@ -191,7 +191,7 @@ public class ArmyTrainingUI : BaseUI
         {
             if (!OnceHelpTipRecorder.LoadShowState(OnceHelpTipKey.armyTrain))
             {
-                OnceHelpTipRecorder.SaveShowState(OnceHelpTipKey.armyTrain);
+                OnceHelpTipRecorder.SaveShowState(OnceHelpTipKey.armyTrain, true);
                 UISystem.ShowHelpTipOnceDialog(LocalizationTool.GetText("once_help_tip_armyTrain"), LocalizationTool.GetText("once_help_title_armyTrain"), helpTransform);
             }
             if (isFirstOpen)

@@ -42,6 +42,7 @@ public class Player
     public Action Event_MyHeadIconChanged;
     public Action Event_PreAttackCityFightCountChanged;
     public Action Event_LevelUpRewrdStateChanged;
+    public Action<Hero> Event_HireFamousHero;
 
     // basic information
     int uid;

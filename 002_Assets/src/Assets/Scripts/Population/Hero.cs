@@ -12,7 +12,8 @@ public enum PropertyType
     invalid,//无效的属性值
     force,
     wisdom,
-    leadership
+    leadership,
+    leader = leadership
 }
 
 public class Hero : Population

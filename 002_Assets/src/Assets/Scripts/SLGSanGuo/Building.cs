@@ -38,6 +38,7 @@ public class Building : IHeroStorage
     private int heroImpact;
 
     public System.Action<Building> Event_LevelChanged;
+    public System.Action Event_Level_Changed;
     public System.Action<Building> Event_WorkerLimitChanged;
     public System.Action<Building> Event_BuildStart;
     public System.Action<Building> Event_BuildFinish;
@@ -102,11 +103,15 @@ public class Building : IHeroStorage
 
             if (this.Event_LevelChanged != null)
                 this.Event_LevelChanged(this);
+            if (this.Event_Level_Changed != null)
+                this.Event_Level_Changed();
 
             if (this.Level <= 0 && this.Event_Destroy != null)
                 this.Event_Destroy(this);
         }
     }
+
+    public int DisplayLevel { get { return this.Level; } }
 
     public bool Unlocked
     {

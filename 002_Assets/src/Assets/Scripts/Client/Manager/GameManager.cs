@@ -16,6 +16,14 @@ public enum GamePhase
     prepare = 2,
     running = 3,
     over = 4,
+    GetServerAddress = 5,
+    CheckLocalDataVersion = 6,
+    CopyLocalData = 7,
+    UnzipLocalData = 8,
+    CheckSeverDataVersion = 9,
+    DownloadServerData = 10,
+    VerifyDownloadedData = 11,
+    InitGameScene = 12,
 }
 
 public class GameManager : MonoBehaviour

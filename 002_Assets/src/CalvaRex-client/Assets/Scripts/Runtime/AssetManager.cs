@@ -264,7 +264,10 @@ public class AssetManager
             bool firstTime = !dataVersionFileExist();
             // 如果是第一次启动的话，需要把本地的数据全部复制到外置目录
             // 开始复制
-            AndroidInterfaces.CallStartCopyAssetBundles(firstTime);
+            if (Application.platform == RuntimePlatform.Android)
+                AndroidInterfaces.CallStartCopyAssetBundles(firstTime);
+            else
+                CopyStandaloneResource();
 
             // 更新本地美术版本
             updateArtVersion();

@@ -1,0 +1,17 @@
+public enum HeroStorageType
+{
+    building,
+    invadeSoldier,
+    attackCityPreparedSoldier,
+    attackCityDispatchedSoldier,
+    familyTeam,
+    training,
+    heroGroup,
+}
+
+public enum HerpDispatchPossibility
+{
+    dispatchable,
+    needSetFree,
+    undispatchable,
+}

@@ -1,0 +1,6 @@
+public class FamilyChat
+{
+    public string name;
+    public long time;
+    public string words;
+}

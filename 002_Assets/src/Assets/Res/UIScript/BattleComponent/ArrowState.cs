@@ -1,0 +1,6 @@
+public enum ArrowState
+{
+    hidding,
+    showing,
+    loop,
+}

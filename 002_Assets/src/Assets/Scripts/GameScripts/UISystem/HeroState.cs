@@ -1,0 +1,11 @@
+public enum HeroState
+{
+    Free,
+    InBuilding,
+    InArmy,
+    AttackCityPrepared,
+    AttackCityDispatched,
+    FamilyTeamIdle,
+    FamilyTeamProcess,
+    FamilyTeamFinished,
+}

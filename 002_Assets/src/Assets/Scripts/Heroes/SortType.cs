@@ -1,0 +1,7 @@
+public enum SortType
+{
+    ByForce,
+    ByWisdom,
+    ByLeadership,
+    ByAll,
+}

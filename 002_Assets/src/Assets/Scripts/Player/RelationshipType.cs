@@ -1,0 +1,6 @@
+public enum RelationshipType
+{
+    self,
+    partner,
+    enemy,
+}

@@ -1,0 +1,6 @@
+public enum RenameType
+{
+	NewName,
+	UseRenameCard,
+	RenameRandom,
+}

@@ -1,0 +1,11 @@
+public enum OnceHelpTipKey
+{
+    armyTrain,
+    family,
+    heroTrain,
+    invade,
+    tournament,
+    vassal,
+    robber,
+    attackCity,
+}

@@ -1,0 +1,10 @@
+public enum ChatType
+{
+	world,
+	family,
+	privateChat,
+	myWorld,
+	myFamily,
+	myPrivateChat,
+	chatTime,
+}

@@ -1,0 +1,7 @@
+public enum HeroId
+{
+	NONE = 0,
+	NULL = NONE,
+	Unknow = 1000,
+	DaFaNiZhang = 1001,
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+// Stand-in for the App Store in-app purchase (iOS payment). The store is not reached from here: no
+// products come back and every purchase answers unpaid. Only a test may make purchases pay, by setting
+// PurchasesPayForTest; no game code, setting or date sets it.
+public class IAPManager
+{
+    private static IAPManager instance;
+
+    public static bool PurchasesPayForTest;
+
+    public static IAPManager GetInstance()
+    {
+        if (instance == null)
+        {
+            instance = new IAPManager();
+        }
+        return instance;
+    }
+
+    public void RequestProducts()
+    {
+        Debug.Log("IAPManager.RequestProducts : the store is not reached, no products");
+    }
+
+    // Whether the purchase was paid.
+    public bool StartPurchase(NewRechargeData rechargeData)
+    {
+        bool paid = PurchasesPayForTest;
+        Debug.Log(string.Format("IAPManager.StartPurchase : {0} ({1}) {2}", rechargeData.ID, rechargeData.Price, paid ? "paid" : "unpaid"));
+        return paid;
+    }
+}

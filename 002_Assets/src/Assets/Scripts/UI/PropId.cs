@@ -1,0 +1,6 @@
+public enum PropId
+{
+    Empty = 0,
+    RenamingProp = 1,
+    MovingAccelerationProp = 2,
+}

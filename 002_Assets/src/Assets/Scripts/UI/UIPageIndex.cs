@@ -1,0 +1,10 @@
+public enum UIPageIndex
+{
+	Building = 1,
+	Hero,
+	Training,
+	Workshop,
+	Vassal,
+	CityDetail,
+	Family,
+}

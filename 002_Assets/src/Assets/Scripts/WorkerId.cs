@@ -1,0 +1,5 @@
+public enum WorkerId
+{
+	None = 0,
+	Civilian = 1,
+}

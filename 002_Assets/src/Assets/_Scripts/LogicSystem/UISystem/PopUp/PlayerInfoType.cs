@@ -1,0 +1,9 @@
+public enum PlayerInfoType
+{
+    mine,
+    subCity,
+    rankInfo,
+    familyEnemy,
+    family,
+    upperCity,
+}

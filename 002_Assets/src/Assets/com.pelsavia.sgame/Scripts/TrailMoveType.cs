@@ -1,0 +1,5 @@
+public enum TrailMoveType
+{
+	MoveOutIn,
+	MoveIn,
+}

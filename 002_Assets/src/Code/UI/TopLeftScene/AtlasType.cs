@@ -1,0 +1,6 @@
+public enum AtlasType
+{
+    main,
+    person,
+    login,
+}

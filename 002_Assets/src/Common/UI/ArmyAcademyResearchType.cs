@@ -1,0 +1,8 @@
+public enum ArmyAcademyResearchType
+{
+    locked,
+    notAvailable,
+    available,
+    process,
+    finished,
+}

@@ -1,0 +1,8 @@
+namespace GOLib.ExtendType
+{
+	public struct Point
+	{
+		public int x;
+		public int y;
+	}
+}

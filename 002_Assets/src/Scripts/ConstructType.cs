@@ -1,0 +1,4 @@
+public static class ConstructType
+{
+    public const int AttackCityMoveg = 2;
+}

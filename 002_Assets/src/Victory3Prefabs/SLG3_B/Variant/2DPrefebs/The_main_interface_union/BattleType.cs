@@ -1,0 +1,10 @@
+public enum BattleType
+{
+	Tutorial,
+	Invade,
+	AttackRobber,
+	AttackCity,
+	PreAttackCity,
+	PK,
+	TutorialVSZhangJiaoAgain,
+}

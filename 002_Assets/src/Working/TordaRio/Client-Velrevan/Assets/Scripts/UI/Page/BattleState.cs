@@ -1,0 +1,10 @@
+public enum BattleState
+{
+    None,
+    RoundReady,
+    StandOut,
+    LaunchSkill,
+    EnterBattleField,
+    Battle,
+    ExitBattleField,
+}

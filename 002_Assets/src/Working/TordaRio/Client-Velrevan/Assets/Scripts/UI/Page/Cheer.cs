@@ -1,0 +1,6 @@
+// Whether the armies on the battle field are cheering (hopping) or standing still.
+public enum Cheer
+{
+    NoCheer,
+    Cheering,
+}

@@ -1,0 +1,13 @@
+public enum FightDataType
+{
+    fight,
+    skill,
+}
+
+public enum FightType
+{
+    SoldierToSoldier,
+    HeroToSoldier,
+    SoldierToHero,
+    HeroToHero,
+}

@@ -1,0 +1,8 @@
+public enum PKType
+{
+    FromRank,
+    FromFamily,
+    FromTournament,
+    FromRanking = FromRank,
+    FromGame = FromRank,
+}

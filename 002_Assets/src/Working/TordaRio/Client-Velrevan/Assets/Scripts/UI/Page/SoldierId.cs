@@ -1,0 +1,5 @@
+public enum SoldierId
+{
+    None = 0,
+    ZhuanJia = 1,
+}
