@@ -135,7 +135,7 @@ namespace UnityEngine
 			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
 				Type script = typeof(Component).IsAssignableFrom(type) ? type : SceneLoader.FindBehaviour(path);
-				GameObject prefab = script != null && !script.IsAbstract ? SceneLoader.Create(script, name, true) : new GameObject(name, true);
+				GameObject prefab = script != null && !script.IsAbstract ? SceneLoader.Create(script, name, true) : new GameObject(name, true) { standIn = true };
 				return typeof(Component).IsAssignableFrom(type) ? (Object)prefab.GetComponent(type) : prefab;
 			}
 			if (type.IsAbstract || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)

@@ -10,6 +10,8 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		internal bool activeSelfField = true;
 		internal bool asset;
+		// Made in place of a prefab's or scene's object: it holds whatever component the code asks it for.
+		internal bool standIn;
 		readonly Transform transformField;
 
 		public GameObject() : this("New Game Object") { }
@@ -92,7 +94,16 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
 
-		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		// On a stand-in for a prefab's object, a component that the code asks for and the object lacks is
+		// added, as the prefab would have held it.
+		public T GetComponent<T>() { return (T)(object)(GetComponent(typeof(T)) ?? StandInPart(typeof(T))); }
+
+		Component StandInPart(Type type)
+		{
+			if (!standIn || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform))
+				return null;
+			return AddComponent(type);
+		}
 
 		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
 
@@ -105,7 +116,7 @@ namespace UnityEngine
 			return Hierarchy(false).SelectMany(g => g.components).FirstOrDefault(type.IsInstanceOfType);
 		}
 
-		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
+		public T GetComponentInChildren<T>() { return (T)(object)(GetComponentInChildren(typeof(T)) ?? StandInPart(typeof(T))); }
 
 		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 

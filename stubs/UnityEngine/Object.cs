@@ -154,6 +154,7 @@ namespace UnityEngine
 		{
 			var go = new GameObject(source.name, false);
 			go.activeSelfField = source.activeSelf;
+			go.standIn = source.standIn;
 			go.tag = source.tag;
 			go.layer = source.layer;
 			map[source] = go;

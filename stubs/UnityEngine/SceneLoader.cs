@@ -26,31 +26,32 @@ namespace UnityEngine
 			return Create(type, sceneName, false);
 		}
 
-		// A wired object holding a new component of the type, awake unless it is an asset (a prefab).
-		public static GameObject Create(Type type, string name, bool asset)
+		// A wired object holding a new component of the type, awake unless it is an asset (a prefab); the
+		// component's own fields that leaveEmpty picks are not wired.
+		public static GameObject Create(Type type, string name, bool asset, Func<FieldInfo, bool> leaveEmpty = null)
 		{
 			GameObject go;
 			using (EngineLoop.HoldAwake())
 			{
-				go = new GameObject(name, asset);
-				Wire(go.AddComponentRaw(type), WiringDepth);
+				go = new GameObject(name, asset) { standIn = true };
+				Wire(go.AddComponentRaw(type), WiringDepth, leaveEmpty);
 			}
 			EngineLoop.AwakeHierarchy(go);
 			return go;
 		}
 
-		static void Wire(Component c, int depth)
+		static void Wire(Component c, int depth, Func<FieldInfo, bool> leaveEmpty = null)
 		{
 			if (depth <= 0)
 				return;
 			foreach (FieldInfo f in Cloner.SerializedFields(c.GetType()))
 			{
 				Type t = f.FieldType;
-				if (f.IsDefined(typeof(HideInInspector), true) || f.GetValue(c) != null)
+				if (f.IsDefined(typeof(HideInInspector), true) || f.GetValue(c) != null || (leaveEmpty != null && leaveEmpty(f)))
 					continue;
 				if (t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract))
 					continue;
-				var child = new GameObject(f.Name);
+				var child = new GameObject(f.Name) { standIn = true };
 				child.transform.SetParentRaw(c.transform);
 				if (t == typeof(GameObject))
 					f.SetValue(c, child);

@@ -1562,7 +1562,7 @@ public class GameSystem : MonoBehaviour {
 			instance.Event_ReenterGame_Finished();
 	}
 	
-	private void LoadScenes() {
+	public void LoadScenes() {
 		Application.LoadLevelAdditive("ActivityUIScene");
 		Application.LoadLevelAdditive("ArmyGroupUIScene");
 		Application.LoadLevelAdditive("ArmyInfoUIScene");

@@ -4,53 +4,10 @@ using System.Collections.Generic;
 using GOLib.Tool;
 
 /// <summary>
-/// Loads the scene of each screen additively, merges their roots into the UI root, then inits the game system.
+/// Loads the screens' scenes (GameSystem's list), merges their roots into the UI root, then inits the game system.
 /// </summary>
 public class SceneManager
 {
-    // The screens' scenes, as GameSystem.LoadScenes lists them.
-    static readonly string[] SCENES = new string[]
-    {
-        "ActivityUIScene",
-        "ArmyGroupUIScene",
-        "ArmyInfoUIScene",
-        "ArmyTrainingUIScene",
-        "ArmyTrainChoosingUIScene",
-        "ArmyAcademyUIScene",
-        "AttackCityUIScene",
-        "BattleUIScene",
-        "BuildingUIScene",
-        "CityDetailUIScene",
-        "CityLevelUpUIScene",
-        "CityUIScene",
-        "ExclusiveShopUIScene",
-        "GiftBagUIScene",
-        "TaskUIScene",
-        "HeroChoosingUIScene",
-        "HeroDetailUIScene",
-        "HeroUIScene",
-        "HeadIconChoosingUIScene",
-        "HeroTrainingUIScene",
-        "HeroGroupUIScene",
-        "MailUIScene",
-        "MainUIScene",
-        "MarketUIScene",
-        "PlayerInfoUIScene",
-        "PopulationUIScene",
-        "PortralUIScene",
-        "PreBattleScene",
-        "RankingUIScene",
-        "RechargeActivityUIScene",
-        "RechargeActivity2UIScene",
-        "RechargeUIScene",
-        "SecretShopUIScene",
-        "TournamentUIScene",
-        "VassalsUIScene",
-        "VipUIScene",
-        "WorkshopUIScene",
-        "WorldChatUIScene",
-    };
-
     static SceneManager instance;
 
     public static SceneManager Instance
@@ -70,6 +27,7 @@ public class SceneManager
     static bool sceneMerged = false;
     static int currentLoadedSceneCount = 0;
     static int currentMergedSceneCount = 0;
+    static int totalSceneCount = 0;
 
     bool loading = false;
 
@@ -90,12 +48,12 @@ public class SceneManager
 
     public static int TotalLoadedSceneCount
     {
-        get { return SCENES.Length; }
+        get { return totalSceneCount; }
     }
 
     public static int TotalMergedSceneCount
     {
-        get { return SCENES.Length; }
+        get { return totalSceneCount; }
     }
 
     public void LoadScenes()
@@ -106,34 +64,29 @@ public class SceneManager
         }
         loading = true;
         GameManager.Phase = GamePhase.InitGameScene;
-        CoroutineTool.DoCoroutine(LoadAndMergeScenes(), null);
+        // the screens' scenes come in at the end of this frame
+        GameSystem.Instance.LoadScenes();
+        CoroutineTool.DoCoroutine(MergeScenes(), null);
     }
 
-    IEnumerator LoadAndMergeScenes()
+    IEnumerator MergeScenes()
     {
-        List<GameObject> sceneRoots = new List<GameObject>(SCENES.Length);
-        foreach (string scene in SCENES)
-        {
-            Application.LoadLevelAdditive(scene);
-            // an additive scene is in at the end of the frame
-            yield return null;
-            GameObject sceneRoot = GameObject.Find(scene);
-            if (sceneRoot != null)
-            {
-                sceneRoots.Add(sceneRoot);
-            }
-            else
-            {
-                Debug.LogError("SceneManager: the scene " + scene + " was not loaded");
-            }
-            currentLoadedSceneCount++;
-        }
-
+        yield return null;
         // each screen's Start has registered it with UISystem by now
         Transform uiRoot = UISystem.Instance.uiRoot.transform;
-        foreach (GameObject sceneRoot in sceneRoots)
+        List<Transform> sceneRoots = new List<Transform>();
+        foreach (BaseUI ui in Object.FindObjectsOfType(typeof(BaseUI)))
         {
-            sceneRoot.transform.parent = uiRoot;
+            Transform root = ui.transform.root;
+            if (root != uiRoot.root && !sceneRoots.Contains(root))
+            {
+                sceneRoots.Add(root);
+            }
+        }
+        totalSceneCount = currentLoadedSceneCount = sceneRoots.Count;
+        foreach (Transform sceneRoot in sceneRoots)
+        {
+            sceneRoot.parent = uiRoot;
             currentMergedSceneCount++;
         }
 

@@ -1,0 +1,117 @@
+// The launcher: Unity's part. It makes the first scene's objects, runs the frames, and reads input events
+// from standard input, one a line:
+//   frames N                      run N frames
+//   call Type[#i] Method [arg…]   call the handler of the (i-th) live component of that type, as NGUI
+//                                 would from the prefab's wiring; an argument may name a component too
+//   screen                        print the active widgets with their text and sprite names
+//   quit
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+static class Launcher
+{
+	// The screens that UISystem holds in the first scene; the others come with their own scenes.
+	static readonly Type[] FirstSceneScreens = { typeof(FamilyUI), typeof(WorldMapUI), typeof(NoticeUI), typeof(InputNameUI), typeof(InputFamilyIconStringUI) };
+
+	static void Main()
+	{
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("POMELO_REPLIES")))
+			Environment.SetEnvironmentVariable("POMELO_REPLIES", Path.Combine(Checkout(), "stubs", "Pomelo", "start.json"));
+		foreach (Type manager in new[] { typeof(GameSystem), typeof(SoundSystem), typeof(NetworkWaitingMask), typeof(VFXManager), typeof(ParticleSimpleManager), typeof(CellPhoneOutLog) })
+			SceneLoader.Create(manager, manager.Name, false);
+		SceneLoader.Create(typeof(UISystem), "UISystem", false, field => typeof(BaseUI).IsAssignableFrom(field.FieldType)
+			&& !typeof(FixedDialog).IsAssignableFrom(field.FieldType) && !FirstSceneScreens.Contains(field.FieldType));
+		SceneLoader.Create(typeof(GameManager), "GameManager", false);
+
+		string line;
+		while (!Application.QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+				continue;
+			try
+			{
+				switch (words[0])
+				{
+					case "frames":
+						EngineLoop.RunFrames(int.Parse(words[1]));
+						break;
+					case "call":
+						Call(words[1], words[2], words.Skip(3).ToArray());
+						break;
+					case "screen":
+						foreach (GameObject root in EngineLoop.SceneObjects().Where(g => g.transform.parent == null))
+							Print(root, root.name);
+						break;
+					case "quit":
+						return;
+					default:
+						Console.WriteLine("? " + line);
+						break;
+				}
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("! " + (e is TargetInvocationException ? e.InnerException : e));
+			}
+		}
+	}
+
+	static string Checkout()
+	{
+		for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+			if (Directory.Exists(Path.Combine(dir.FullName, "002_Assets")))
+				return dir.FullName;
+		return Directory.GetCurrentDirectory();
+	}
+
+	static Component Find(string spec)
+	{
+		string[] parts = spec.Split('#');
+		List<Component> found = EngineLoop.SceneObjects().Where(g => g.activeInHierarchy)
+			.SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Name == parts[0]).ToList();
+		int index = parts.Length > 1 ? int.Parse(parts[1]) : 0;
+		if (index >= found.Count)
+			throw new ArgumentException("no live " + spec);
+		return found[index];
+	}
+
+	static void Call(string spec, string method, string[] args)
+	{
+		Component target = Find(spec);
+		MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+			.First(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && x.GetParameters().Length >= args.Length);
+		ParameterInfo[] ps = m.GetParameters();
+		object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+		object result = m.Invoke(target, values);
+		if (m.ReturnType != typeof(void))
+			Console.WriteLine("= " + result);
+	}
+
+	static object Convert(string arg, Type type)
+	{
+		if (typeof(Component).IsAssignableFrom(type))
+			return Find(arg);
+		if (type.IsEnum)
+			return Enum.Parse(type, arg);
+		return System.Convert.ChangeType(arg, type);
+	}
+
+	static void Print(GameObject go, string path)
+	{
+		if (!go.activeInHierarchy)
+			return;
+		var label = go.GetComponent<UILabel>();
+		var sprite = go.GetComponent<UISprite>();
+		if (label != null && !string.IsNullOrEmpty(label.text))
+			Console.WriteLine(path + " : \"" + label.text + "\"");
+		if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
+			Console.WriteLine(path + " : [" + sprite.spriteName + "]");
+		foreach (Transform child in go.transform)
+			Print(child.gameObject, path + "/" + child.name);
+	}
+}
