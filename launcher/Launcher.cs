@@ -15,7 +15,8 @@ using UnityEngine;
 static class Launcher
 {
 	// The screens that UISystem holds in the first scene; the others come with their own scenes.
-	static readonly Type[] FirstSceneScreens = { typeof(FamilyUI), typeof(WorldMapUI), typeof(NoticeUI), typeof(InputNameUI), typeof(InputFamilyIconStringUI) };
+	static readonly Type[] FirstSceneScreens = { typeof(FamilyUI), typeof(WorldMapUI), typeof(NoticeUI), typeof(InputNameUI), typeof(InputFamilyIconStringUI),
+		typeof(RewardDialog), typeof(RewardHeroSoulDialog), typeof(HeroDescDialog), typeof(ProvicyDialog) };
 
 	static void Main()
 	{
@@ -23,8 +24,11 @@ static class Launcher
 			Environment.SetEnvironmentVariable("POMELO_REPLIES", Path.Combine(Checkout(), "stubs", "Pomelo", "start.json"));
 		foreach (Type manager in new[] { typeof(GameSystem), typeof(SoundSystem), typeof(NetworkWaitingMask), typeof(VFXManager), typeof(ParticleSimpleManager), typeof(CellPhoneOutLog) })
 			SceneLoader.Create(manager, manager.Name, false);
-		SceneLoader.Create(typeof(UISystem), "UISystem", false, field => typeof(BaseUI).IsAssignableFrom(field.FieldType)
+		GameObject ui = SceneLoader.Create(typeof(UISystem), "UISystem", false, field => typeof(BaseUI).IsAssignableFrom(field.FieldType)
 			&& !typeof(FixedDialog).IsAssignableFrom(field.FieldType) && !FirstSceneScreens.Contains(field.FieldType));
+		// the first scene holds its screens' pages hidden until they are shown
+		foreach (BaseUI screen in ui.GetComponentsInChildren<BaseUI>(true).Where(s => FirstSceneScreens.Contains(s.GetType())))
+			screen.pageGameObject.SetActive(false);
 		SceneLoader.Create(typeof(GameManager), "GameManager", false);
 
 		string line;
@@ -101,12 +105,21 @@ static class Launcher
 		return System.Convert.ChangeType(arg, type);
 	}
 
+	// A page's widgets would sit under its page object, so a hidden page shows none of them.
+	static bool HiddenPage(GameObject go)
+	{
+		var page = (BaseUI)go.GetComponent(typeof(BaseUI));
+		var loading = (EnterGameLoadUI)go.GetComponent(typeof(EnterGameLoadUI));
+		GameObject pageObject = page != null ? page.pageGameObject : loading != null ? loading.loadingPage : null;
+		return pageObject != null && !pageObject.activeSelf;
+	}
+
 	static void Print(GameObject go, string path)
 	{
-		if (!go.activeInHierarchy)
+		if (!go.activeInHierarchy || HiddenPage(go))
 			return;
-		var label = go.GetComponent<UILabel>();
-		var sprite = go.GetComponent<UISprite>();
+		var label = (UILabel)go.GetComponent(typeof(UILabel));
+		var sprite = (UISprite)go.GetComponent(typeof(UISprite));
 		if (label != null && !string.IsNullOrEmpty(label.text))
 			Console.WriteLine(path + " : \"" + label.text + "\"");
 		if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))

@@ -102,7 +102,7 @@ namespace UnityEngine
 		{
 			if (!standIn || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform))
 				return null;
-			return AddComponent(type);
+			return SceneLoader.AddPart(this, type);
 		}
 
 		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
@@ -143,7 +143,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+		public T GetComponentInParent<T>() { return (T)(object)(GetComponentInParent(typeof(T)) ?? StandInPart(typeof(T))); }
 
 		// This object and its children, depth first; inactive ones only when asked.
 		internal IEnumerable<GameObject> Hierarchy(bool includeInactive)

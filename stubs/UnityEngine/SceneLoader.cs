@@ -2,7 +2,9 @@
 // "BuildingUIScene" or "Prefab/GiftBagItem" gives a new object holding the game's MonoBehaviour of that
 // name (case ignored, a trailing "Scene" dropped, "UI" added where needed). Its null serialized fields of a
 // GameObject or Component type get a fresh child object holding one, to a bounded depth: what the
-// prefab's references would have held.
+// prefab's references would have held, as do the empty slots of an array the code sizes; its null
+// serialized arrays are made as long as the prefab's (002_Assets/PrefabArrays.json, else empty) and its
+// null serialized lists empty.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,30 +42,79 @@ namespace UnityEngine
 			return go;
 		}
 
+		// A component added to a stand-in object, wired as the prefab would have held it.
+		internal static Component AddPart(GameObject go, Type type)
+		{
+			Component part;
+			using (EngineLoop.HoldAwake())
+				Wire(part = go.AddComponentRaw(type), WiringDepth);
+			EngineLoop.AwakeHierarchy(go);
+			return part;
+		}
+
 		static void Wire(Component c, int depth, Func<FieldInfo, bool> leaveEmpty = null)
 		{
-			if (depth <= 0)
-				return;
 			foreach (FieldInfo f in Cloner.SerializedFields(c.GetType()))
 			{
 				Type t = f.FieldType;
-				if (f.IsDefined(typeof(HideInInspector), true) || f.GetValue(c) != null || (leaveEmpty != null && leaveEmpty(f)))
-					continue;
-				if (t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract))
-					continue;
-				var child = new GameObject(f.Name) { standIn = true };
-				child.transform.SetParentRaw(c.transform);
-				if (t == typeof(GameObject))
-					f.SetValue(c, child);
-				else if (t == typeof(Transform))
-					f.SetValue(c, child.transform);
-				else
+				object value = f.GetValue(c);
+				bool skip = depth <= 0 || f.IsDefined(typeof(HideInInspector), true) || (leaveEmpty != null && leaveEmpty(f));
+				// a serialized array or list is never null, as the engine's serializer makes it; the slots of an
+				// array that the code sizes hold what the prefab's references would have held
+				if (t.IsArray && t.GetArrayRank() == 1)
 				{
-					Component part = child.AddComponentRaw(t);
-					f.SetValue(c, part);
-					Wire(part, depth - 1);
+					if (value == null)
+						f.SetValue(c, value = Array.CreateInstance(t.GetElementType(), ArrayLength(c.GetType(), f.Name)));
+					if (!skip && Wireable(t.GetElementType()))
+						for (int i = 0; i < ((Array)value).Length; i++)
+							if (((Array)value).GetValue(i) == null)
+								((Array)value).SetValue(Part(c, f.Name + i, t.GetElementType(), depth), i);
+					continue;
 				}
+				if (value != null)
+					continue;
+				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+					f.SetValue(c, Activator.CreateInstance(t));
+				else if (!skip && Wireable(t))
+					f.SetValue(c, Part(c, f.Name, t, depth));
 			}
+		}
+
+		// The prefabs' arrays that the code indexes: for a script's array field, how many slots its prefab
+		// holds ({ "CityContent": { "cityLevelTextures": 3 } }, in 002_Assets/PrefabArrays.json); others are empty.
+		static Dictionary<string, Dictionary<string, int>> arrayLengths;
+
+		static int ArrayLength(Type type, string field)
+		{
+			if (arrayLengths == null)
+			{
+				string file = System.IO.Path.Combine(Application.CheckoutPath, "002_Assets", "PrefabArrays.json");
+				arrayLengths = System.IO.File.Exists(file)
+					? System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, int>>>(System.IO.File.ReadAllText(file))
+					: new Dictionary<string, Dictionary<string, int>>();
+			}
+			Dictionary<string, int> fields;
+			int length;
+			return arrayLengths.TryGetValue(type.Name, out fields) && fields.TryGetValue(field, out length) ? length : 0;
+		}
+
+		static bool Wireable(Type t)
+		{
+			return t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract);
+		}
+
+		// A fresh child of the component's object, named after the field, holding a wired part of the type.
+		static object Part(Component c, string name, Type t, int depth)
+		{
+			var child = new GameObject(name) { standIn = true };
+			child.transform.SetParentRaw(c.transform);
+			if (t == typeof(GameObject))
+				return child;
+			if (t == typeof(Transform))
+				return child.transform;
+			Component part = child.AddComponentRaw(t);
+			Wire(part, depth - 1);
+			return part;
 		}
 
 		static readonly Dictionary<string, Type> behaviours = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);

@@ -6,7 +6,7 @@ using SimpleJson;
 using SLGSanGuo.DataClass;
 
 /// <summary>
-/// The data tables: each table "XDatas" is loaded once, when first asked for, from the asset "XDatas" in the data bundle "XDatas.unity3d", and kept.
+/// The data tables: each table "XDatas" is loaded once, when first asked for, from the asset "XDatas" in the data bundle "XDatas.unity3d" (unless it names another bundle), and kept.
 /// </summary>
 public static class DataManager
 {
@@ -30,12 +30,12 @@ public static class DataManager
 		textDatas = datas;
 	}
 
-	private static T LoadTable<T>(string tableName) where T : UnityEngine.Object
+	private static T LoadTable<T>(string tableName, string bundleName = null) where T : UnityEngine.Object
 	{
 		UnityEngine.Object table;
 		if (!tables.TryGetValue(tableName, out table) || table == null)
 		{
-			table = AssetManager.LoadData(tableName + ".unity3d", tableName);
+			table = AssetManager.LoadData((bundleName ?? tableName) + ".unity3d", tableName);
 			if (!(table is T))
 			{
 				Debug.LogError("DataManager: table " + tableName + " not loaded");
@@ -68,10 +68,10 @@ public static class DataManager
 		return Find(GetBuildingDatas().dict, buildingId);
 	}
 
-	// One level table per building ("BuildingLevelDatas_<building id>"), indexed by level.
+	// One level table per building ("BuildingLevelDatas_<building id>", all in the bundle "BuildingLevelDatas"), indexed by level.
 	public static BuildingLevelDatas GetBuildingLevelDatas(int buildingId)
 	{
-		return LoadTable<BuildingLevelDatas>("BuildingLevelDatas_" + buildingId);
+		return LoadTable<BuildingLevelDatas>("BuildingLevelDatas_" + buildingId, "BuildingLevelDatas");
 	}
 
 	public static WorkerDatas GetWorkerDatas()

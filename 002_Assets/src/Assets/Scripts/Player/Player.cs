@@ -1882,7 +1882,7 @@ public class Player
         userInfo["roleSex"] = "0";
         userInfo["careerId"] = "0";
         userInfo["experience"] = "0";
-        userInfo["coin"] = GameSystem.Resources[ResourceId.Gold];
+        userInfo["coin"] = GameSystem.Resources[ResourceId.Gold].ResourceCount;
         userInfo["payment"] = RechargeTotal;
         userInfo["professionid"] = "0";
         userInfo["profession"] = "无";
