@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Pomelo.DotNetClient;
 using SimpleJson;
 using UnityEngine;
@@ -9,6 +10,25 @@ using Xunit;
 
 public class LaunchTests
 {
+	[Fact]
+	public void ThePlayerLogsInAndEntersTheCity()
+	{
+		string run = Game.Play(null, Game.IntoCity.Append("screen").ToArray());
+		Assert.Contains("pomelo request gate.gateHandler.getServerList", run);
+		Assert.Contains("pomelo request connector.entryHandler.entry {\"deviceid\"", run);
+		Assert.Contains("CityUIScene/myCityLabel : \"玩家一村\"", run);
+		Assert.Contains("StoreHouseResourceItem(Clone)/count : \"200\"", run);
+	}
+
+	[Fact]
+	public void AFailedLoginIsReportedAndTheCityStaysClosed()
+	{
+		string run = Game.Play("{\"requests\": {\"connector.entryHandler.entry\": {\"code\": 500, \"msg\": \"server full\"}}}",
+			Game.IntoCity.Append("screen").ToArray());
+		Assert.Contains("server full", run);
+		Assert.DoesNotContain("myCityLabel", run);
+	}
+
 	[Fact]
 	public void NetworkWaitingMaskShowsItsPageWhileRequestsAreOpen()
 	{
