@@ -3,8 +3,8 @@
 // name (case ignored, a trailing "Scene" dropped, "UI" added where needed). Its null serialized fields of a
 // GameObject or Component type get a fresh child object holding one, to a bounded depth: what the
 // prefab's references would have held, as do the empty slots of an array the code sizes; its null
-// serialized arrays are made as long as the prefab's (002_Assets/PrefabArrays.json, else empty) and its
-// null serialized lists empty.
+// serialized arrays and lists are made as long as the prefab's (002_Assets/PrefabArrays.json, else empty),
+// an empty list that the code makes holding what the prefab's did.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -71,16 +71,24 @@ namespace UnityEngine
 								((Array)value).SetValue(Part(c, f.Name + i, t.GetElementType(), depth), i);
 					continue;
 				}
+				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+				{
+					if (value == null)
+						f.SetValue(c, value = Activator.CreateInstance(t));
+					var list = (System.Collections.IList)value;
+					if (!skip && list.Count == 0 && Wireable(t.GetGenericArguments()[0]))
+						for (int i = 0; i < ArrayLength(c.GetType(), f.Name); i++)
+							list.Add(Part(c, f.Name + i, t.GetGenericArguments()[0], depth));
+					continue;
+				}
 				if (value != null)
 					continue;
-				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-					f.SetValue(c, Activator.CreateInstance(t));
-				else if (!skip && Wireable(t))
+				if (!skip && Wireable(t))
 					f.SetValue(c, Part(c, f.Name, t, depth));
 			}
 		}
 
-		// The prefabs' arrays that the code indexes: for a script's array field, how many slots its prefab
+		// The prefabs' arrays and lists that the code indexes: for a script's array or list field, how many slots its prefab
 		// holds ({ "CityContent": { "cityLevelTextures": 3 } }, in 002_Assets/PrefabArrays.json); others are empty.
 		static Dictionary<string, Dictionary<string, int>> arrayLengths;
 
