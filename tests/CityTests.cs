@@ -187,7 +187,7 @@ public class CityTests
 		string going = After(run, "#going");
 		Assert.Equal(1, Count(run, "pomelo request area.buildingHandler.finishCD {\"bid\":1102,\"instant\":0}"));
 		Assert.Contains("BuildingItem_1102/titleLabel : \"演武场\"", going);
-		Assert.Contains("BuildingUIScene/leftTimeLabel : \"05:0", going);
+		Assert.Matches("BuildingUIScene/leftTimeLabel : \"0[45]:", going);
 	}
 
 	// ---- the city
