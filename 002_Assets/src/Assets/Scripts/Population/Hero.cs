@@ -12,8 +12,8 @@ public enum PropertyType
     invalid,//无效的属性值
     force,
     wisdom,
-    leadership,
-    leader = leadership
+    leader,
+    leadership = leader
 }
 
 public class Hero : Population
