@@ -1,0 +1,379 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+// The army (recruiting, training, the academy, the battle formation) and the heroes (list, upgrade, evolve,
+// training, dispatching, hero groups, summoning), played from the city as a player would.
+// Some clicks name the i-th live component of a type (Type#i): the order in which the screens made them.
+public class ArmyHeroTests
+{
+	const string Army = "call MainUI ButtonArmyOnClick";
+	const string ArmyInfo = "call ArmyGroupItem ButtonEnterArmyInfoOnClick";
+	const string Recruit = "call AdjustNumberControl#5 IncreaseOnClick";
+	const string ArmyTraining = "call CityUI ButtonArmyTrainOnClick";
+	const string AcademyBuilding = "call UIButton#6 OnClick";
+	const string Heroes = "call MainUI ButtonHeroOnClick";
+	const string ChooseFirstHero = "call HeroChoosingItem#7 TokenOnClick";
+	const string HeroDetail = "call HeroDetailItem#1";
+	const string Save = "call SaveDialog YesButtonOnClick";
+
+	static string[] InCity(params string[] lines)
+	{
+		return Game.IntoCity.Concat(lines.SelectMany(l => new[] { l, "frames 5" })).Append(Mark).Append("screen").ToArray();
+	}
+
+	// The test's replies, and the login reply of stubs/Pomelo/start.json changed by entry.
+	static string Replies(string requests, Action<JsonObject> entry = null)
+	{
+		JsonObject own = new JsonObject { ["requests"] = JsonNode.Parse(requests) };
+		if (entry != null)
+		{
+			JsonObject start = JsonNode.Parse(File.ReadAllText(Path.Combine(Checkout(), "stubs", "Pomelo", "start.json"))).AsObject();
+			JsonObject login = start["requests"]["connector.entryHandler.entry"].AsObject();
+			entry(login);
+			own["requests"]["connector.entryHandler.entry"] = login.DeepClone();
+		}
+		return own.ToJsonString();
+	}
+
+	static string Checkout()
+	{
+		for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+			if (Directory.Exists(Path.Combine(dir.FullName, "002_Assets")))
+				return dir.FullName;
+		throw new DirectoryNotFoundException("the checkout");
+	}
+
+	static void SetResource(JsonObject login, int rid, int num)
+	{
+		foreach (JsonNode r in login["resource"].AsArray())
+			if ((int)r["rid"] == rid)
+				r["num"] = num;
+	}
+
+	// The launcher echoes a line it does not know ("? end"): what follows it is the last screen.
+	const string Mark = "end";
+
+	static string LastScreen(string run)
+	{
+		return run.Substring(run.LastIndexOf("? " + Mark, StringComparison.Ordinal));
+	}
+
+	[Fact]
+	public void ThePlayerRecruitsSoldiersAndSavesThem()
+	{
+		string run = Game.Play(null, InCity(Army, ArmyInfo, Recruit, Recruit, Save, "call ArmyInfoUI ButtonCloseOnClick"));
+
+		Assert.Contains("pomelo request area.armyHandler.soldierDispatch {\"armys\":[{\"sid\":1,\"num\":2}]}", run);
+		Assert.Contains("SoldierDispatchCallback --------------- with code:200", run);
+		Assert.Contains("ArmyGroupItem(Clone)/soldierNumberLabel : \"12/100\"", run);
+		Assert.DoesNotContain("ArmyInfoUIScene", LastScreen(run));
+	}
+
+	[Fact]
+	public void RecruitingStopsWithoutBricksAndARefusedSaveGivesTheSoldiersBack()
+	{
+		string replies = Replies("""{"area.armyHandler.soldierDispatch": {"code": 500}}""", login => SetResource(login, 2006, 1));
+		string run = Game.Play(replies, InCity(Army, ArmyInfo, Recruit, Recruit, "screen", Save));
+
+		string beforeSave = run.Substring(0, run.IndexOf("pomelo request area.armyHandler.soldierDispatch", StringComparison.Ordinal));
+		Assert.Contains("grid/1/soldierNumberLabel : \"11\"", beforeSave);
+		Assert.Contains("grid/1/resNotEnoughText : \"装备不足\"", beforeSave);
+		Assert.Contains("pomelo request area.armyHandler.soldierDispatch {\"armys\":[{\"sid\":1,\"num\":1}]}", run);
+		string after = LastScreen(run);
+		Assert.Contains("grid/1/soldierNumberLabel : \"10\"", after);
+		Assert.Contains("grid/1/civilianNumberLabel : \"20\"", after);
+		Assert.Contains("grid/1/resourceAmountLabel0 : \"1\"", after);
+	}
+
+	[Fact]
+	public void AutoAddFillsTheArmyMakingTheMissingBricksFromStone()
+	{
+		string replies = Replies("""{"area.armyHandler.autoAddSoldier": {"code": 200, "resChange": {"2001": 0, "2005": 270, "2006": 0}, "soldier": {"sid": 1, "num": 30}}}""",
+			login => SetResource(login, 2006, 5));
+		string run = Game.Play(replies, InCity(Army, ArmyInfo, "call ArmyInfoItem ButtonAutoAddSoldierOnClick", "screen", "call AutoAddSoldierDialog YesButtonOnClick"));
+
+		Assert.Contains("autoAddSoldierDialog/equipmentLabelArray0 : \"5\"", run);
+		Assert.Contains("autoAddSoldierDialog/resourceSpriteArray0 : [resource_2005]", run);
+		Assert.Contains("autoAddSoldierDialog/resourceLabelArray0 : \"30\"", run);
+		Assert.Contains("autoAddSoldierDialog/soldierCountLabel : \"20\"", run);
+		Assert.Contains("pomelo request area.armyHandler.autoAddSoldier {\"sid\":1,\"num\":20}", run);
+		string after = LastScreen(run);
+		Assert.Contains("grid/1/soldierNumberLabel : \"30\"", after);
+		Assert.Contains("grid/1/civilianNumberLabel : \"0\"", after);
+	}
+
+	[Fact]
+	public void ASoldierTypeIsTrainedAndItsTrainingBoughtOff()
+	{
+		string run = Game.Play(null, InCity(ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI SoldierImageOnClick",
+			"call ArmyTrainChoosingItem#7 ItemOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick", "screen", "call ArmyTrainingUI ButtonUpgradeOnClick"));
+
+		Assert.Contains("ArmyTrainingUIScene/nextHPLabel : \"110\"", run);
+		Assert.Contains("requiredResourceItemList0/numberLabel : \"100\"", run);
+		Assert.Contains("pomelo request area.armyHandler.train {\"sid\":1}", run);
+		Assert.Contains("ArmyTrainingUIScene/timerLabel : \"04:5", run);
+		Assert.Contains("pomelo request area.armyHandler.trainFinishCD {\"sid\":1,\"instant\":1}", run);
+		string after = LastScreen(run);
+		Assert.Contains("ArmyTrainingUIScene/currentLevelLabel : \"步兵2级\"", after);
+		Assert.Contains("ArmyTrainingUIScene/currentHPLabel : \"110\"", after);
+		Assert.Contains("ArmyTrainingUIScene/nextLevelLabel : \"已达当前最高等级\"", after);
+	}
+
+	[Fact]
+	public void ATrainingWhoseTimeIsUpAtLoginIsFinishedWithoutPaying()
+	{
+		string replies = Replies("""{"area.armyHandler.trainFinishCD": {"code": 200, "leftTime": 0, "isInstant": 0, "diamond": 0, "trainLv": 1}}""",
+			login => login["army"][0]["tTrainEnd"] = 1699999999000L);
+		string run = Game.Play(replies, InCity(Army));
+
+		Assert.Contains("pomelo request area.armyHandler.trainFinishCD {\"sid\":1,\"instant\":0}", run);
+		Assert.Contains("soldierLevelLabel : \"2级\"", run);
+		Assert.DoesNotContain("pomelo request area.armyHandler.train ", run);
+	}
+
+	[Fact]
+	public void TrainingNeedsGoldAndItsSpeedUpNeedsDiamonds()
+	{
+		string noGold = Game.Play(Replies("{}", login => SetResource(login, 9998, 50)),
+			InCity(ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI SoldierImageOnClick",
+				"call ArmyTrainChoosingItem#7 ItemOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick"));
+		Assert.Contains("commonDlg/contentLabel : \"金币不足\"", noGold);
+		Assert.DoesNotContain("pomelo request area.armyHandler.train", noGold);
+
+		string noDiamonds = Game.Play(Replies("{}", login => { login["army"][0]["tTrainEnd"] = 1700003600000L; SetResource(login, 9999, 0); }),
+			InCity(ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick"));
+		Assert.Contains("ArmyTrainingUIScene/soldierNameLabel : \"步兵\"", noDiamonds);
+		Assert.Contains("commonDlg/contentLabel : \"元宝不足\"", noDiamonds);
+		Assert.DoesNotContain("pomelo request area.armyHandler.trainFinishCD", noDiamonds);
+	}
+
+	[Fact]
+	public void TheAcademyResearchesASoldierTransfer()
+	{
+		string run = Game.Play(null, InCity("call MainUI ButtonBuildingOnClick", AcademyBuilding, "call ArmyAcademyResearchItem ResearchOnClick", "screen",
+			"call ArmyAcademyUI ButtonInstantFinishOnClick", "call ArmyAcademyUI ButtonCloseOnClick", Army));
+
+		Assert.Contains("ArmyAcademyResearchItem(Clone)/nameLabel : \"步兵进阶为精锐\"", run);
+		Assert.Contains("ArmyAcademyResearchItem(Clone)/timeLabel : \"0天0小时5分\"", run);
+		Assert.Contains("pomelo request area.armyHandler.startResearch {\"sid\":1,\"type\":1,\"value\":1}", run);
+		Assert.Contains("ArmyAcademyUIScene/currentResearchLabel : \"正在研究：步兵进阶为精锐\"", run);
+		Assert.Contains("pomelo request area.armyHandler.finishResearch {\"sid\":1,\"type\":1,\"value\":1,\"instant\":1}", run);
+		Assert.Contains("ArmyGroupItem(Clone)/soldierNameLabel : \"精锐步兵\"", LastScreen(run));
+	}
+
+	[Fact]
+	public void TheAcademyKeepsALockedResearchAndAnUnpaidSpeedUp()
+	{
+		string run = Game.Play(Replies("{}", login => SetResource(login, 9999, 0)),
+			InCity("call MainUI ButtonBuildingOnClick", AcademyBuilding, "call ArmyAcademyResearchItem#1 ResearchOnClick",
+				"call ArmyAcademyResearchItem ResearchOnClick", "call ArmyAcademyUI ButtonInstantFinishOnClick"));
+
+		Assert.Contains("nameLabel : \"学习兵法：铁壁\"", run);
+		Assert.Contains("conditionLabel : \"需要兵学院2级\"", run);
+		Assert.DoesNotContain("\"type\":2", run);
+		Assert.Contains("pomelo request area.armyHandler.startResearch {\"sid\":1,\"type\":1,\"value\":1}", run);
+		Assert.Contains("commonDlg/contentLabel : \"元宝不足\"", LastScreen(run));
+		Assert.DoesNotContain("pomelo request area.armyHandler.finishResearch", run);
+	}
+
+	[Fact]
+	public void TheFormationIsChangedAndSaved()
+	{
+		string run = Game.Play(null, InCity(Army, "call ArmyGroupItem TokenOnClick", Save));
+
+		Assert.Contains("pomelo request area.armyHandler.setPkArmys {\"armys\":[]}", run);
+		Assert.Contains("HandleSetPkArmysFinish --------------- with code:200", run);
+		string after = LastScreen(run);
+		Assert.Contains("totalFightingPowerNumberLabel : \"总战斗力: 0\"", after);
+		Assert.DoesNotContain("numLabel", after);
+	}
+
+	[Fact]
+	public void ACancelledFormationChangeRestoresTheArmy()
+	{
+		string run = Game.Play(null, InCity(Army, "call ArmyGroupItem TokenOnClick", "screen", "call SaveDialog NoButtonOnClick"));
+
+		Assert.Contains("totalFightingPowerNumberLabel : \"总战斗力: 0\"", run);
+		Assert.DoesNotContain("setPkArmys", run);
+		string after = LastScreen(run);
+		Assert.Contains("ArmyGroupItem(Clone)/numLabel : \"1\"", after);
+		Assert.Contains("totalFightingPowerNumberLabel : \"总战斗力: 1150\"", after);
+	}
+
+	[Fact]
+	public void TheHeroListOpensAHerosDetailAndUpgradesHim()
+	{
+		string run = Game.Play(null, InCity(Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick", "screen",
+			HeroDetail + " ButtonUpgradeOnClick"));
+
+		Assert.Contains("HeroItem(Clone)/nameLabel1 : \"大法尼章\"", run);
+		Assert.Contains("HeroItem(Clone)/levelLabel : \"1级\"", run);
+		Assert.Contains("wrapContent/1/heroStateLabel : \"空闲\"", run);
+		Assert.Contains("wrapContent/1/consumeResourceCountLabel : \"300\"", run);
+		Assert.Contains("pomelo request area.heroHandler.upgrade {\"heroid\":1001}", run);
+		string after = LastScreen(run);
+		Assert.Contains("wrapContent/1/levelLabel : \"2\"", after);
+		Assert.Contains("wrapContent/1/hpLabel : \"373\"", after);
+		Assert.Contains("wrapContent/1/consumeResourceCountLabel : \"600\"", after);
+	}
+
+	[Fact]
+	public void AHeroWithEnoughSoulsAndGoldEvolves()
+	{
+		string replies = Replies("""{"area.heroHandler.evolve": {"code": 200, "star": 1, "spiritNum": 5, "goldNum": 1000}}""",
+			login => { login["heroSoul"] = JsonNode.Parse("""[{"sid": 1001, "num": 45}]"""); SetResource(login, 9998, 3000); });
+		string run = Game.Play(replies, InCity(Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick", HeroDetail + " ButtonEvolveOnClick",
+			"screen", "call HeroEvolutionDialog ButtonEvolveOnClick"));
+
+		Assert.Contains("heroEvolutionDialog/afterForceLabel : \"88\"", run);
+		Assert.Contains("heroEvolutionDialog/goldResourceItem/numberLabel : \"2000\"", run);
+		Assert.Contains("pomelo request area.heroHandler.evolve {\"heroid\":1001}", run);
+		string after = LastScreen(run);
+		Assert.Contains("wrapContent/1/forceLabel : \"[bb2424]88[-][009900][-]\"", after);
+		Assert.Contains("wrapContent/1/soulSummaryLabel : \"5/80\"", after);
+		Assert.DoesNotContain("heroEvolutionDialog", after);
+	}
+
+	[Fact]
+	public void AHeroIsNeitherUpgradedWithoutGoldNorEvolvedWithoutSouls()
+	{
+		string run = Game.Play(Replies("{}", login => SetResource(login, 9998, 100)),
+			InCity(Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick", HeroDetail + " ButtonUpgradeOnClick", "screen",
+				HeroDetail + " ButtonEvolveOnClick", "call HeroEvolutionDialog ButtonEvolveOnClick"));
+
+		Assert.Contains("commonDlg/contentLabel : \"勾玉不足\"", run);
+		Assert.Contains("commonDlg/contentLabel : \"进化需要40个武将之魂和2000金币\"", LastScreen(run));
+		Assert.DoesNotContain("pomelo request area.heroHandler.upgrade", run);
+		Assert.DoesNotContain("pomelo request area.heroHandler.evolve", run);
+	}
+
+	[Fact]
+	public void AHeroIsTrainedInForceAndLeadership()
+	{
+		string replies = Replies("""{"area.heroHandler.train": [{"code": 200, "rids": [9998], "newNums": [900], "studyParam": "force", "studyval": 1},"""
+			+ """{"code": 200, "rids": [9998], "newNums": [800], "studyParam": "leader", "studyval": 1}]}""",
+			login => login["heros"][0]["herolv"] = 30);
+		string run = Game.Play(replies, InCity("call CityUI ButtonHeroTrainOnclick", "call HelpTipOnceDialog CloseButtonOnClick",
+			"call HeroTrainingUI HeroImageOnClick", ChooseFirstHero, "call HeroTrainingUI ButtonUpgradeOnClick",
+			"call HeroTrainingUI ButtonLeadershipOnClick", "call HeroTrainingUI ButtonUpgradeOnClick"));
+
+		Assert.Contains("HeroTrainingUIScene/heroNameLabel : \"大法尼章\"", run);
+		Assert.Contains("pomelo request area.heroHandler.train {\"heroid\":1001,\"prop\":\"force\",\"times\":1}", run);
+		Assert.Contains("pomelo request area.heroHandler.train {\"heroid\":1001,\"prop\":\"leader\",\"times\":1}", run);
+		string after = LastScreen(run);
+		Assert.Contains("HeroTrainingUIScene/changeForceLabel : \"+1\"", after);
+		Assert.Contains("HeroTrainingUIScene/changeLeadershipLabel : \"+1\"", after);
+		Assert.Contains("textRiseUpVFX/subVFX/label : \"历练成功\"", after);
+	}
+
+	[Fact]
+	public void HeroTrainingNeedsLevel30AndStopsAtTheHallsLimit()
+	{
+		string low = Game.Play(null, InCity("call CityUI ButtonHeroTrainOnclick", "call HelpTipOnceDialog CloseButtonOnClick",
+			"call HeroTrainingUI HeroImageOnClick", ChooseFirstHero));
+		Assert.Contains("commonDlg/contentLabel : \"武将等级不足30级，不能历练\"", LastScreen(low));
+		Assert.Contains("HeroTrainingUIScene/heroNameLabel : \"选择武将\"", LastScreen(low));
+
+		string atLimit = Game.Play(Replies("{}", login => { login["heros"][0]["herolv"] = 30; login["heros"][0]["sForce"] = 2; }),
+			InCity("call CityUI ButtonHeroTrainOnclick", "call HelpTipOnceDialog CloseButtonOnClick",
+				"call HeroTrainingUI HeroImageOnClick", ChooseFirstHero, "call HeroTrainingUI ButtonUpgradeOnClick"));
+		Assert.Contains("HeroTrainingUIScene/warningForceLabel : \"君主殿等级不足\"", LastScreen(atLimit));
+		Assert.DoesNotContain("pomelo request area.heroHandler.train", atLimit);
+	}
+
+	[Fact]
+	public void AHeroIsDispatchedToTheArmy()
+	{
+		string run = Game.Play(null, InCity(Army, ArmyInfo, "call ArmyInfoItem ButtonChooseHeroOnClick", ChooseFirstHero, "screen", Save));
+
+		Assert.Contains("HeroChoosingUIScene/selectedHeroItemList0/heroNameLabel : \"大法尼章\"", run);
+		Assert.Contains("pomelo request area.heroHandler.dispatchToSoldier {\"sid\":1,\"heros\":[1001]}", run);
+		string after = LastScreen(run);
+		Assert.Contains("grid/1/fightingPowerLabel : \"战斗力:  1700\"", after);
+		Assert.Contains("grid/1/heroImpactAttackLabel : \"7.5%\"", after);
+		Assert.DoesNotContain("HeroChoosingUIScene", after);
+	}
+
+	[Fact]
+	public void AHeroIsDispatchedToABuildingAndARefusalLeavesHimFree()
+	{
+		string[] input = InCity("call MainUI ButtonBuildingOnClick", "call BuildingUI QuickBuildingItemOnClick QuickBuildingItem#1",
+			"call BuildingUI HeroSlotOnClock", ChooseFirstHero, Save, Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick");
+
+		string run = Game.Play(null, input);
+		Assert.Contains("pomelo request area.heroHandler.dispatchToBuilding {\"bid\":1002,\"heros\":[1001]}", run);
+		Assert.DoesNotContain("heroStateLabel : \"空闲\"", LastScreen(run));
+
+		string refused = Game.Play("""{"requests": {"area.heroHandler.dispatchToBuilding": {"code": 500}}}""", input);
+		Assert.Contains("pomelo request area.heroHandler.dispatchToBuilding {\"bid\":1002,\"heros\":[1001]}", refused);
+		Assert.Contains("heroStateLabel : \"空闲\"", LastScreen(refused));
+	}
+
+	[Fact]
+	public void ASavedHeroGroupIsAppliedAndSavedAgain()
+	{
+		string replies = Replies("""{"area.heroHandler.getHeroGroup": {"code": 200, "list": [{"lineid": 0, "data": {"gname": "主力", "group": [{"sid": 1, "hids": [1001]}]}}]}}""");
+		string run = Game.Play(replies, InCity(Army, "call ArmyGroupUI ButtonHeroGroupOnClick", "screen", "call HeroGroupUI ButtonApplyCurrentHeroGroups",
+			"screen", "call ArmyGroupUI ButtonHeroGroupOnClick", "call HeroGroupUI ButtonSaveHeroConfigToCurrentHeroGroups"));
+
+		Assert.Contains("buttonGrid/0/pressedLabel : \"主力\"", run);
+		Assert.Contains("buttonGrid/1/pressedLabel : \"兵团2\"", run);
+		Assert.Contains("table/1000/memberItemList0/heroNameLabel : \"大法尼章\"", run);
+		Assert.Contains("pomelo request area.heroHandler.dispatchToSoldier {\"sid\":1,\"heros\":[1001]}", run);
+		Assert.Contains("commonDlg/contentLabel : \"派遣成功\"", run);
+		Assert.Contains("pomelo request area.heroHandler.setHeroGroup {\"index\":0,\"data\":{\"group\":[{\"sid\":1,\"hids\":[1001]}],\"gname\":\"主力\"}}", run);
+		Assert.Contains("commonDlg/contentLabel : \"保存成功\"", LastScreen(run));
+	}
+
+	[Fact]
+	public void AGroupHeroTheServerDidNotPlaceIsNamed()
+	{
+		string replies = Replies("""{"area.heroHandler.getHeroGroup": {"code": 200, "list": [{"lineid": 0, "data": {"gname": "主力", "group": [{"sid": 1, "hids": [1001]}]}}]},"""
+			+ "\"area.heroHandler.dispatchToSoldier\": {\"code\": 200, \"armyid\": 1, \"heroids\": [], \"affectedBuilding\": []}}");
+		string run = Game.Play(replies, InCity(Army, "call ArmyGroupUI ButtonHeroGroupOnClick", "call HeroGroupUI ButtonApplyCurrentHeroGroups"));
+
+		Assert.Contains("pomelo request area.heroHandler.dispatchToSoldier {\"sid\":1,\"heros\":[1001]}", run);
+		Assert.Contains("commonDlg/contentLabel : \"派遣完成，但大法尼章未能派遣\"", LastScreen(run));
+	}
+
+	[Fact]
+	public void AFreeAdvanceSummonGivesHeroSouls()
+	{
+		string run = Game.Play(null, InCity("call CityUI ButtonDiamondDrawOnClick", "screen", "call PortralUI AdvanceSummonOnClick", "frames 30",
+			"call AnimationHelper#6 AnimationFinished", "frames 30", "call SummonResourceItem#6 ItemOnClick", "frames 30", "screen",
+			"call SummonResourceItem#6 get_IsResultShowed", "call PortralUI ConfirmResultOnClick", Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick"));
+
+		Assert.Contains("PortralUIScene/nextFreeDrawTimeLabel : \"本次免费\"", run);
+		Assert.Contains("pomelo request area.heroHandler.advanceSummon {\"isFree\":1}", run);
+		Assert.Contains("advanceSummonItem/nameLabel : \"大法尼章之魂x10\"", run);
+		Assert.Contains("= True", run);
+		Assert.Contains("wrapContent/1/soulSummaryLabel : \"10/40\"", LastScreen(run));
+	}
+
+	[Fact]
+	public void AnExtremeSummonOpensSixCards()
+	{
+		string[] cardsAppear = Enumerable.Range(0, 6).Select(i => "call AnimationHelper#" + i + " AnimationFinished").ToArray();
+		string run = Game.Play(null, InCity(new[] { "call CityUI ButtonDiamondDrawOnClick", "call PortralUI ExtremeSummonOnClick", "frames 90" }
+			.Concat(cardsAppear).Concat(new[] { "frames 30", "call PortralUI OpenAllOnClick", "frames 60", "screen", "call PortralUI ConfirmResultOnClick",
+				Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick" }).ToArray()));
+
+		Assert.Contains("pomelo request area.heroHandler.extremeSummon {}", run);
+		Assert.Contains("extremeSummonItemArray5/nameLabel : \"大法尼章之魂x10\"", run);
+		Assert.Contains("wrapContent/1/soulSummaryLabel : \"35/40\"", LastScreen(run));
+	}
+
+	[Fact]
+	public void SummonsWithoutDiamondsAreRefused()
+	{
+		string run = Game.Play(Replies("{}", login => { SetResource(login, 9999, 5); login["draw"]["lastFreeTime"] = 1700000000000L; }),
+			InCity("call CityUI ButtonDiamondDrawOnClick", "call PortralUI AdvanceSummonOnClick", "screen", "call PortralUI ExtremeSummonOnClick"));
+
+		Assert.Contains("PortralUIScene/nextFreeDrawTimeLabel : \"距下次免费：0:00:", run);
+		Assert.Contains("commonDlg/contentLabel : \"元宝不足\"", LastScreen(run));
+		Assert.DoesNotContain("Summon {", run);
+	}
+}
