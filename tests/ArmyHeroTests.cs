@@ -82,6 +82,7 @@ public class ArmyHeroTests
 		Assert.Contains("grid/1/soldierNumberLabel : \"11\"", beforeSave);
 		Assert.Contains("grid/1/resNotEnoughText : \"装备不足\"", beforeSave);
 		Assert.Contains("pomelo request area.armyHandler.soldierDispatch {\"armys\":[{\"sid\":1,\"num\":1}]}", run);
+		Assert.Equal(2, run.Split("pomelo request connector.entryHandler.entry").Length - 1);
 		string after = LastScreen(run);
 		Assert.Contains("grid/1/soldierNumberLabel : \"10\"", after);
 		Assert.Contains("grid/1/civilianNumberLabel : \"20\"", after);
@@ -212,12 +213,15 @@ public class ArmyHeroTests
 		Assert.Contains("HeroItem(Clone)/nameLabel1 : \"大法尼章\"", run);
 		Assert.Contains("HeroItem(Clone)/levelLabel : \"1级\"", run);
 		Assert.Contains("wrapContent/1/heroStateLabel : \"空闲\"", run);
+		Assert.Contains("wrapContent/1/consumeResourceSprite : [resource_9997]", run);
 		Assert.Contains("wrapContent/1/consumeResourceCountLabel : \"300\"", run);
+		Assert.Contains("wrapContent/1/gouyuSumLabel : \"库存：500\"", run);
 		Assert.Contains("pomelo request area.heroHandler.upgrade {\"heroid\":1001}", run);
 		string after = LastScreen(run);
 		Assert.Contains("wrapContent/1/levelLabel : \"2\"", after);
 		Assert.Contains("wrapContent/1/hpLabel : \"373\"", after);
 		Assert.Contains("wrapContent/1/consumeResourceCountLabel : \"600\"", after);
+		Assert.Contains("wrapContent/1/gouyuSumLabel : \"库存：200\"", after);
 	}
 
 	[Fact]
@@ -238,9 +242,9 @@ public class ArmyHeroTests
 	}
 
 	[Fact]
-	public void AHeroIsNeitherUpgradedWithoutGoldNorEvolvedWithoutSouls()
+	public void AHeroIsNeitherUpgradedWithoutGouYuNorEvolvedWithoutSouls()
 	{
-		string run = Game.Play(Replies("{}", login => SetResource(login, 9998, 100)),
+		string run = Game.Play(Replies("{}", login => SetResource(login, 9997, 100)),
 			InCity(Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick", HeroDetail + " ButtonUpgradeOnClick", "screen",
 				HeroDetail + " ButtonEvolveOnClick", "call HeroEvolutionDialog ButtonEvolveOnClick"));
 
@@ -295,6 +299,20 @@ public class ArmyHeroTests
 		Assert.Contains("grid/1/fightingPowerLabel : \"战斗力:  1700\"", after);
 		Assert.Contains("grid/1/heroImpactAttackLabel : \"7.5%\"", after);
 		Assert.DoesNotContain("HeroChoosingUIScene", after);
+	}
+
+	[Fact]
+	public void AHeroIdleInTheFamilyTeamLeavesItBeforeJoiningTheArmy()
+	{
+		string replies = Replies("""{"area.familyHandler.quitTeam": {"code": 200, "heroid": 1001}}""",
+			login => { login["heros"][0]["busy"] = 3; login["player"]["teamid"] = 5; });
+		string run = Game.Play(replies, InCity(Army, ArmyInfo, "call ArmyInfoItem ButtonChooseHeroOnClick", "screen", ChooseFirstHero, Save));
+
+		Assert.Contains("HeroChoosingItem(Clone)/heroStateValueLabel : \"[b]家族队伍待命[/b]\"", run);
+		int quit = run.IndexOf("pomelo request area.familyHandler.quitTeam {\"teamid\":5,\"heroid\":1001}", StringComparison.Ordinal);
+		int dispatch = run.IndexOf("pomelo request area.heroHandler.dispatchToSoldier {\"sid\":1,\"heros\":[1001]}", StringComparison.Ordinal);
+		Assert.True(quit >= 0 && dispatch > quit);
+		Assert.Contains("grid/1/fightingPowerLabel : \"战斗力:  1700\"", LastScreen(run));
 	}
 
 	[Fact]
