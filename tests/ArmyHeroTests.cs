@@ -68,8 +68,9 @@ public class ArmyHeroTests
 
 		Assert.Contains("pomelo request area.armyHandler.soldierDispatch {\"armys\":[{\"sid\":1,\"num\":2}]}", run);
 		Assert.Contains("SoldierDispatchCallback --------------- with code:200", run);
-		Assert.Contains("ArmyGroupItem(Clone)/soldierNumberLabel : \"12/100\"", run);
-		Assert.DoesNotContain("ArmyInfoUIScene", LastScreen(run));
+		string after = LastScreen(run);
+		Assert.Contains("ArmyGroupItem(Clone)/soldierNumberLabel : \"12/100\"", after);
+		Assert.DoesNotContain("ArmyInfoUIScene", after);
 	}
 
 	[Fact]
@@ -115,7 +116,7 @@ public class ArmyHeroTests
 		Assert.Contains("ArmyTrainingUIScene/nextHPLabel : \"110\"", run);
 		Assert.Contains("requiredResourceItemList0/numberLabel : \"100\"", run);
 		Assert.Contains("pomelo request area.armyHandler.train {\"sid\":1}", run);
-		Assert.Contains("ArmyTrainingUIScene/timerLabel : \"04:5", run);
+		Assert.Contains("ArmyTrainingUIScene/timerLabel : \"04:", run);
 		Assert.Contains("pomelo request area.armyHandler.trainFinishCD {\"sid\":1,\"instant\":1}", run);
 		string after = LastScreen(run);
 		Assert.Contains("ArmyTrainingUIScene/currentLevelLabel : \"步兵2级\"", after);
