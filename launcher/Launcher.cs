@@ -3,6 +3,9 @@
 //   frames N                      run N frames
 //   call Type[#i] Method [arg…]   call the handler of the (i-th) live component of that type, as NGUI
 //                                 would from the prefab's wiring; an argument may name a component too
+//                                 (or, for a GameObject parameter, the object holding it); Type{field=value,…}
+//                                 is the sender a prefab's button hands over: an object holding that component
+//                                 with the prefab's values (a gate button's Tag{intValue=2})
 //   screen                        print the active widgets with their text and sprite names
 //   quit
 using System;
@@ -75,6 +78,8 @@ static class Launcher
 
 	static Component Find(string spec)
 	{
+		if (spec.EndsWith("}"))
+			return Sender(spec);
 		string[] parts = spec.Split('#');
 		List<Component> found = EngineLoop.SceneObjects().Where(g => g.activeInHierarchy)
 			.SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Name == parts[0]).ToList();
@@ -82,6 +87,21 @@ static class Launcher
 		if (index >= found.Count)
 			throw new ArgumentException("no live " + spec);
 		return found[index];
+	}
+
+	// The object a prefab's button hands its handler, holding a component with the values the prefab gave it.
+	static Component Sender(string spec)
+	{
+		int brace = spec.IndexOf('{');
+		Type type = SceneLoader.FindBehaviour(spec.Substring(0, brace));
+		Component part = new GameObject(spec).AddComponent(type);
+		foreach (string pair in spec.Substring(brace + 1, spec.Length - brace - 2).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+		{
+			string[] field = pair.Split('=');
+			FieldInfo f = type.GetField(field[0]);
+			f.SetValue(part, Convert(field[1], f.FieldType));
+		}
+		return part;
 	}
 
 	static void Call(string spec, string method, string[] args)
@@ -100,6 +120,8 @@ static class Launcher
 	{
 		if (typeof(Component).IsAssignableFrom(type))
 			return Find(arg);
+		if (type == typeof(GameObject))
+			return Find(arg).gameObject;
 		if (type.IsEnum)
 			return Enum.Parse(type, arg);
 		return System.Convert.ChangeType(arg, type);

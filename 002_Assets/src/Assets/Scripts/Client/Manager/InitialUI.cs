@@ -170,6 +170,7 @@ public class InitialUI : BaseUI
         Player.UID = Convert.ToInt32(data["uid"]);
         GameSystem.GameStartServerTime = Convert.ToInt64(data["serverTime"]);
         GameSystem.GameStartLocalTime = DateTime.Now;
+        Constant.SyncGlobalData(data["global"] as JsonObject);
 
         Player.InitSyncPlayerData(data["player"] as JsonObject);
         Player.InitSyncUpperData(data["upper"] as JsonObject);
