@@ -2,5 +2,5 @@ public enum PropId
 {
     Empty = 0,
     RenamingProp = 1,
-    MovingAccelerationProp = 2,
+    MovingAccelerationProp = 1006,
 }
