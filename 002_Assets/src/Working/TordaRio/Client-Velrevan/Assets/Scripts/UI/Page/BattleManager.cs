@@ -415,7 +415,10 @@ public static class BattleManager
         string heroName = ColorByParty(attackerSkill, LocalizationTool.GetText(string.Format("hero_name_{0}", data.launchHeroId)));
         string skillName = LocalizationTool.GetText(string.Format("skill_name_{0}", data.id));
 
-        strBuilder.Append("\n");
+        if (strBuilder.Length > 0)
+        {
+            strBuilder.Append("\n");
+        }
         strBuilder.Append(string.Format(LocalizationTool.GetText(data.launchSuccess ? "battle_skill_msg_" : "battle_skill_fail_msg_"), heroName, skillName));
     }
 
