@@ -290,6 +290,33 @@ public class BattleMapTests
 	}
 
 	[Fact]
+	public void AMarchingTroopIsSpedUpWithAMarchOrderAndAnEnemyTroopIsLookedInto()
+	{
+		string gate = "{\"code\": 200, \"data\": [" +
+			"{\"boshu\": 1, \"serverid\": 1, \"uid\": 10002, \"troopid\": 31, \"nick\": \"玩家二\", \"teamName\": \"白波\", \"power\": 900, \"icon\": 1001, \"tArrive\": 1699999000000}, " +
+			"{\"boshu\": 2, \"serverid\": 1, \"uid\": 10001, \"troopid\": 41, \"nick\": \"玩家一\", \"teamName\": \"黄巾\", \"power\": 1700, \"icon\": 1001, \"tArrive\": 1700007200000}]}";
+		string detail = "{\"code\": 200, \"troop\": [{\"sid\": 1, \"num\": 9, \"pos\": 1, \"trainLv\": 0, \"heros\": [{\"hid\": 3014, \"hlv\": 1}]}]}";
+		string run = Play(InFamily(Chief, login => login["prop"] = JsonNode.Parse("[{\"pid\": 1006, \"num\": 2}]"),
+				"area.siegeHandler.getGatePreWarData", gate, "area.siegeHandler.useMarchOrder", "{\"code\": 200}", "area.siegeHandler.getTroopDetail", detail),
+			OpenCity102, EastGate, Mark("marching"), "screen", "call AttackCityArmyItem#1 SpeedUpButtonOnClick", "frames 5", Mark("orders"), "screen",
+			"call SpeedUpDialog YesButtonOnClick", "frames 10", Mark("sped"), "screen", "call AttackCityArmyItem#0 HeadIconOnClick", "frames 10", Mark("detail"), "screen");
+
+		Assert.Contains("AttackCityArmyItem(Clone)/arriveTimeLabel : \"第1波\"", After(run, "marching"));
+		Assert.Contains("小时", After(run, "marching"));
+		Assert.Contains("后抵达\"", After(run, "marching"));
+		Assert.Contains("speedUpDialog/speedUpItemLabel : \"1\"", After(run, "orders"));
+		Assert.Contains("pomelo request area.siegeHandler.useMarchOrder {\"troopid\":41,\"propID\":1006,\"useNum\":1}", run);
+		Assert.Contains("commonDlg/contentLabel : \"行军加速1小时\"", After(run, "sped"));
+
+		Assert.Contains("pomelo request area.siegeHandler.getTroopDetail {\"troopid\":31}", run);
+		string seen = After(run, "detail");
+		Assert.Contains("AttackCityUIScene/ownerNameLabel : \"玩家二\"", seen);
+		Assert.Contains("AttackCityUIScene/fightingForceLabel : \"900\"", seen);
+		Assert.Contains("detailArmysTable/001/numberLabel : \"9\"", seen);
+		Assert.Contains("detailArmysTable/001/subItemTable/3014.HeroDetailItemList/nameLabel : \"教头\"", seen);
+	}
+
+	[Fact]
 	public void AGateAtWarShowsItsRoundsAndReplaysOne()
 	{
 		string phase = "{\"code\": 200, \"phase\": 4, \"tSendEnd\": 1699990000000, \"tSiegeStart\": 1699999900000, \"pkCityID\": 102, \"openCityIDs\": [102], \"myCityIDs\": []}";
