@@ -352,7 +352,8 @@ public class BattleMapTests
 			"\"battleResult\": {\"result\": 0, \"pevents\": {\"aevents\": {}, \"devents\": {}}, " +
 			"\"pskills\": [{\"skillID\": 101, \"isOwnSkill\": 0, \"launch\": 1, \"heroID\": 3014, \"skillEffects\": []}], \"records\": [" +
 			"{\"ASID\": 1, \"DSID\": 1, \"DEMT\": 1, \"rec\": [{\"type\": \"skill\", \"skillID\": 101, \"isOwnSkill\": 1, \"launch\": 0, \"heroID\": 1001}, " +
-			"{\"type\": \"battle\", \"AS\": {\"id\": 1, \"LN\": 1, \"NN\": 9}, \"DS\": {\"id\": 1, \"LN\": 5, \"NN\": 0}}]}, " +
+			"{\"type\": \"battle\", \"AS\": {\"id\": 1, \"LN\": 1, \"NN\": 9}, \"DS\": {\"id\": 1, \"LN\": 5, \"NN\": 0}}, " +
+			"{\"type\": \"event\", \"aevents\": {\"1\": {\"1\": [2]}}, \"devents\": {\"1\": {\"2001\": [-3]}}}]}, " +
 			"{\"ASID\": 1, \"DSID\": 2001, \"rec\": [{\"type\": \"battle\", \"AS\": {\"id\": 1, \"LN\": 6, \"NN\": 3}, \"DS\": {\"id\": 2001, \"LN\": 4, \"NN\": 8}}]}]}, " +
 			"\"robberArmys\": [{\"sid\": 1, \"num\": 0}, {\"sid\": 2001, \"num\": 8}], \"armySelf\": [{\"sid\": 1, \"num\": 3, \"begin\": 10, \"end\": 3}], " +
 			"\"armyPeer\": [{\"sid\": 1, \"begin\": 5, \"end\": 0}, {\"sid\": 2001, \"begin\": 12, \"end\": 8}], \"newAPValue\": 29}";
@@ -369,6 +370,8 @@ public class BattleMapTests
 			"[00ff00]步兵[-]与[ff0000]山贼[-]交战：[00ff00]步兵[-]损失6，[ff0000]山贼[-]损失4\n战斗结束\"", played);
 		Assert.Contains("BattleUIScene/roundCount : \"二\"", played);
 		Assert.Contains("BattleUIScene/myLoseSoldierCount : \"7\"", played);
+		Assert.DoesNotContain("at BattleUI.", run);
+		Assert.DoesNotContain("at BattleManager.", run);
 
 		string again = After(run, "again");
 		Assert.DoesNotContain("pomelo request area.fightHandler.getRobberInfo", again);
