@@ -2,7 +2,7 @@
 // from standard input, one a line:
 //   frames N                      run N frames
 //   call Type[#i] Method [arg…]   call the handler of the (i-th) live component of that type, as NGUI
-//                                 would from the prefab's wiring; an argument may name a component too
+//                                 would from the prefab's wiring (#-1: the newest); an argument may name a component too
 //   screen                        print the active widgets with their text and sprite names
 //   quit
 using System;
@@ -79,6 +79,8 @@ static class Launcher
 		List<Component> found = EngineLoop.SceneObjects().Where(g => g.activeInHierarchy)
 			.SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Name == parts[0]).ToList();
 		int index = parts.Length > 1 ? int.Parse(parts[1]) : 0;
+		if (index < 0)
+			index += found.Count;
 		if (index >= found.Count)
 			throw new ArgumentException("no live " + spec);
 		return found[index];

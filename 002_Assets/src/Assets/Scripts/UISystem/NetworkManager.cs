@@ -11,7 +11,8 @@ using SimpleJson;
 /// The first server (the gate) is asked for the addresses, the server list and the data version; its address
 /// comes from the settings GAME_GATE_HOST and GAME_GATE_PORT. The game server is the one chosen in the server list.
 /// Routes are "server.handler.method": gate.gateHandler.*, connector.entryHandler.*, area.*Handler.*, chat.chatHandler.*.
-/// Pushes: onBroadcast, onJobProgress, onEatBread, onNewTask, onFamilyTeamState.
+/// Pushes: onBroadcast, onJobProgress, onEatBread, onNewTask, onFamilyTeamState, onWorldChat (new world chat to fetch),
+/// onPrivateChat (the message: send, recv), onFamilyChat (new family chat to fetch).
 /// </summary>
 public class NetworkManager {
     public const int CODE_OK = 200;
@@ -181,6 +182,9 @@ public class NetworkManager {
         On("onEatBread", delegate(JsonObject data) { UISystem.Instance.activityUI.PushRefreshChiBaoZi(data); });
         On("onNewTask", Task_Old.OnNetGotNewTask);
         On("onFamilyTeamState", delegate(JsonObject data) { UISystem.Instance.familyUI.RefreshAfterServerPushedFamilyTeamState(); });
+        On("onWorldChat", delegate(JsonObject data) { UISystem.Instance.worldChatUI.MarkAsNeedUpdateWroldChatData(); });
+        On("onPrivateChat", delegate(JsonObject data) { UISystem.Instance.worldChatUI.ReceivePrivateChatData(data); });
+        On("onFamilyChat", delegate(JsonObject data) { if (Player.Family != null) Player.Family.ChatNeedUpdate = true; });
     }
 
     void On(string route, Action<JsonObject> handler) {

@@ -45,9 +45,9 @@ namespace SLGSanGuo.DataClass
 		public enum PrizeType
 		{
 			Resource = 1,
-			APItem = 2,
-			Hero = 3,
-			Soldier = 4,
+			Hero = 2,
+			Soldier = 3,
+			APItem = 4,
 			APAdded = 5,
 		}
 	}
