@@ -312,6 +312,20 @@ public class FamilyChatTests
 		Assert.Contains(table + "1700000200000-d/root/CommonChatItem(Clone)/wordsLabel : \"明天一起攻城\"", said);
 	}
 
+	[Fact]
+	public void TheEnemyTabListsWhoAttackedTheFamily()
+	{
+		// the tab's content asks once per opening of the screen, when it is enabled; the stand-in enables it at the
+		// start, before the player is in the family, so the screen is opened a second time
+		string run = Play(Replies(InFamily),
+			Step("enemies", OpenFamily, "frames 5", "call FamilyUI BlackOnClick", "frames 2", OpenFamily, "frames 5",
+				"call FamilyUI EnemyOnClick", "call FamilyEnemyLogContent OnEnable", "frames 3"));
+		string enemies = Section(run, "enemies");
+		Assert.Contains("pomelo request area.familyHandler.getEnemyLog {}", enemies);
+		Assert.Contains(Family + "familyEnemyLogContent/table/FamilyEnemyLogItem(Clone)/logLabel : "
+			+ "\"[ffff00][u][url=f502]赤壁[/url][/u][-]的[ff7733][u][url=p10005]吕布[/url][/u][-]攻打了我们的城池\"", enemies);
+	}
+
 	const string TeamMembers = """
 		{"code": 200, "data": [
 		  {"uid": 10001, "nick": "玩家一", "status": STATE, "formid": 9001, "formpower": 300, "heropower": 300, "heroid": 1001, "herolv": 1, "star": 0, "sForce": 0, "sLeader": 0, "sWisdom": 0},
