@@ -248,14 +248,17 @@ public class FamilyChatTests
 	}
 
 	[Fact]
-	public void TheChiefAppointsAMemberViceChief()
+	public void TheChiefAppointsAMemberViceChiefThenPutsHimOut()
 	{
-		string run = Play(Replies(InFamily, ChiefOfFamily + ", \"area.familyHandler.appoint\": {\"code\": 200}"),
+		string run = Play(Replies(InFamily, ChiefOfFamily + ", \"area.familyHandler.appoint\": {\"code\": 200}, \"area.familyHandler.kickMember\": {\"code\": 200}"),
 			Step("members", OpenFamily, "frames 5", "call FamilyUI ManageTabOnClick"),
 			// the manage tab refills the list: 关羽 now sits in the older of the two items
 			Step("member", "call UIEventTrigger#-2 OnClick", "frames 5"),
 			Step("appoint", "call PlayerInfoUI ButtonFamilyAppointOnClick"),
-			Step("confirm", "call AutoDialog YesButtonOnClick", "frames 5"));
+			Step("confirm", "call AutoDialog YesButtonOnClick", "frames 5"),
+			// the list is refilled twice more (the screen shown again, its manage tab): 关羽 is back in the older item
+			Step("kick", "call UIEventTrigger#-2 OnClick", "frames 5", "call PlayerInfoUI ButtonKickFamilyMemberOnClick"),
+			Step("kicked", "call AutoDialog YesButtonOnClick", "frames 5"));
 		Assert.Contains(Family + "familyMemberItemTable/10002/memberNameLabel : \"关羽\"", Section(run, "members"));
 		string member = Section(run, "member");
 		Assert.Contains("pomelo request area.playerHandler.getPlayerInfo {\"uid\":10003}", member);
@@ -267,6 +270,10 @@ public class FamilyChatTests
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"任命成功\"", appointed);
 		Assert.Contains("pomelo request area.familyHandler.getInfo", appointed);
 		Assert.DoesNotContain("PlayerInfoUIScene/playerNameLabel", appointed);
+		Assert.Contains("UISystem/commonDlg/contentLabel : \"确定将其踢出家族吗？\"", Section(run, "kick"));
+		string kicked = Section(run, "kicked");
+		Assert.Contains("pomelo request area.familyHandler.kickMember {\"uid\":10003}", kicked);
+		Assert.Contains("UISystem/commonDlg/contentLabel : \"已踢出家族\"", kicked);
 	}
 
 	[Fact]
