@@ -3,6 +3,7 @@
 //   frames N                      run N frames
 //   call Type[#i] Method [arg…]   call the handler of the (i-th) live component of that type, as NGUI
 //                                 would from the prefab's wiring; an argument may name a component too
+//                                 (or, for a GameObject parameter, the object holding it)
 //   screen                        print the active widgets with their text and sprite names
 //   quit
 using System;
@@ -100,6 +101,8 @@ static class Launcher
 	{
 		if (typeof(Component).IsAssignableFrom(type))
 			return Find(arg);
+		if (type == typeof(GameObject))
+			return Find(arg).gameObject;
 		if (type.IsEnum)
 			return Enum.Parse(type, arg);
 		return System.Convert.ChangeType(arg, type);

@@ -3,8 +3,8 @@
 // name (case ignored, a trailing "Scene" dropped, "UI" added where needed). Its null serialized fields of a
 // GameObject or Component type get a fresh child object holding one, to a bounded depth: what the
 // prefab's references would have held, as do the empty slots of an array the code sizes; its null
-// serialized arrays are made as long as the prefab's (002_Assets/PrefabArrays.json, else empty) and its
-// null serialized lists empty.
+// serialized arrays are made as long as the prefab's (002_Assets/PrefabArrays.json, else empty), and its
+// serialized lists, null or empty, hold as many wired items as the prefab's (the same file, else none).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -71,11 +71,17 @@ namespace UnityEngine
 								((Array)value).SetValue(Part(c, f.Name + i, t.GetElementType(), depth), i);
 					continue;
 				}
-				if (value != null)
-					continue;
+				// a list's items, like an array's slots, are the prefab's when PrefabArrays.json sizes it
 				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-					f.SetValue(c, Activator.CreateInstance(t));
-				else if (!skip && Wireable(t))
+				{
+					var list = (System.Collections.IList)(value ?? Activator.CreateInstance(t));
+					f.SetValue(c, list);
+					if (!skip && list.Count == 0 && Wireable(t.GetGenericArguments()[0]))
+						for (int i = 0; i < ArrayLength(c.GetType(), f.Name); i++)
+							list.Add(Part(c, f.Name + i, t.GetGenericArguments()[0], depth));
+					continue;
+				}
+				if (value == null && !skip && Wireable(t))
 					f.SetValue(c, Part(c, f.Name, t, depth));
 			}
 		}
