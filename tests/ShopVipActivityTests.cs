@@ -216,7 +216,8 @@ public class ShopVipActivityTests
 		string[] steps = Play(Replies(login: """{"player": {"mysticShopTime": 1699999940000}}"""),
 			"screen",
 			"-- open", "call CityUI ButtonSecretShopOnClick", "frames 5", "screen",
-			"-- buy", "call SecretShopItem ItemOnClick", "frames 2", "call AutoDialog YesButtonOnClick", "frames 10", "screen");
+			"-- buy", "call SecretShopItem ItemOnClick", "frames 2", "call AutoDialog YesButtonOnClick", "frames 10", "screen",
+			"-- close", "call SecretShopUI CloseOnClick", "frames 5", "screen");
 
 		Assert.Contains("CityUIScene/secrectShopLeftTimeLabel : \"0天0小时5", steps[0]);
 		Assert.Contains("SecretShopUIScene/leftTimeLabel : \"剩余时间：0:5", steps[1]);
@@ -226,6 +227,8 @@ public class ShopVipActivityTests
 		Assert.Contains("pomelo request area.shopHandler.buyMysticItem {\"id\":1}", steps[2]);
 		Assert.Contains("SecretShopUIScene/leftBuyCountLabel : \"今日剩余购买次数：9\"", steps[2]);
 		Assert.Contains("SecretShopUIScene/gayHelperItem/tipLabel : \"好眼光！\"", steps[2]);
+
+		Assert.DoesNotContain("SecretShopUIScene/", steps[3]);
 	}
 
 	[Fact]
@@ -258,7 +261,8 @@ public class ShopVipActivityTests
 	{
 		string[] steps = Play(null,
 			"call CityUI ButtonRechargeOnClick", "frames 10", "screen",
-			"-- pay", "call RechargeItem#1 ItemOnClick", "frames 10", "screen");
+			"-- pay", "call RechargeItem#1 ItemOnClick", "frames 10", "screen",
+			"-- close", "call RechargeUI BlackOnClick", "frames 5", "screen");
 
 		Assert.Contains("RechargeUIScene/itemList0/itemTitleLabel : \"60玉符\"", steps[0]);
 		Assert.Contains("RechargeUIScene/itemList0/moneyNumberLabel : \"￥6\"", steps[0]);
@@ -272,6 +276,8 @@ public class ShopVipActivityTests
 		Assert.DoesNotContain("RechargeResultFinish", steps[1]);
 		Assert.Contains("RechargeUIScene/currentVipLabel : \"VIP0\"", steps[1]);
 		Assert.Contains("RechargeUIScene/sliderValueLabel : \"0/100\"", steps[1]);
+
+		Assert.DoesNotContain("RechargeUIScene/", steps[2]);
 	}
 
 	[Fact]
@@ -354,7 +360,8 @@ public class ShopVipActivityTests
 		string[] steps = Play(Replies(login: """{"player": {"vip": 1, "vipExp": 100}}"""),
 			"call CityUI ButtonRechargeOnClick", "frames 5", "call RechargeUI VipInfoOnClick", "frames 5", "screen",
 			"-- gift", "call VipInfoItem ButtonRewardOnlick", "frames 10", "screen",
-			"-- again", "call VipInfoItem ButtonRewardOnlick", "frames 10");
+			"-- again", "call VipInfoItem ButtonRewardOnlick", "frames 10",
+			"-- close", "call VipUI ButtonCloseOnClick", "frames 5", "screen");
 
 		Assert.Contains("VipUIScene/currentVipLabel : \"VIP1\"", steps[0]);
 		Assert.Contains("VipUIScene/sliderValueLabel : \"100/100\"", steps[0]);
@@ -366,6 +373,7 @@ public class ShopVipActivityTests
 		Assert.Contains("pomelo request area.playerHandler.gainVipGift {\"vip\":1}", steps[1]);
 		Assert.Contains("rewardDlg/itemList/GiftBagItem(Clone)/nameLabel : \"玉符\"\nUISystem/rewardDlg/itemList/GiftBagItem(Clone)/numLabel : \"x50\"", steps[1]);
 		Assert.DoesNotContain("pomelo request", steps[2]);
+		Assert.DoesNotContain("VipUIScene/", steps[3]);
 	}
 
 	[Fact]
@@ -392,7 +400,8 @@ public class ShopVipActivityTests
 		string[] steps = Play(null,
 			"call CityUI ButtonActivityOnClick", "frames 10", "screen",
 			"-- receive", "call ActivityItem ButtonOnClick", "frames 10", "screen",
-			"-- again", "call ActivityItem ButtonOnClick", "frames 10", "screen");
+			"-- again", "call ActivityItem ButtonOnClick", "frames 10", "screen",
+			"-- close", "call ActivityUI CloseOnClick", "frames 5", "screen");
 
 		Assert.Contains("ActivityUIScene/activitySummaryGrid/ActivitySummaryItem(Clone)/nameLabel : \"每月签到\"", steps[0]);
 		Assert.Contains("ActivityUIScene/titleLabel : \"开服登录\"", steps[0]);
@@ -403,6 +412,8 @@ public class ShopVipActivityTests
 
 		Assert.DoesNotContain("pomelo request", steps[2]);
 		Assert.Contains("commonDlg/contentLabel : \"登录天数不足\"", steps[2]);
+
+		Assert.DoesNotContain("ActivityUIScene/", steps[3]);
 	}
 
 	[Fact]
@@ -551,7 +562,8 @@ public class ShopVipActivityTests
 			"call CityUI ButtonHeroPayOnClick", "frames 10", "screen",
 			"-- gain", "call RechargeActivityUI GainButtonOnClick", "frames 10", "screen",
 			"-- nothing left", "call RechargeActivityUI GainButtonOnClick", "frames 10", "screen",
-			"-- totals", "call CityUI ButtonOpPayOnClick", "frames 10", "screen");
+			"-- totals", "call CityUI ButtonOpPayOnClick", "frames 10", "screen",
+			"-- close", "call RechargeActivity2UI CloseOnClick", "frames 5", "screen");
 
 		Assert.Contains("pomelo request area.activityHandler.heroPayInfo {}", steps[0]);
 		Assert.Contains("RechargeActivityUIScene/rechargeActivityNo1Label : \"第一名：大法尼章\"", steps[0]);
@@ -569,5 +581,7 @@ public class ShopVipActivityTests
 		Assert.Contains("pomelo request area.activityHandler.opTotalPay {}", steps[3]);
 		Assert.Contains("RechargeActivity2UIScene/itemsTable/ActivityItem(Clone)/titleLabel : \"累计充值60玉符\"\nUISystem/uiRoot/RechargeActivity2UIScene/itemsTable/ActivityItem(Clone)/progressLabel : \"60/60\"", steps[3]);
 		Assert.Contains("RechargeActivity2UIScene/itemsTable/ActivityItem(Clone)/progressLabel : \"60/300\"", steps[3]);
+
+		Assert.DoesNotContain("RechargeActivity2UIScene/", steps[4]);
 	}
 }
