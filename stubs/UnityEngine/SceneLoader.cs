@@ -4,7 +4,8 @@
 // GameObject or Component type get a fresh child object holding one, to a bounded depth: what the
 // prefab's references would have held, as do the empty slots of an array the code sizes; its null
 // serialized arrays are made as long as the prefab's (002_Assets/PrefabArrays.json, else empty) and its
-// null serialized lists empty.
+// null serialized lists empty. Where the prefab holds a referenced component on another field's object (a
+// UIWrapContent on its UIGrid's object), the same file names that field and the component goes there.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -76,26 +77,51 @@ namespace UnityEngine
 				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
 					f.SetValue(c, Activator.CreateInstance(t));
 				else if (!skip && Wireable(t))
-					f.SetValue(c, Part(c, f.Name, t, depth));
+					f.SetValue(c, SameObject(c, f.Name, t, depth) ?? Part(c, f.Name, t, depth));
 			}
+		}
+
+		// The field's part on the object of the field that PrefabArrays.json names for it ({ "TaskUI": { "wrapContent": "grid" } }).
+		static object SameObject(Component c, string field, Type t, int depth)
+		{
+			string host = Prefab(c.GetType(), field).ValueKind == System.Text.Json.JsonValueKind.String ? Prefab(c.GetType(), field).GetString() : null;
+			FieldInfo hostField = host == null ? null : Cloner.SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == host && Wireable(x.FieldType));
+			if (hostField == null)
+				return null;
+			if (hostField.GetValue(c) == null)
+				hostField.SetValue(c, Part(c, host, hostField.FieldType, depth));
+			object value = hostField.GetValue(c);
+			GameObject go = value as GameObject ?? ((Component)value).gameObject;
+			if (t == typeof(GameObject))
+				return go;
+			Component part = go.GetComponent(t);
+			if (part == null)
+				Wire(part = go.AddComponentRaw(t), depth - 1);
+			return part;
 		}
 
 		// The prefabs' arrays that the code indexes: for a script's array field, how many slots its prefab
 		// holds ({ "CityContent": { "cityLevelTextures": 3 } }, in 002_Assets/PrefabArrays.json); others are empty.
-		static Dictionary<string, Dictionary<string, int>> arrayLengths;
+		static Dictionary<string, Dictionary<string, System.Text.Json.JsonElement>> arrayLengths;
 
 		static int ArrayLength(Type type, string field)
+		{
+			System.Text.Json.JsonElement length = Prefab(type, field);
+			return length.ValueKind == System.Text.Json.JsonValueKind.Number ? length.GetInt32() : 0;
+		}
+
+		static System.Text.Json.JsonElement Prefab(Type type, string field)
 		{
 			if (arrayLengths == null)
 			{
 				string file = System.IO.Path.Combine(Application.CheckoutPath, "002_Assets", "PrefabArrays.json");
 				arrayLengths = System.IO.File.Exists(file)
-					? System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, int>>>(System.IO.File.ReadAllText(file))
-					: new Dictionary<string, Dictionary<string, int>>();
+					? System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, System.Text.Json.JsonElement>>>(System.IO.File.ReadAllText(file))
+					: new Dictionary<string, Dictionary<string, System.Text.Json.JsonElement>>();
 			}
-			Dictionary<string, int> fields;
-			int length;
-			return arrayLengths.TryGetValue(type.Name, out fields) && fields.TryGetValue(field, out length) ? length : 0;
+			Dictionary<string, System.Text.Json.JsonElement> fields;
+			System.Text.Json.JsonElement value;
+			return arrayLengths.TryGetValue(type.Name, out fields) && fields.TryGetValue(field, out value) ? value : default(System.Text.Json.JsonElement);
 		}
 
 		static bool Wireable(Type t)
