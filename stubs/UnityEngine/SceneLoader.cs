@@ -84,12 +84,13 @@ namespace UnityEngine
 		// The field's part on the object of the field that PrefabArrays.json names for it ({ "TaskUI": { "wrapContent": "grid" } }).
 		static object SameObject(Component c, string field, Type t, int depth)
 		{
-			string host = Prefab(c.GetType(), field).ValueKind == System.Text.Json.JsonValueKind.String ? Prefab(c.GetType(), field).GetString() : null;
-			FieldInfo hostField = host == null ? null : Cloner.SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == host && Wireable(x.FieldType));
+			System.Text.Json.JsonElement host = Prefab(c.GetType(), field);
+			FieldInfo hostField = host.ValueKind != System.Text.Json.JsonValueKind.String ? null
+				: Cloner.SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == host.GetString() && Wireable(x.FieldType));
 			if (hostField == null)
 				return null;
 			if (hostField.GetValue(c) == null)
-				hostField.SetValue(c, Part(c, host, hostField.FieldType, depth));
+				hostField.SetValue(c, Part(c, hostField.Name, hostField.FieldType, depth));
 			object value = hostField.GetValue(c);
 			GameObject go = value as GameObject ?? ((Component)value).gameObject;
 			if (t == typeof(GameObject))
