@@ -158,8 +158,11 @@ public class MailTaskRankingTests
 	{
 		string run = Play(null,
 			"call CityUI ButtonMailOnClick", "frames 5", "call MailItem OnClick", "call MailUI ConfirmButtonOnClick", "frames 60",
-			"call MailUI CloseOnClick", "call CityUI ButtonTaskOnClick", "call TaskUI MinorTaskTabOnclick", "frames 2", "screen",
+			"call MailUI CloseOnClick", "call TaskUI RemoveNotifiedTask 2 2", "call TaskUI AddNotifiedTaskId 2 2",
+			"call CityUI ButtonTaskOnClick", "call TaskUI MinorTaskTabOnclick", "frames 2", "screen",
 			"call TaskActionButton get_TaskState", "call TaskUI OnTaskDetailButtonClick", "frames 5", "screen");
+		// the grain's watcher flagged the task as done as the grain came in
+		Assert.Contains("= True\n= True\n", After(run, "ReadMailFinish"));
 		string submit = After(run, "TaskUIScene/taskProgressLabel : \"250/250\"");
 		Assert.Contains("= Submit", submit);
 		string done = After(submit, "pomelo request area.taskHandler.finishTask {\"tid\":2}");
