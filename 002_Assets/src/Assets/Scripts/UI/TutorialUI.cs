@@ -2,12 +2,12 @@ using UnityEngine;
 
 /// <summary>
 /// The tutorial's overlay: while the tutorial runs it shows the guide of the current step
-/// (stepObjects[i] is the guide of tutorial index i) and follows the index as it changes.
+/// (indicators[i] is the guide of tutorial index i, over the button to press) and follows the index as it changes.
 /// </summary>
 public class TutorialUI : MonoBehaviour
 {
 	public GameObject pageGameObject;
-	public GameObject[] stepObjects;
+	public TutorialIndicator[] indicators;
 
 	bool mInited;
 	bool mStarted;
@@ -17,6 +17,10 @@ public class TutorialUI : MonoBehaviour
 		if (!mInited)
 		{
 			TutorialManager.Instance.Event_AfterIndexChange += Refresh;
+			for (int i = 0; i < indicators.Length; ++i)
+			{
+				indicators[i].index = i;
+			}
 			mInited = true;
 		}
 		Refresh();
@@ -28,20 +32,27 @@ public class TutorialUI : MonoBehaviour
 		Refresh();
 	}
 
+	// a step that only talks goes on when its words are clicked
+	public void ButtonNextOnClick()
+	{
+		TutorialManager.NextStep();
+	}
+
 	void Refresh()
 	{
 		int index = TutorialManager.CurrentIndex;
 		bool show = mStarted && !TutorialManager.TutorialFinish;
 		pageGameObject.SetActive(show);
 
-		if (stepObjects != null)
+		for (int i = 0; i < indicators.Length; ++i)
 		{
-			for (int i = 0; i < stepObjects.Length; ++i)
+			if (show && i == index)
 			{
-				if (stepObjects[i] != null)
-				{
-					stepObjects[i].SetActive(show && i == index);
-				}
+				indicators[i].Show();
+			}
+			else if (indicators[i].gameObject.activeSelf)
+			{
+				indicators[i].Hide();
 			}
 		}
 	}

@@ -103,9 +103,8 @@ public class BaseSoundPlayer : MonoBehaviour
         {
             fade = Mathf.Min(1f, fade + step);
         }
-
-        // A clip without loop is played once; the stand-in's clips hold no samples, so it is over after one frame.
-        if (!loop)
+        // A clip without loop is played once; the stand-in's clips hold no samples, so it is over one frame after it is heard in full.
+        else if (!loop)
         {
             if (playedOneFrame)
             {

@@ -42,6 +42,16 @@ public class InitialUI : BaseUI
         serverListPage.SetActive(false);
         currentServerItem.gameObject.SetActive(false);
         pageGameObject.SetActive(true);
+        SoundSystem.Instance.PlayBgmLogin();
+    }
+
+    public override void SetPageVisible(bool visible, int popStackCount = 0, int changeVisibleCount = 0)
+    {
+        base.SetPageVisible(visible, popStackCount, changeVisibleCount);
+        if (!visible)
+        {
+            SoundSystem.Instance.StopBgmLogin();
+        }
     }
 
     // Asks the gate for the servers; selectDefault chooses the last server played (or the first one).
