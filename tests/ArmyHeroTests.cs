@@ -93,12 +93,12 @@ public class ArmyHeroTests
 	[Fact]
 	public void AutoAddFillsTheArmyMakingTheMissingBricksFromStone()
 	{
-		string replies = Replies("""{"area.armyHandler.autoAddSoldier": {"code": 200, "resChange": {"2001": 0, "2005": 270, "2006": 0}, "soldier": {"sid": 1, "num": 30}}}""",
+		string replies = Replies("""{"area.armyHandler.autoAddSoldier": {"code": 200, "resChange": {"1001": 0, "1005": 270, "2006": 0}, "soldier": {"sid": 1, "num": 30}}}""",
 			login => SetResource(login, 2006, 5));
 		string run = Game.Play(replies, InCity(Army, ArmyInfo, "call ArmyInfoItem ButtonAutoAddSoldierOnClick", "screen", "call AutoAddSoldierDialog YesButtonOnClick"));
 
 		Assert.Contains("autoAddSoldierDialog/equipmentLabelArray0 : \"5\"", run);
-		Assert.Contains("autoAddSoldierDialog/resourceSpriteArray0 : [resource_2005]", run);
+		Assert.Contains("autoAddSoldierDialog/resourceSpriteArray0 : [resource_1005]", run);
 		Assert.Contains("autoAddSoldierDialog/resourceLabelArray0 : \"30\"", run);
 		Assert.Contains("autoAddSoldierDialog/soldierCountLabel : \"20\"", run);
 		Assert.Contains("pomelo request area.armyHandler.autoAddSoldier {\"sid\":1,\"num\":20}", run);

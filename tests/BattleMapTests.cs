@@ -344,7 +344,7 @@ public class BattleMapTests
 	public void ALostRobberFightKeepsTheRobberWithTheSoldiersLeft()
 	{
 		string robbers = "{\"code\": 200, \"info\": [{\"robberID\": 7, \"isBoss\": 0, \"isWin\": 0, \"Quality\": 2, " +
-			"\"reward\": [{\"id\": 2002, \"num\": 50}, {\"id\": 2004, \"num\": 30}], \"heros\": [{\"heroid\": 3014, \"herolv\": 1, \"armyid\": 1}], " +
+			"\"reward\": [{\"id\": 1002, \"num\": 50}, {\"id\": 1004, \"num\": 30}], \"heros\": [{\"heroid\": 3014, \"herolv\": 1, \"armyid\": 1}], " +
 			"\"armys\": [{\"sid\": 1, \"num\": 5, \"pos\": 1, \"trainLv\": 0}, {\"sid\": 2001, \"num\": 12, \"pos\": 2, \"trainLv\": 0}], \"ress\": []}]}";
 		string fight = "{\"code\": 200, \"atkIcon\": 1001, \"defIcon\": 0, \"atkNick\": \"玩家一\", \"defNick\": \"\", \"peerUid\": 0, " +
 			"\"atkHeros\": [], \"atkArmys\": [{\"sid\": 1, \"num\": 10, \"pos\": 1, \"trainLv\": 0}], \"defHeros\": [{\"heroid\": 3014, \"herolv\": 1, \"armyid\": 1}], " +

@@ -63,7 +63,7 @@ public class CityTests
 		string run = Play(Replies(r =>
 		{
 			r["area.buildingHandler.upgrade"] = Json("{\"code\": 200, \"building\": {\"bid\": 1102, \"Level\": 0, \"tBegin\": " + (ServerTime - 60000)
-				+ ", \"CD\": 1}, \"res\": {\"rids\": [2004, 2005], \"nums\": [250, 250]}}");
+				+ ", \"CD\": 1}, \"res\": {\"rids\": [1004, 1005], \"nums\": [250, 250]}}");
 			r["area.buildingHandler.finishCD"] = Json("{\"code\": 200, \"leftTime\": 0, \"isInstant\": 0, \"civilian\": 20, "
 				+ "\"building\": {\"bid\": 1102, \"Level\": 1, \"CD\": 0, \"tBegin\": 0}, \"newWorker\": {}}");
 		}),
@@ -94,7 +94,7 @@ public class CityTests
 		string run = Play(Replies(r =>
 		{
 			r["area.buildingHandler.upgrade"] = Json("{\"code\": 200, \"building\": {\"bid\": 1001, \"Level\": 1, \"tBegin\": " + ServerTime
-				+ ", \"CD\": 2}, \"res\": {\"rids\": [2004, 2005], \"nums\": [200, 200]}}");
+				+ ", \"CD\": 2}, \"res\": {\"rids\": [1004, 1005], \"nums\": [200, 200]}}");
 			r["area.buildingHandler.finishCD"] = Json("{\"code\": 200, \"leftTime\": 0, \"isInstant\": 1, \"diamond\": 98, \"civilian\": 25, "
 				+ "\"building\": {\"bid\": 1001, \"Level\": 2, \"CD\": 0, \"tBegin\": 0}, \"newWorker\": {}}");
 		}),
@@ -126,7 +126,7 @@ public class CityTests
 	[Fact]
 	public void ABuildingNeedsItsResourcesAndTheBuildingItDependsOn()
 	{
-		string run = Play(Replies(r => SetNum(Entry(r), "resource", "rid", 2004, "num", 40)),
+		string run = Play(Replies(r => SetNum(Entry(r), "resource", "rid", 1004, "num", 40)),
 			"call MainUI ButtonBuildingOnClick", "frames 5",
 			"#poor", "call QuickBuildingItem#6 QuickBuildingItemOnClick", "call BuildingUI UpgradeBuildingOnClick", "frames 5", "screen", "call AutoDialog CloseButtonOnClick",
 			"#farm", "call QuickBuildingItem#1 QuickBuildingItemOnClick", "call BuildingUI UpgradeBuildingOnClick", "frames 5", "screen");
@@ -171,7 +171,7 @@ public class CityTests
 		string run = Play(Replies(r =>
 		{
 			r["area.buildingHandler.upgrade"] = Json("[{\"code\": 500}, {\"code\": 200, \"building\": {\"bid\": 1102, \"Level\": 0, \"tBegin\": "
-				+ (ServerTime - 60000) + ", \"CD\": 1}, \"res\": {\"rids\": [2004, 2005], \"nums\": [250, 250]}}]");
+				+ (ServerTime - 60000) + ", \"CD\": 1}, \"res\": {\"rids\": [1004, 1005], \"nums\": [250, 250]}}]");
 			r["area.buildingHandler.finishCD"] = Json("{\"code\": 200, \"leftTime\": 300, \"isInstant\": 0}");
 		}),
 			"call MainUI ButtonBuildingOnClick", "frames 5",
@@ -257,7 +257,7 @@ public class CityTests
 		string run = Play(Replies(r =>
 		{
 			r["area.resourceHandler.sync"] = Json("[{\"code\": 200, \"lastSync\": " + (ServerTime - 42000) + ", \"res\": [], \"worker\": []}, "
-				+ "{\"code\": 200, \"lastSync\": " + (ServerTime + 18000) + ", \"res\": [{\"rid\": 2003, \"num\": 190}], \"worker\": [{\"wid\": 2, \"hungry\": 1}]}]");
+				+ "{\"code\": 200, \"lastSync\": " + (ServerTime + 18000) + ", \"res\": [{\"rid\": 1003, \"num\": 190}], \"worker\": [{\"wid\": 2, \"hungry\": 1}]}]");
 			r["area.resourceHandler.collect"] = Json("{\"code\": 200, \"newNums\": [310, 220, 300]}");
 		}),
 			"#collect", "call CityContent ButtonFarmOnClick", "call CityContent ButtonFarmOnClick", "call CityContent ButtonForestOnClick", "frames 2", "screen",
@@ -294,16 +294,16 @@ public class CityTests
 		Assert.Contains("PopulationUIScene/civilianNumberLabel : \"20\"", open);
 		Assert.Contains("WorkerItem_2/workerNameLabel : \"农夫\"", open);
 		Assert.Contains("WorkerItem_2/workerNumberLabel : \"3/5\"", open);
-		Assert.Contains("ResourceItem_2002/numberLabel : \"+20\"", open);
-		Assert.Contains("ResourceItem_2003/numberLabel : \"-29\"", open);
+		Assert.Contains("ResourceItem_1002/numberLabel : \"+20\"", open);
+		Assert.Contains("ResourceItem_1003/numberLabel : \"-29\"", open);
 
 		// 5 farmers grow 50 wheat, the 1 miller left grinds 5 of it into 5 food
 		string changed = After(run, "#changed");
 		Assert.Contains("PopulationUIScene/civilianNumberLabel : \"19\"", changed);
 		Assert.Contains("WorkerItem_2/workerNumberLabel : \"5/5\"", changed);
 		Assert.Contains("WorkerItem_3/workerNumberLabel : \"1/5\"", changed);
-		Assert.Contains("ResourceItem_2002/numberLabel : \"+45\"", changed);
-		Assert.Contains("ResourceItem_2003/numberLabel : \"-34\"", changed);
+		Assert.Contains("ResourceItem_1002/numberLabel : \"+45\"", changed);
+		Assert.Contains("ResourceItem_1003/numberLabel : \"-34\"", changed);
 		Assert.Contains("saveDialog/titleLabel : \"是否保存人口调配？\"", changed);
 
 		string saved = After(run, "#saved");
@@ -318,7 +318,7 @@ public class CityTests
 	[Fact]
 	public void DispatchingKeepsToTheLimitsAndLeavingDropsWhatWasNotSaved()
 	{
-		string run = Play(Replies(r => SetNum(Entry(r), "resource", "rid", 2001, "num", 3)),
+		string run = Play(Replies(r => SetNum(Entry(r), "resource", "rid", 1001, "num", 3)),
 			"call MainUI ButtonPopulationOnClick", "frames 5",
 			// farmers 3 -> 5 of 5 and no further; millers 2 -> 3 when the last civilian goes; woodcutters 2 -> 0 and no lower
 			"#limits", "call AdjustNumberControl#1 IncreaseOnClick", "call AdjustNumberControl#1 IncreaseOnClick", "call AdjustNumberControl#1 IncreaseOnClick",
@@ -352,7 +352,7 @@ public class CityTests
 		Assert.Contains("pomelo request area.buildingHandler.dispatchPeople {\"people\":[{\"wid\":2,\"num\":4}]}", refused);
 		Assert.Contains("WorkerItem_2/workerNumberLabel : \"3/5\"", refused);
 		Assert.Contains("PopulationUIScene/civilianNumberLabel : \"20\"", refused);
-		Assert.Contains("ResourceItem_2002/numberLabel : \"+20\"", refused);
+		Assert.Contains("ResourceItem_1002/numberLabel : \"+20\"", refused);
 		Assert.Contains("pomelo request connector.entryHandler.entry", refused);
 	}
 }

@@ -135,7 +135,7 @@ public class FamilyChatTests
 	public void AMemberChecksInForTheDayAndGetsItsReward()
 	{
 		string run = Play(Replies(InFamily, """
-			"area.familyHandler.checkIn": {"code": 200, "activeness": 40, "reward": {"type": [1], "id": [2002], "num": [50]}},
+			"area.familyHandler.checkIn": {"code": 200, "activeness": 40, "reward": {"type": [1], "id": [1002], "num": [50]}},
 			"area.familyHandler.getLog": [{"code": 200, "data": [{"log": "玩家一,2"}, {"log": "刘备,5"}]},
 			  {"code": 200, "data": [{"log": "玩家一,1"}, {"log": "玩家一,2"}, {"log": "刘备,5"}]}]
 			"""),
@@ -188,7 +188,7 @@ public class FamilyChatTests
 		Assert.Contains(Family + "familyShopContent/grid/002/itemNameLabel : \"金币x500\"", shop);
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"确定购买吗？\n当前拥有200\"", Section(run, "buy"));
 		string bought = Section(run, "confirm");
-		Assert.Contains("pomelo request area.familyHandler.buyShopItem {\"pos\":1,\"rid\":2002,\"num\":100}", bought);
+		Assert.Contains("pomelo request area.familyHandler.buyShopItem {\"pos\":1,\"rid\":1002,\"num\":100}", bought);
 		Assert.Contains(Family + "familyShopContent/familyCoinLabel : \"10\"", bought);
 		Assert.Contains("MainUIScene/expand/StoreHouseResourceItem(Clone)/count : \"300\"", bought);
 	}

@@ -6,7 +6,7 @@ using SimpleJson;
 using UnityEngine;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 
 public class LaunchTests
 {

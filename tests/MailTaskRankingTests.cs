@@ -43,7 +43,7 @@ public class MailTaskRankingTests
 		string detail = After(list, "MailUIScene/mailTitleLabel");
 		Assert.Contains("MailUIScene/confirmButtonLabel : \"领取\"", detail);
 		Assert.Contains("attachmentGrid/MailAttachmentItem(Clone)/nameLabel : \"50\"", detail);
-		Assert.Contains("MailAttachmentItem(Clone)/iconRoot/CommonIconItem(Clone)/iconSprite : [resource_2003]", detail);
+		Assert.Contains("MailAttachmentItem(Clone)/iconRoot/CommonIconItem(Clone)/iconSprite : [resource_1003]", detail);
 
 		string taken = After(run, "pomelo request area.mailHandler.readMail {\"mailid\":1}");
 		Assert.Contains(Grain + "UISystem/uiRoot/MainUIScene/expand/StoreHouseResourceItem(Clone)/count : \"250\"", taken);
@@ -68,9 +68,9 @@ public class MailTaskRankingTests
 	}
 
 	const string MailList = @"{""requests"": {""area.mailHandler.getMailList"": {""code"": 200, ""mails"": [
-		{""mid"": 5, ""type"": 1, ""title"": ""旧礼包"", ""content"": ""已领"", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 2, ""hasAttach"": 1, ""reward"": {""type"": [1], ""id"": [2003], ""num"": [9]}},
+		{""mid"": 5, ""type"": 1, ""title"": ""旧礼包"", ""content"": ""已领"", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 2, ""hasAttach"": 1, ""reward"": {""type"": [1], ""id"": [1003], ""num"": [9]}},
 		{""mid"": 6, ""type"": 1, ""title"": ""旧通知"", ""content"": ""已读"", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 2, ""hasAttach"": 0},
-		{""mid"": 1, ""type"": 1, ""title"": ""开服礼包"", ""content"": ""粮草"", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 1, ""reward"": {""type"": [1], ""id"": [2003], ""num"": [50]}},
+		{""mid"": 1, ""type"": 1, ""title"": ""开服礼包"", ""content"": ""粮草"", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 1, ""reward"": {""type"": [1], ""id"": [1003], ""num"": [50]}},
 		{""mid"": 2, ""type"": 2, ""title"": ""防守战报"", ""content"": ""战报"", ""from"": ""张三"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 0, ""reward"": 77},
 		{""mid"": 3, ""type"": 3, ""title"": ""维护公告"", ""content"": ""维护"", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 0}]},
 		""area.mailHandler.readMail"": READ}}";
@@ -113,10 +113,10 @@ public class MailTaskRankingTests
 	public void TakingAllAttachmentsReadsEachAttachmentMailInTurn()
 	{
 		string replies = @"{""requests"": {""area.mailHandler.getMailList"": {""code"": 200, ""mails"": [
-			{""mid"": 1, ""type"": 1, ""title"": ""粮草"", ""content"": """", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 1, ""reward"": {""type"": [1], ""id"": [2003], ""num"": [50]}},
+			{""mid"": 1, ""type"": 1, ""title"": ""粮草"", ""content"": """", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 1, ""reward"": {""type"": [1], ""id"": [1003], ""num"": [50]}},
 			{""mid"": 6, ""type"": 1, ""title"": ""通知"", ""content"": """", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 0},
-			{""mid"": 4, ""type"": 1, ""title"": ""木材"", ""content"": """", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 1, ""reward"": {""type"": [1], ""id"": [2004], ""num"": [30]}}]},
-			""area.mailHandler.readMail"": [{""code"": 200, ""reward"": {""type"": [1], ""id"": [2004], ""num"": [30]}}, {""code"": 200, ""reward"": {""type"": [1], ""id"": [2003], ""num"": [50]}}]}}";
+			{""mid"": 4, ""type"": 1, ""title"": ""木材"", ""content"": """", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 1, ""reward"": {""type"": [1], ""id"": [1004], ""num"": [30]}}]},
+			""area.mailHandler.readMail"": [{""code"": 200, ""reward"": {""type"": [1], ""id"": [1004], ""num"": [30]}}, {""code"": 200, ""reward"": {""type"": [1], ""id"": [1003], ""num"": [50]}}]}}";
 		string run = Play(replies,
 			"call CityUI ButtonMailOnClick", "frames 5",
 			"call MailUI ButtonReadAllAttachmentMailOnClick", "frames 30", "screen");

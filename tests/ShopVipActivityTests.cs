@@ -82,9 +82,9 @@ public class ShopVipActivityTests
 		Assert.Contains("MarketUIScene/remainingRefreshCountLabel : \"今日剩余刷新次数：1\"", steps[0]);
 
 		Assert.Contains("commonDlg/contentLabel : \"确定购买吗？\n当前拥有：200\"", steps[1]);
-		Assert.Contains("pomelo request area.shopHandler.shopBuy {\"index\":1,\"id\":2002,\"num\":100}", steps[1]);
+		Assert.Contains("pomelo request area.shopHandler.shopBuy {\"index\":1,\"id\":1002,\"num\":100}", steps[1]);
 		Assert.Contains("MarketUIScene/girlHelperItem/tipLabel : \"多谢惠顾！\"", steps[1]);
-		Assert.Contains("StoreHouseResourceItem(Clone)/count : \"300\"\nUISystem/uiRoot/MainUIScene/expand/StoreHouseResourceItem(Clone)/icon : [resource_2003]", steps[1]);
+		Assert.Contains("StoreHouseResourceItem(Clone)/count : \"300\"\nUISystem/uiRoot/MainUIScene/expand/StoreHouseResourceItem(Clone)/icon : [resource_1003]", steps[1]);
 		Assert.Contains("= True", steps[1]);
 
 		Assert.DoesNotContain("MarketUIScene/", steps[2]);
@@ -95,10 +95,10 @@ public class ShopVipActivityTests
 	{
 		string shop = """
 			"area.shopHandler.shopData": {"code": 200, "shopTime": 1700000000000, "shop": [
-				{"type": 1, "pos": 1, "rid": 2002, "num": 100, "currency": 9998, "price": 600, "canBuy": true, "isCut": false},
-				{"type": 1, "pos": 2, "rid": 2003, "num": 100, "currency": 9998, "price": 600, "canBuy": true, "isCut": false},
-				{"type": 1, "pos": 3, "rid": 2004, "num": 100, "currency": 9998, "price": 10, "canBuy": false, "isCut": false},
-				{"type": 1, "pos": 4, "rid": 2005, "num": 100, "currency": 9998, "price": 10, "canBuy": true, "isCut": false},
+				{"type": 1, "pos": 1, "rid": 1002, "num": 100, "currency": 9998, "price": 600, "canBuy": true, "isCut": false},
+				{"type": 1, "pos": 2, "rid": 1003, "num": 100, "currency": 9998, "price": 600, "canBuy": true, "isCut": false},
+				{"type": 1, "pos": 3, "rid": 1004, "num": 100, "currency": 9998, "price": 10, "canBuy": false, "isCut": false},
+				{"type": 1, "pos": 4, "rid": 1005, "num": 100, "currency": 9998, "price": 10, "canBuy": true, "isCut": false},
 				{"type": 3, "pos": 5, "rid": 1, "num": 1, "currency": 9999, "price": 20, "canBuy": true, "isCut": false},
 				{"type": 1, "pos": 6, "rid": 2006, "num": 50, "currency": 9999, "price": 500, "canBuy": true, "isCut": false}]}
 			""";
@@ -124,10 +124,10 @@ public class ShopVipActivityTests
 	{
 		string shop = """
 			"area.shopHandler.shopData": {"code": 200, "shopTime": 1700000000000, "shop": [
-				{"type": 1, "pos": 1, "rid": 2002, "num": 100, "currency": 9998, "price": 50, "canBuy": true, "isCut": false},
-				{"type": 1, "pos": 2, "rid": 2003, "num": 100, "currency": 9998, "price": 50, "canBuy": false, "isCut": false},
-				{"type": 1, "pos": 3, "rid": 2004, "num": 100, "currency": 9998, "price": 40, "canBuy": false, "isCut": false},
-				{"type": 1, "pos": 4, "rid": 2005, "num": 100, "currency": 9998, "price": 60, "canBuy": false, "isCut": false},
+				{"type": 1, "pos": 1, "rid": 1002, "num": 100, "currency": 9998, "price": 50, "canBuy": true, "isCut": false},
+				{"type": 1, "pos": 2, "rid": 1003, "num": 100, "currency": 9998, "price": 50, "canBuy": false, "isCut": false},
+				{"type": 1, "pos": 3, "rid": 1004, "num": 100, "currency": 9998, "price": 40, "canBuy": false, "isCut": false},
+				{"type": 1, "pos": 4, "rid": 1005, "num": 100, "currency": 9998, "price": 60, "canBuy": false, "isCut": false},
 				{"type": 3, "pos": 5, "rid": 1, "num": 1, "currency": 9999, "price": 20, "canBuy": false, "isCut": false},
 				{"type": 1, "pos": 6, "rid": 2006, "num": 50, "currency": 9999, "price": 500, "canBuy": false, "isCut": false}]}
 			""";
@@ -136,7 +136,7 @@ public class ShopVipActivityTests
 			"-- last one", "call MarketItem#0 ItemOnClick", "frames 2", "call AutoDialog YesButtonOnClick", "frames 30", "screen",
 			"-- again", "call MarketUI RefreshButtonOnClick", "frames 10", "screen");
 
-		Assert.Contains("pomelo request area.shopHandler.shopBuy {\"index\":1,\"id\":2002,\"num\":100}", steps[1]);
+		Assert.Contains("pomelo request area.shopHandler.shopBuy {\"index\":1,\"id\":1002,\"num\":100}", steps[1]);
 		Assert.Contains("pomelo request area.shopHandler.shopRefresh {}", steps[1]);
 		Assert.Contains("MarketUIScene/itemList0/itemTitleNameLabel : \"木材x200\"", steps[1]);
 		Assert.Contains("MarketUIScene/girlHelperItem/tipLabel : \"有打折的好货哦！\"", steps[1]);

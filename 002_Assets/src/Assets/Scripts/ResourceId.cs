@@ -1,11 +1,11 @@
 public enum ResourceId
 {
 	None = 0,
-	Civilian = 2001,
-	Wheat = 2002,
-	Food = 2003,
-	Wood = 2004,
-	Stone = 2005,
+	Civilian = 1001,
+	Wheat = 1002,
+	Food = 1003,
+	Wood = 1004,
+	Stone = 1005,
 	Brick = 2006,
 	Robber = 9001,
 	CrazyCollect = 9002,
