@@ -305,12 +305,13 @@ public class ArmyHeroTests
 	[Fact]
 	public void AHeroIdleInTheFamilyTeamLeavesItBeforeJoiningTheArmy()
 	{
+		// The player is in the start's family (501, which its getInfo reply names), his hero idle in its team.
 		string replies = Replies("""{"area.familyHandler.quitTeam": {"code": 200, "heroid": 1001}}""",
-			login => { login["heros"][0]["busy"] = 3; login["player"]["teamid"] = 5; });
+			login => { login["heros"][0]["busy"] = 3; login["player"]["teamid"] = 501; });
 		string run = Game.Play(replies, InCity(Army, ArmyInfo, "call ArmyInfoItem ButtonChooseHeroOnClick", "screen", ChooseFirstHero, Save));
 
 		Assert.Contains("HeroChoosingItem(Clone)/heroStateValueLabel : \"[b]家族队伍待命[/b]\"", run);
-		int quit = run.IndexOf("pomelo request area.familyHandler.quitTeam {\"teamid\":5,\"heroid\":1001}", StringComparison.Ordinal);
+		int quit = run.IndexOf("pomelo request area.familyHandler.quitTeam {\"teamid\":501,\"heroid\":1001}", StringComparison.Ordinal);
 		int dispatch = run.IndexOf("pomelo request area.heroHandler.dispatchToSoldier {\"sid\":1,\"heros\":[1001]}", StringComparison.Ordinal);
 		Assert.True(quit >= 0 && dispatch > quit);
 		Assert.Contains("grid/1/fightingPowerLabel : \"战斗力:  1700\"", LastScreen(run));

@@ -205,8 +205,8 @@ public class BattleMapTests
 
 		Assert.Contains("pomelo request area.siegeHandler.getStateCityData {\"state\":1}", run);
 		string state = After(run, "state");
-		Assert.Contains("worldMapUI/titleLabel : \"司隶\"", state);
-		Assert.Contains("worldMapUI/stateCityItems0/cityNameLabel : \"洛阳\"", state);
+		Assert.Contains("worldMapUI/titleLabel : \"冀州\"", state);
+		Assert.Contains("worldMapUI/stateCityItems0/cityNameLabel : \"邺城\"", state);
 		Assert.Contains("worldMapUI/stateCityItems0/cityLordLabel : \"<白波>\"", state);
 		Assert.Contains("worldMapUI/stateCityItems1/cityNameLabel : \"宛城\"", state);
 

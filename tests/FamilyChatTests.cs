@@ -86,6 +86,12 @@ public class FamilyChatTests
 		  "player": {"nick": "关羽", "cityLevel": 2, "headIcon": 1001, "cityNO": 101, "vip": 0, "subNum": 0, "teamid": 501, "teamName": "桃园", "role": 1}}
 		""";
 
+	// 张飞 of the world chat, whose head a player clicks.
+	const string ZhangFei = """
+		"area.playerHandler.getPlayerInfo": {"code": 200, "uid": 10004, "houseLevel": 1, "rank": [],
+		  "player": {"nick": "张飞", "cityLevel": 2, "headIcon": 1001, "cityNO": 101, "vip": 0, "subNum": 0, "teamid": 502, "teamName": "赤壁"}}
+		""";
+
 	[Fact]
 	public void APlayerJoinsAFamilyFromTheListAndSeesItsMembersAndChat()
 	{
@@ -433,7 +439,7 @@ public class FamilyChatTests
 	[Fact]
 	public void APlayerChatsPrivatelyWithSomeoneFromTheWorldChat()
 	{
-		string run = Play(null,
+		string run = Play(Replies("", ZhangFei),
 			Step("player", "call CityUI ButtonWorldChatOnClick", "frames 10", "call CommonChatItem#-1 HeadIconOnClick", "frames 5"),
 			Step("send", "call SimplePlayerInfoDialog ButtonChatToHimOnClick", "call UIInput#12 set_value 你好", "call WorldChatUI ButtonSendToTargetOnClick", "frames 5"));
 		string player = Section(run, "player");
@@ -457,7 +463,7 @@ public class FamilyChatTests
 			  {"uid": 10002, "nick": "刘备", "words": "我在", "time": 1700000310000, "headIcon": 1001, "vip": 0}]}
 			""";
 		string getWorld = Start["requests"]["chat.chatHandler.getWorld"][0].ToJsonString();
-		string run = Play(Replies("\"cityLevel\": 1", "\"chat.chatHandler.getWorld\": [" + getWorld + ", " + pushed + "]",
+		string run = Play(Replies("\"cityLevel\": 1", ZhangFei + ", \"chat.chatHandler.getWorld\": [" + getWorld + ", " + pushed + "]",
 			"[{\"route\": \"onWorldChat\", \"after\": \"chat.chatHandler.addBlacklist\", \"body\": {}}]"),
 			Step("blacklist him", "call CityUI ButtonWorldChatOnClick", "frames 10", "call CommonChatItem#-1 HeadIconOnClick", "frames 5",
 				"call SimplePlayerInfoDialog ButtonAddToBlacklistOnClick"),
