@@ -50,6 +50,14 @@ public class CityTests
 		entry[list].AsArray().First(x => (int)x[idField] == id)[field] = value;
 	}
 
+	// start.json's player has every building of the first city level, the army's 1102 and 1105 too; the tests of
+	// building one take it out of the login's buildings.
+	static void Unbuilt(JsonObject entry, int bid)
+	{
+		JsonArray buildings = entry["building"].AsArray();
+		buildings.Remove(buildings.First(x => (int)x["bid"] == bid));
+	}
+
 	static JsonNode Json(string text)
 	{
 		return JsonNode.Parse(text);
@@ -62,6 +70,7 @@ public class CityTests
 	{
 		string run = Play(Replies(r =>
 		{
+			Unbuilt(Entry(r), 1102);
 			r["area.buildingHandler.upgrade"] = Json("{\"code\": 200, \"building\": {\"bid\": 1102, \"Level\": 0, \"tBegin\": " + (ServerTime - 60000)
 				+ ", \"CD\": 1}, \"res\": {\"rids\": [1004, 1005], \"nums\": [250, 250]}}");
 			r["area.buildingHandler.finishCD"] = Json("{\"code\": 200, \"leftTime\": 0, \"isInstant\": 0, \"civilian\": 20, "
@@ -85,7 +94,7 @@ public class CityTests
 
 		string city = After(run, "#city");
 		Assert.DoesNotContain("BuildingUIScene", city);
-		Assert.Contains("playerInfoContent/buildingInfoLabel : \"8\"", city);
+		Assert.Contains("playerInfoContent/buildingInfoLabel : \"9\"", city);
 	}
 
 	[Fact]
@@ -126,7 +135,11 @@ public class CityTests
 	[Fact]
 	public void ABuildingNeedsItsResourcesAndTheBuildingItDependsOn()
 	{
-		string run = Play(Replies(r => SetNum(Entry(r), "resource", "rid", 1004, "num", 40)),
+		string run = Play(Replies(r =>
+		{
+			Unbuilt(Entry(r), 1102);
+			SetNum(Entry(r), "resource", "rid", 1004, "num", 40);
+		}),
 			"call MainUI ButtonBuildingOnClick", "frames 5",
 			"#poor", "call QuickBuildingItem#6 QuickBuildingItemOnClick", "call BuildingUI UpgradeBuildingOnClick", "frames 5", "screen", "call AutoDialog CloseButtonOnClick",
 			"#farm", "call QuickBuildingItem#1 QuickBuildingItemOnClick", "call BuildingUI UpgradeBuildingOnClick", "frames 5", "screen");
@@ -170,6 +183,7 @@ public class CityTests
 	{
 		string run = Play(Replies(r =>
 		{
+			Unbuilt(Entry(r), 1102);
 			r["area.buildingHandler.upgrade"] = Json("[{\"code\": 500}, {\"code\": 200, \"building\": {\"bid\": 1102, \"Level\": 0, \"tBegin\": "
 				+ (ServerTime - 60000) + ", \"CD\": 1}, \"res\": {\"rids\": [1004, 1005], \"nums\": [250, 250]}}]");
 			r["area.buildingHandler.finishCD"] = Json("{\"code\": 200, \"leftTime\": 300, \"isInstant\": 0}");
@@ -195,7 +209,7 @@ public class CityTests
 	[Fact]
 	public void TheCityDetailShowsTheCityAndPreviewsItsNextLevel()
 	{
-		string run = Play(null,
+		string run = Play(Replies(r => Unbuilt(Entry(r), 1102)),
 			"#detail", "call CityUI CityComponentHomeTownOnClick", "frames 5", "screen",
 			"#preview", "call CityDetailUI PreviewLevelUpButtonOnClick", "frames 5", "screen",
 			"#closed", "call CityLevelUpUI ButtonCollapseOnClick", "call CityDetailUI CloseButtonOnClick", "frames 5", "screen");
@@ -204,7 +218,7 @@ public class CityTests
 		Assert.Contains("CityDetailUIScene/cityNameLabel : \"玩家一村\"", detail);
 		Assert.Contains("CityDetailUIScene/cityLevelLabel : \"村庄\"", detail);
 		Assert.Contains("CityDetailUIScene/cityBelongInfoLabel : \"隶属冀州邺城\"", detail);
-		Assert.Contains("buildingNumberItem/numberLabel : \"7\"", detail);
+		Assert.Contains("buildingNumberItem/numberLabel : \"8\"", detail);
 		Assert.Contains("1101.BuildingDetailItem/nameLabel : \"仓库\"", detail);
 		Assert.DoesNotContain("1102.BuildingDetailItem", detail);
 		Assert.Contains("populationNumberItem/numberLabel : \"39/50\"", detail);
@@ -241,7 +255,7 @@ public class CityTests
 		Assert.Contains("pomelo request area.cityHandler.levelUp {}", up);
 		Assert.Contains("CityLevelUpUIScene/titleLabel : \"乡镇\"", up);
 		Assert.Contains("CityLevelUpUIScene/subCityMaxLabel : \"0 -> [0cfe3f]2[-]\"", up);
-		Assert.Contains("CityLevelUpUIScene/buildingItems2/nameLabel : \"箭塔\"", up);
+		Assert.Contains("CityLevelUpUIScene/buildingItems1/nameLabel : \"箭塔\"", up);
 
 		// the buildings the new level unlocks join the list
 		string list = After(run, "#list");
