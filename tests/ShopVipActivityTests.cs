@@ -81,7 +81,7 @@ public class ShopVipActivityTests
 		Assert.Contains("MarketUIScene/itemList4/itemTitleNameLabel : \"改名卡x1\"", steps[0]);
 		Assert.Contains("MarketUIScene/remainingRefreshCountLabel : \"今日剩余刷新次数：1\"", steps[0]);
 
-		Assert.Contains("commonDlg/contentLabel : \"确定购买吗？\n当前拥有：200\"", steps[1]);
+		Assert.Contains("commonDlg/contentLabel : \"确定购买吗？\n当前拥有200\"", steps[1]);
 		Assert.Contains("pomelo request area.shopHandler.shopBuy {\"index\":1,\"id\":1002,\"num\":100}", steps[1]);
 		Assert.Contains("MarketUIScene/girlHelperItem/tipLabel : \"多谢惠顾！\"", steps[1]);
 		Assert.Contains("StoreHouseResourceItem(Clone)/count : \"300\"\nUISystem/uiRoot/MainUIScene/expand/StoreHouseResourceItem(Clone)/icon : [resource_1003]", steps[1]);
@@ -113,8 +113,8 @@ public class ShopVipActivityTests
 		Assert.Equal(1, Count(string.Concat(steps), "pomelo request area.shopHandler.shopBuy"));
 		Assert.Contains("commonDlg/contentLabel : \"金币不足\"", steps[1]);
 		Assert.DoesNotContain("commonDlg/", steps[2]);
-		Assert.Contains("commonDlg/contentLabel : \"玉符不足\"", steps[3]);
-		Assert.Contains("commonDlg/yesButtonLabel : \"前往充值\"", steps[3]);
+		Assert.Contains("commonDlg/contentLabel : \"元宝不足\"", steps[3]);
+		Assert.Contains("commonDlg/yesButtonLabel : \"前往\"", steps[3]);
 		Assert.Contains("RechargeUIScene/itemList0/moneyNumberLabel : \"￥6\"", steps[4]);
 		Assert.DoesNotContain("MarketUIScene/", steps[4]);
 	}
@@ -139,6 +139,7 @@ public class ShopVipActivityTests
 		Assert.Contains("pomelo request area.shopHandler.shopBuy {\"index\":1,\"id\":1002,\"num\":100}", steps[1]);
 		Assert.Contains("pomelo request area.shopHandler.shopRefresh {}", steps[1]);
 		Assert.Contains("MarketUIScene/itemList0/itemTitleNameLabel : \"木材x200\"", steps[1]);
+		Assert.Contains("MarketUIScene/itemList4/itemTitleNameLabel : \"行军令x1\"", steps[1]);
 		Assert.Contains("MarketUIScene/girlHelperItem/tipLabel : \"有打折的好货哦！\"", steps[1]);
 		Assert.Contains("MarketUIScene/remainingRefreshCountLabel : \"今日剩余刷新次数：0\"", steps[1]);
 
@@ -161,7 +162,7 @@ public class ShopVipActivityTests
 		Assert.Contains("MarketUIScene/medalItemList0/moneyIconSprite : [resource_9996]", steps[0]);
 		Assert.Contains("MarketUIScene/totalMedalLabel : \"100\"", steps[0]);
 
-		Assert.Contains("pomelo request area.shopHandler.medalShopBuy {\"index\":1,\"id\":2002,\"num\":500}", steps[1]);
+		Assert.Contains("pomelo request area.shopHandler.medalShopBuy {\"index\":1,\"id\":1002,\"num\":500}", steps[1]);
 		Assert.Contains("MarketUIScene/totalMedalLabel : \"90\"", steps[1]);
 		Assert.Contains("MarketUIScene/girlHelperItem/tipLabel : \"多谢惠顾！\"", steps[1]);
 
@@ -201,7 +202,7 @@ public class ShopVipActivityTests
 
 		Assert.Contains("ExclusiveShopUIScene/remainingBuyCountLabel : \"今日剩余购买次数：0\"", steps[0]);
 		Assert.DoesNotContain("buyTraderItem", string.Concat(steps));
-		Assert.Contains("commonDlg/contentLabel : \"今日购买次数已用完，花费10玉符重置购买次数？\"", steps[1]);
+		Assert.Contains("commonDlg/contentLabel : \"今日购买次数已用完，花费10元宝重置购买次数？\"", steps[1]);
 
 		Assert.Contains("pomelo request area.shopHandler.resetTraderBuyCount {}", steps[2]);
 		Assert.Contains("ExclusiveShopUIScene/remainingBuyCountLabel : \"今日剩余购买次数：10\"", steps[2]);
@@ -264,10 +265,10 @@ public class ShopVipActivityTests
 			"-- pay", "call RechargeItem#1 ItemOnClick", "frames 10", "screen",
 			"-- close", "call RechargeUI BlackOnClick", "frames 5", "screen");
 
-		Assert.Contains("RechargeUIScene/itemList0/itemTitleLabel : \"60玉符\"", steps[0]);
+		Assert.Contains("RechargeUIScene/itemList0/itemTitleLabel : \"60元宝\"", steps[0]);
 		Assert.Contains("RechargeUIScene/itemList0/moneyNumberLabel : \"￥6\"", steps[0]);
-		Assert.Contains("RechargeUIScene/itemList1/itemTitleLabel : \"300玉符\"", steps[0]);
-		Assert.Contains("RechargeUIScene/itemList1/rewardPrompt : \"额外赠送30玉符\"", steps[0]);
+		Assert.Contains("RechargeUIScene/itemList1/itemTitleLabel : \"300元宝\"", steps[0]);
+		Assert.Contains("RechargeUIScene/itemList1/rewardPrompt : \"额外赠送30元宝\"", steps[0]);
 		Assert.Contains("RechargeUIScene/currentVipLabel : \"VIP0\"", steps[0]);
 		Assert.Contains("RechargeUIScene/sliderValueLabel : \"0/100\"", steps[0]);
 
@@ -288,8 +289,8 @@ public class ShopVipActivityTests
 				"""),
 			"call CityUI ButtonRechargeOnClick", "frames 10", "screen");
 
-		Assert.Contains("RechargeUIScene/itemList0/rewardPrompt : \"额外赠送3玉符\"", steps[0]);
-		Assert.Contains("RechargeUIScene/itemList1/rewardPrompt : \"额外赠送60玉符\"", steps[0]);
+		Assert.Contains("RechargeUIScene/itemList0/rewardPrompt : \"额外赠送3元宝\"", steps[0]);
+		Assert.Contains("RechargeUIScene/itemList1/rewardPrompt : \"额外赠送60元宝\"", steps[0]);
 		Assert.Contains("RechargeUIScene/promptLabel : \"限时充值奖励剩余0天0小时5", steps[0]);
 		Assert.Contains("RechargeUIScene/tipLabel1 : \"已达到最高VIP等级\"", steps[0]);
 	}
@@ -345,7 +346,7 @@ public class ShopVipActivityTests
 		Assert.Contains("GiftBagUIScene/gainLabelMonthCard : \"领取\"", steps[0]);
 
 		Assert.Contains("pomelo request area.payHandler.monthCardRecv {}", steps[1]);
-		Assert.Contains("commonDlg/contentLabel : \"领取了100玉符\"", steps[1]);
+		Assert.Contains("commonDlg/contentLabel : \"领取了100元宝\"", steps[1]);
 		Assert.DoesNotContain("GiftBagUIScene/", steps[1]);
 
 		Assert.DoesNotContain("pomelo request", steps[2]);
@@ -371,7 +372,7 @@ public class ShopVipActivityTests
 		Assert.Contains("VipUIScene/grid/001/rewardList0/iconRoot/CommonIconItem(Clone)/iconSprite : [resource_9999]", steps[0]);
 
 		Assert.Contains("pomelo request area.playerHandler.gainVipGift {\"vip\":1}", steps[1]);
-		Assert.Contains("rewardDlg/itemList/GiftBagItem(Clone)/nameLabel : \"玉符\"\nUISystem/rewardDlg/itemList/GiftBagItem(Clone)/numLabel : \"x50\"", steps[1]);
+		Assert.Contains("rewardDlg/itemList/GiftBagItem(Clone)/nameLabel : \"元宝\"\nUISystem/rewardDlg/itemList/GiftBagItem(Clone)/numLabel : \"x50\"", steps[1]);
 		Assert.DoesNotContain("pomelo request", steps[2]);
 		Assert.DoesNotContain("VipUIScene/", steps[3]);
 	}
@@ -530,7 +531,7 @@ public class ShopVipActivityTests
 			"-- hero", "call ActivitySummaryItem#6 ItemOnClick", "frames 5", "screen", "call ActivityItem#3 ButtonOnClick", "frames 10", "screen",
 			"-- hero level 5", "call ActivityItem#2 ButtonOnClick", "frames 10", "screen");
 
-		Assert.Contains("ActivityUIScene/cityLevelUpRewardTable/ActivityItem(Clone)/titleLabel : \"城邑升为镇\"\nUISystem/uiRoot/ActivityUIScene/cityLevelUpRewardTable/ActivityItem(Clone)/progressLabel : \"1/2\"", steps[0]);
+		Assert.Contains("ActivityUIScene/cityLevelUpRewardTable/ActivityItem(Clone)/titleLabel : \"城邑升为乡镇\"\nUISystem/uiRoot/ActivityUIScene/cityLevelUpRewardTable/ActivityItem(Clone)/progressLabel : \"1/2\"", steps[0]);
 		Assert.DoesNotContain("pomelo request", steps[1]);
 		Assert.Contains("commonDlg/contentLabel : \"尚未完成\"", steps[1]);
 
@@ -579,7 +580,7 @@ public class ShopVipActivityTests
 		Assert.Contains("RechargeUIScene/itemList0/moneyNumberLabel : \"￥6\"", steps[2]);
 
 		Assert.Contains("pomelo request area.activityHandler.opTotalPay {}", steps[3]);
-		Assert.Contains("RechargeActivity2UIScene/itemsTable/ActivityItem(Clone)/titleLabel : \"累计充值60玉符\"\nUISystem/uiRoot/RechargeActivity2UIScene/itemsTable/ActivityItem(Clone)/progressLabel : \"60/60\"", steps[3]);
+		Assert.Contains("RechargeActivity2UIScene/itemsTable/ActivityItem(Clone)/titleLabel : \"累计充值60元宝\"\nUISystem/uiRoot/RechargeActivity2UIScene/itemsTable/ActivityItem(Clone)/progressLabel : \"60/60\"", steps[3]);
 		Assert.Contains("RechargeActivity2UIScene/itemsTable/ActivityItem(Clone)/progressLabel : \"60/300\"", steps[3]);
 
 		Assert.DoesNotContain("RechargeActivity2UIScene/", steps[4]);
