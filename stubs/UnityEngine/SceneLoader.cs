@@ -6,7 +6,9 @@
 // serialized arrays are made as long as the prefab's (002_Assets/PrefabArrays.json, else empty), and its
 // serialized lists, null or empty, hold as many wired items as the prefab's (the same file, else none).
 // Where the prefab holds a referenced component on another field's object (a UIWrapContent on its UIGrid's
-// object), the same file names that field and the component goes there.
+// object), the same file names that field and the component goes there. Where the prefab holds a field's
+// object inactive, or its component disabled, until the code shows it, the same file says so for the field
+// ({ "active": false }, { "enabled": false }).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +18,9 @@ namespace UnityEngine
 {
 	public static class SceneLoader
 	{
-		const int WiringDepth = 3;
+		// deep enough for a screen that UISystem holds, its content, the content's item and the item's parts
+		// (FamilyUI.familyAttackCityContent.arrowIndicatorItem.arrowLeftSprite)
+		const int WiringDepth = 4;
 
 		// Loads a scene now: its root object, awake. Returns null when no script is named after it.
 		public static GameObject Load(string sceneName)
@@ -84,8 +88,24 @@ namespace UnityEngine
 					continue;
 				}
 				if (value == null && !skip && Wireable(t))
-					f.SetValue(c, SameObject(c, f.Name, t, depth) ?? Part(c, f.Name, t, depth));
+				{
+					f.SetValue(c, value = SameObject(c, f.Name, t, depth) ?? Part(c, f.Name, t, depth));
+					HeldOff(c.GetType(), f.Name, value);
+				}
 			}
+		}
+
+		// The field's object held inactive, or its component disabled, as PrefabArrays.json says the prefab held
+		// it until the code shows it ({ "CityUI": { "randomEventItem": { "active": false } } }).
+		static void HeldOff(Type type, string field, object part)
+		{
+			System.Text.Json.JsonElement held = Prefab(type, field), flag;
+			if (held.ValueKind != System.Text.Json.JsonValueKind.Object)
+				return;
+			if (held.TryGetProperty("active", out flag))
+				(part as GameObject ?? ((Component)part).gameObject).activeSelfField = flag.GetBoolean();
+			if (held.TryGetProperty("enabled", out flag))
+				((Behaviour)part).enabledField = flag.GetBoolean();
 		}
 
 		// The field's part on the object of the field that PrefabArrays.json names for it ({ "TaskUI": { "wrapContent": "grid" } }).
