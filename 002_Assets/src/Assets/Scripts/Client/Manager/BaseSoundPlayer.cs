@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// Plays one clip at a time. What it plays (clip, loop, volume, mute, playing) is kept as its state.
+// Plays one clip at a time. The device's audio is stood in: what it plays (clip, loop, volume, mute,
+// playing) is kept as its state.
 public class BaseSoundPlayer : MonoBehaviour
 {
     public float fadeTime = 1f;
