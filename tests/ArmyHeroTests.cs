@@ -1,8 +1,7 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using Xunit;
+using static Game;
 
 // The army (recruiting, training, the academy, the battle formation) and the heroes (list, upgrade, evolve,
 // training, dispatching, hero groups, summoning), played from the city as a player would.
@@ -19,56 +18,20 @@ public class ArmyHeroTests
 	const string HeroDetail = "call HeroDetailItem#1";
 	const string Save = "call SaveDialog YesButtonOnClick";
 
-	static string[] InCity(params string[] lines)
+	// From the city, each line given 5 frames; the last screen is printed in the step "last".
+	static string Play(string replies, params object[] lines)
 	{
-		return Game.IntoCity.Concat(lines.SelectMany(l => new[] { l, "frames 5" })).Append(Mark).Append("screen").ToArray();
-	}
-
-	// The test's replies, and the login reply of stubs/Pomelo/start.json changed by entry.
-	static string Replies(string requests, Action<JsonObject> entry = null)
-	{
-		JsonObject own = new JsonObject { ["requests"] = JsonNode.Parse(requests) };
-		if (entry != null)
-		{
-			JsonObject start = JsonNode.Parse(File.ReadAllText(Path.Combine(Checkout(), "stubs", "Pomelo", "start.json"))).AsObject();
-			JsonObject login = start["requests"]["connector.entryHandler.entry"].AsObject();
-			entry(login);
-			own["requests"]["connector.entryHandler.entry"] = login.DeepClone();
-		}
-		return own.ToJsonString();
-	}
-
-	static string Checkout()
-	{
-		for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-			if (Directory.Exists(Path.Combine(dir.FullName, "002_Assets")))
-				return dir.FullName;
-		throw new DirectoryNotFoundException("the checkout");
-	}
-
-	static void SetResource(JsonObject login, int rid, int num)
-	{
-		foreach (JsonNode r in login["resource"].AsArray())
-			if ((int)r["rid"] == rid)
-				r["num"] = num;
-	}
-
-	// The launcher echoes a line it does not know ("? end"): what follows it is the last screen.
-	const string Mark = "end";
-
-	static string LastScreen(string run)
-	{
-		return run.Substring(run.LastIndexOf("? " + Mark, StringComparison.Ordinal));
+		return PlayInCity(replies, Lines(lines).SelectMany(l => new[] { l, "frames 5" }), Step("last"));
 	}
 
 	[Fact]
 	public void ThePlayerRecruitsSoldiersAndSavesThem()
 	{
-		string run = Game.Play(null, InCity(Army, ArmyInfo, Recruit, Recruit, Save, "call ArmyInfoUI ButtonCloseOnClick"));
+		string run = Play(null, Army, ArmyInfo, Recruit, Recruit, Save, "call ArmyInfoUI ButtonCloseOnClick");
 
 		Assert.Contains("pomelo request area.armyHandler.soldierDispatch {\"armys\":[{\"sid\":1,\"num\":2}]}", run);
 		Assert.Contains("SoldierDispatchCallback --------------- with code:200", run);
-		string after = LastScreen(run);
+		string after = Section(run, "last");
 		Assert.Contains("ArmyGroupItem(Clone)/soldierNumberLabel : \"12/100\"", after);
 		Assert.DoesNotContain("ArmyInfoUIScene", after);
 	}
@@ -76,15 +39,15 @@ public class ArmyHeroTests
 	[Fact]
 	public void RecruitingStopsWithoutBricksAndARefusedSaveGivesTheSoldiersBack()
 	{
-		string replies = Replies("""{"area.armyHandler.soldierDispatch": {"code": 500}}""", login => SetResource(login, 2006, 1));
-		string run = Game.Play(replies, InCity(Army, ArmyInfo, Recruit, Recruit, "screen", Save));
+		string replies = Replies(login => SetResource(login, 2006, 1), """ "area.armyHandler.soldierDispatch": {"code": 500}""");
+		string run = Play(replies, Army, ArmyInfo, Recruit, Recruit, "screen", Save);
 
-		string beforeSave = run.Substring(0, run.IndexOf("pomelo request area.armyHandler.soldierDispatch", StringComparison.Ordinal));
+		string beforeSave = Before(run, "pomelo request area.armyHandler.soldierDispatch");
 		Assert.Contains("grid/1/soldierNumberLabel : \"11\"", beforeSave);
 		Assert.Contains("grid/1/resNotEnoughText : \"装备不足\"", beforeSave);
 		Assert.Contains("pomelo request area.armyHandler.soldierDispatch {\"armys\":[{\"sid\":1,\"num\":1}]}", run);
-		Assert.Equal(2, run.Split("pomelo request connector.entryHandler.entry").Length - 1);
-		string after = LastScreen(run);
+		Assert.Equal(2, Count(run, "pomelo request connector.entryHandler.entry"));
+		string after = Section(run, "last");
 		Assert.Contains("grid/1/soldierNumberLabel : \"10\"", after);
 		Assert.Contains("grid/1/civilianNumberLabel : \"20\"", after);
 		Assert.Contains("grid/1/resourceAmountLabel0 : \"1\"", after);
@@ -93,16 +56,16 @@ public class ArmyHeroTests
 	[Fact]
 	public void AutoAddFillsTheArmyMakingTheMissingBricksFromStone()
 	{
-		string replies = Replies("""{"area.armyHandler.autoAddSoldier": {"code": 200, "resChange": {"1001": 0, "1005": 270, "2006": 0}, "soldier": {"sid": 1, "num": 30}}}""",
-			login => SetResource(login, 2006, 5));
-		string run = Game.Play(replies, InCity(Army, ArmyInfo, "call ArmyInfoItem ButtonAutoAddSoldierOnClick", "screen", "call AutoAddSoldierDialog YesButtonOnClick"));
+		string replies = Replies(login => SetResource(login, 2006, 5),
+			""" "area.armyHandler.autoAddSoldier": {"code": 200, "resChange": {"1001": 0, "1005": 270, "2006": 0}, "soldier": {"sid": 1, "num": 30}}""");
+		string run = Play(replies, Army, ArmyInfo, "call ArmyInfoItem ButtonAutoAddSoldierOnClick", "screen", "call AutoAddSoldierDialog YesButtonOnClick");
 
 		Assert.Contains("autoAddSoldierDialog/equipmentLabelArray0 : \"5\"", run);
 		Assert.Contains("autoAddSoldierDialog/resourceSpriteArray0 : [resource_1005]", run);
 		Assert.Contains("autoAddSoldierDialog/resourceLabelArray0 : \"30\"", run);
 		Assert.Contains("autoAddSoldierDialog/soldierCountLabel : \"20\"", run);
 		Assert.Contains("pomelo request area.armyHandler.autoAddSoldier {\"sid\":1,\"num\":20}", run);
-		string after = LastScreen(run);
+		string after = Section(run, "last");
 		Assert.Contains("grid/1/soldierNumberLabel : \"30\"", after);
 		Assert.Contains("grid/1/civilianNumberLabel : \"0\"", after);
 	}
@@ -110,15 +73,15 @@ public class ArmyHeroTests
 	[Fact]
 	public void ASoldierTypeIsTrainedAndItsTrainingBoughtOff()
 	{
-		string run = Game.Play(null, InCity(ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI SoldierImageOnClick",
-			"call ArmyTrainChoosingItem#7 ItemOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick", "screen", "call ArmyTrainingUI ButtonUpgradeOnClick"));
+		string run = Play(null, ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI SoldierImageOnClick",
+			"call ArmyTrainChoosingItem#7 ItemOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick", "screen", "call ArmyTrainingUI ButtonUpgradeOnClick");
 
 		Assert.Contains("ArmyTrainingUIScene/nextHPLabel : \"110\"", run);
 		Assert.Contains("requiredResourceItemList0/numberLabel : \"100\"", run);
 		Assert.Contains("pomelo request area.armyHandler.train {\"sid\":1}", run);
 		Assert.Contains("ArmyTrainingUIScene/timerLabel : \"04:", run);
 		Assert.Contains("pomelo request area.armyHandler.trainFinishCD {\"sid\":1,\"instant\":1}", run);
-		string after = LastScreen(run);
+		string after = Section(run, "last");
 		Assert.Contains("ArmyTrainingUIScene/currentLevelLabel : \"步兵2级\"", after);
 		Assert.Contains("ArmyTrainingUIScene/currentHPLabel : \"110\"", after);
 		Assert.Contains("ArmyTrainingUIScene/nextLevelLabel : \"已达当前最高等级\"", after);
@@ -127,9 +90,9 @@ public class ArmyHeroTests
 	[Fact]
 	public void ATrainingWhoseTimeIsUpAtLoginIsFinishedWithoutPaying()
 	{
-		string replies = Replies("""{"area.armyHandler.trainFinishCD": {"code": 200, "leftTime": 0, "isInstant": 0, "diamond": 0, "trainLv": 1}}""",
-			login => login["army"][0]["tTrainEnd"] = 1699999999000L);
-		string run = Game.Play(replies, InCity(Army));
+		string replies = Replies(login => login["army"][0]["tTrainEnd"] = 1699999999000L,
+			""" "area.armyHandler.trainFinishCD": {"code": 200, "leftTime": 0, "isInstant": 0, "diamond": 0, "trainLv": 1}""");
+		string run = Play(replies, Army);
 
 		Assert.Contains("pomelo request area.armyHandler.trainFinishCD {\"sid\":1,\"instant\":0}", run);
 		Assert.Contains("soldierLevelLabel : \"2级\"", run);
@@ -139,14 +102,14 @@ public class ArmyHeroTests
 	[Fact]
 	public void TrainingNeedsGoldAndItsSpeedUpNeedsDiamonds()
 	{
-		string noGold = Game.Play(Replies("{}", login => SetResource(login, 9998, 50)),
-			InCity(ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI SoldierImageOnClick",
-				"call ArmyTrainChoosingItem#7 ItemOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick"));
+		string noGold = Play(Replies(login => SetResource(login, 9998, 50)),
+			ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI SoldierImageOnClick",
+			"call ArmyTrainChoosingItem#7 ItemOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick");
 		Assert.Contains("commonDlg/contentLabel : \"金币不足\"", noGold);
 		Assert.DoesNotContain("pomelo request area.armyHandler.train", noGold);
 
-		string noDiamonds = Game.Play(Replies("{}", login => { login["army"][0]["tTrainEnd"] = 1700003600000L; SetResource(login, 9999, 0); }),
-			InCity(ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick"));
+		string noDiamonds = Play(Replies(login => { login["army"][0]["tTrainEnd"] = 1700003600000L; SetResource(login, 9999, 0); }),
+			ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick");
 		Assert.Contains("ArmyTrainingUIScene/soldierNameLabel : \"步兵\"", noDiamonds);
 		Assert.Contains("commonDlg/contentLabel : \"元宝不足\"", noDiamonds);
 		Assert.DoesNotContain("pomelo request area.armyHandler.trainFinishCD", noDiamonds);
@@ -155,40 +118,40 @@ public class ArmyHeroTests
 	[Fact]
 	public void TheAcademyResearchesASoldierTransfer()
 	{
-		string run = Game.Play(null, InCity("call MainUI ButtonBuildingOnClick", AcademyBuilding, "call ArmyAcademyResearchItem ResearchOnClick", "screen",
-			"call ArmyAcademyUI ButtonInstantFinishOnClick", "call ArmyAcademyUI ButtonCloseOnClick", Army));
+		string run = Play(null, "call MainUI ButtonBuildingOnClick", AcademyBuilding, "call ArmyAcademyResearchItem ResearchOnClick", "screen",
+			"call ArmyAcademyUI ButtonInstantFinishOnClick", "call ArmyAcademyUI ButtonCloseOnClick", Army);
 
 		Assert.Contains("ArmyAcademyResearchItem(Clone)/nameLabel : \"步兵进阶为精锐\"", run);
 		Assert.Contains("ArmyAcademyResearchItem(Clone)/timeLabel : \"0天0小时5分\"", run);
 		Assert.Contains("pomelo request area.armyHandler.startResearch {\"sid\":1,\"type\":1,\"value\":1}", run);
 		Assert.Contains("ArmyAcademyUIScene/currentResearchLabel : \"正在研究：步兵进阶为精锐\"", run);
 		Assert.Contains("pomelo request area.armyHandler.finishResearch {\"sid\":1,\"type\":1,\"value\":1,\"instant\":1}", run);
-		Assert.Contains("ArmyGroupItem(Clone)/soldierNameLabel : \"精锐步兵\"", LastScreen(run));
+		Assert.Contains("ArmyGroupItem(Clone)/soldierNameLabel : \"精锐步兵\"", Section(run, "last"));
 	}
 
 	[Fact]
 	public void TheAcademyKeepsALockedResearchAndAnUnpaidSpeedUp()
 	{
-		string run = Game.Play(Replies("{}", login => SetResource(login, 9999, 0)),
-			InCity("call MainUI ButtonBuildingOnClick", AcademyBuilding, "call ArmyAcademyResearchItem#1 ResearchOnClick",
-				"call ArmyAcademyResearchItem ResearchOnClick", "call ArmyAcademyUI ButtonInstantFinishOnClick"));
+		string run = Play(Replies(login => SetResource(login, 9999, 0)),
+			"call MainUI ButtonBuildingOnClick", AcademyBuilding, "call ArmyAcademyResearchItem#1 ResearchOnClick",
+			"call ArmyAcademyResearchItem ResearchOnClick", "call ArmyAcademyUI ButtonInstantFinishOnClick");
 
 		Assert.Contains("nameLabel : \"学习兵法：铁壁\"", run);
 		Assert.Contains("conditionLabel : \"需要兵学院2级\"", run);
 		Assert.DoesNotContain("\"type\":2", run);
 		Assert.Contains("pomelo request area.armyHandler.startResearch {\"sid\":1,\"type\":1,\"value\":1}", run);
-		Assert.Contains("commonDlg/contentLabel : \"元宝不足\"", LastScreen(run));
+		Assert.Contains("commonDlg/contentLabel : \"元宝不足\"", Section(run, "last"));
 		Assert.DoesNotContain("pomelo request area.armyHandler.finishResearch", run);
 	}
 
 	[Fact]
 	public void TheFormationIsChangedAndSaved()
 	{
-		string run = Game.Play(null, InCity(Army, "call ArmyGroupItem TokenOnClick", Save));
+		string run = Play(null, Army, "call ArmyGroupItem TokenOnClick", Save);
 
 		Assert.Contains("pomelo request area.armyHandler.setPkArmys {\"armys\":[]}", run);
 		Assert.Contains("HandleSetPkArmysFinish --------------- with code:200", run);
-		string after = LastScreen(run);
+		string after = Section(run, "last");
 		Assert.Contains("totalFightingPowerNumberLabel : \"总战斗力: 0\"", after);
 		Assert.DoesNotContain("numLabel", after);
 	}
@@ -196,11 +159,11 @@ public class ArmyHeroTests
 	[Fact]
 	public void ACancelledFormationChangeRestoresTheArmy()
 	{
-		string run = Game.Play(null, InCity(Army, "call ArmyGroupItem TokenOnClick", "screen", "call SaveDialog NoButtonOnClick"));
+		string run = Play(null, Army, "call ArmyGroupItem TokenOnClick", "screen", "call SaveDialog NoButtonOnClick");
 
 		Assert.Contains("totalFightingPowerNumberLabel : \"总战斗力: 0\"", run);
 		Assert.DoesNotContain("setPkArmys", run);
-		string after = LastScreen(run);
+		string after = Section(run, "last");
 		Assert.Contains("ArmyGroupItem(Clone)/numLabel : \"1\"", after);
 		Assert.Contains("totalFightingPowerNumberLabel : \"总战斗力: 1150\"", after);
 	}
@@ -208,8 +171,8 @@ public class ArmyHeroTests
 	[Fact]
 	public void TheHeroListOpensAHerosDetailAndUpgradesHim()
 	{
-		string run = Game.Play(null, InCity(Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick", "screen",
-			HeroDetail + " ButtonUpgradeOnClick"));
+		string run = Play(null, Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick", "screen",
+			HeroDetail + " ButtonUpgradeOnClick");
 
 		Assert.Contains("HeroItem(Clone)/nameLabel1 : \"大法尼章\"", run);
 		Assert.Contains("HeroItem(Clone)/levelLabel : \"1级\"", run);
@@ -218,7 +181,7 @@ public class ArmyHeroTests
 		Assert.Contains("wrapContent/1/consumeResourceCountLabel : \"300\"", run);
 		Assert.Contains("wrapContent/1/gouyuSumLabel : \"库存：500\"", run);
 		Assert.Contains("pomelo request area.heroHandler.upgrade {\"heroid\":1001}", run);
-		string after = LastScreen(run);
+		string after = Section(run, "last");
 		Assert.Contains("wrapContent/1/levelLabel : \"2\"", after);
 		Assert.Contains("wrapContent/1/hpLabel : \"373\"", after);
 		Assert.Contains("wrapContent/1/consumeResourceCountLabel : \"600\"", after);
@@ -228,15 +191,15 @@ public class ArmyHeroTests
 	[Fact]
 	public void AHeroWithEnoughSoulsAndGoldEvolves()
 	{
-		string replies = Replies("""{"area.heroHandler.evolve": {"code": 200, "star": 1, "spiritNum": 5, "goldNum": 1000}}""",
-			login => { login["heroSoul"] = JsonNode.Parse("""[{"sid": 1001, "num": 45}]"""); SetResource(login, 9998, 3000); });
-		string run = Game.Play(replies, InCity(Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick", HeroDetail + " ButtonEvolveOnClick",
-			"screen", "call HeroEvolutionDialog ButtonEvolveOnClick"));
+		string replies = Replies(login => { login["heroSoul"] = Json("""[{"sid": 1001, "num": 45}]"""); SetResource(login, 9998, 3000); },
+			""" "area.heroHandler.evolve": {"code": 200, "star": 1, "spiritNum": 5, "goldNum": 1000}""");
+		string run = Play(replies, Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick", HeroDetail + " ButtonEvolveOnClick",
+			"screen", "call HeroEvolutionDialog ButtonEvolveOnClick");
 
 		Assert.Contains("heroEvolutionDialog/afterForceLabel : \"88\"", run);
 		Assert.Contains("heroEvolutionDialog/goldResourceItem/numberLabel : \"2000\"", run);
 		Assert.Contains("pomelo request area.heroHandler.evolve {\"heroid\":1001}", run);
-		string after = LastScreen(run);
+		string after = Section(run, "last");
 		Assert.Contains("wrapContent/1/forceLabel : \"[bb2424]88[-][009900][-]\"", after);
 		Assert.Contains("wrapContent/1/soulSummaryLabel : \"5/80\"", after);
 		Assert.DoesNotContain("heroEvolutionDialog", after);
@@ -245,12 +208,12 @@ public class ArmyHeroTests
 	[Fact]
 	public void AHeroIsNeitherUpgradedWithoutGouYuNorEvolvedWithoutSouls()
 	{
-		string run = Game.Play(Replies("{}", login => SetResource(login, 9997, 100)),
-			InCity(Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick", HeroDetail + " ButtonUpgradeOnClick", "screen",
-				HeroDetail + " ButtonEvolveOnClick", "call HeroEvolutionDialog ButtonEvolveOnClick"));
+		string run = Play(Replies(login => SetResource(login, 9997, 100)),
+			Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick", HeroDetail + " ButtonUpgradeOnClick", "screen",
+			HeroDetail + " ButtonEvolveOnClick", "call HeroEvolutionDialog ButtonEvolveOnClick");
 
 		Assert.Contains("commonDlg/contentLabel : \"勾玉不足\"", run);
-		Assert.Contains("commonDlg/contentLabel : \"进化需要40个武将之魂和2000金币\"", LastScreen(run));
+		Assert.Contains("commonDlg/contentLabel : \"进化需要40个武将之魂和2000金币\"", Section(run, "last"));
 		Assert.DoesNotContain("pomelo request area.heroHandler.upgrade", run);
 		Assert.DoesNotContain("pomelo request area.heroHandler.evolve", run);
 	}
@@ -258,17 +221,17 @@ public class ArmyHeroTests
 	[Fact]
 	public void AHeroIsTrainedInForceAndLeadership()
 	{
-		string replies = Replies("""{"area.heroHandler.train": [{"code": 200, "rids": [9998], "newNums": [900], "studyParam": "force", "studyval": 1},"""
-			+ """{"code": 200, "rids": [9998], "newNums": [800], "studyParam": "leader", "studyval": 1}]}""",
-			login => login["heros"][0]["herolv"] = 30);
-		string run = Game.Play(replies, InCity("call CityUI ButtonHeroTrainOnclick", "call HelpTipOnceDialog CloseButtonOnClick",
+		string replies = Replies(login => login["heros"][0]["herolv"] = 30,
+			""" "area.heroHandler.train": [{"code": 200, "rids": [9998], "newNums": [900], "studyParam": "force", "studyval": 1},"""
+			+ """{"code": 200, "rids": [9998], "newNums": [800], "studyParam": "leader", "studyval": 1}]""");
+		string run = Play(replies, "call CityUI ButtonHeroTrainOnclick", "call HelpTipOnceDialog CloseButtonOnClick",
 			"call HeroTrainingUI HeroImageOnClick", ChooseFirstHero, "call HeroTrainingUI ButtonUpgradeOnClick",
-			"call HeroTrainingUI ButtonLeadershipOnClick", "call HeroTrainingUI ButtonUpgradeOnClick"));
+			"call HeroTrainingUI ButtonLeadershipOnClick", "call HeroTrainingUI ButtonUpgradeOnClick");
 
 		Assert.Contains("HeroTrainingUIScene/heroNameLabel : \"大法尼章\"", run);
 		Assert.Contains("pomelo request area.heroHandler.train {\"heroid\":1001,\"prop\":\"force\",\"times\":1}", run);
 		Assert.Contains("pomelo request area.heroHandler.train {\"heroid\":1001,\"prop\":\"leader\",\"times\":1}", run);
-		string after = LastScreen(run);
+		string after = Section(run, "last");
 		Assert.Contains("HeroTrainingUIScene/changeForceLabel : \"+1\"", after);
 		Assert.Contains("HeroTrainingUIScene/changeLeadershipLabel : \"+1\"", after);
 		Assert.Contains("textRiseUpVFX/subVFX/label : \"历练成功\"", after);
@@ -277,26 +240,26 @@ public class ArmyHeroTests
 	[Fact]
 	public void HeroTrainingNeedsLevel30AndStopsAtTheHallsLimit()
 	{
-		string low = Game.Play(null, InCity("call CityUI ButtonHeroTrainOnclick", "call HelpTipOnceDialog CloseButtonOnClick",
-			"call HeroTrainingUI HeroImageOnClick", ChooseFirstHero));
-		Assert.Contains("commonDlg/contentLabel : \"武将等级不足30级，不能历练\"", LastScreen(low));
-		Assert.Contains("HeroTrainingUIScene/heroNameLabel : \"选择武将\"", LastScreen(low));
+		string low = Play(null, "call CityUI ButtonHeroTrainOnclick", "call HelpTipOnceDialog CloseButtonOnClick",
+			"call HeroTrainingUI HeroImageOnClick", ChooseFirstHero);
+		Assert.Contains("commonDlg/contentLabel : \"武将等级不足30级，不能历练\"", Section(low, "last"));
+		Assert.Contains("HeroTrainingUIScene/heroNameLabel : \"选择武将\"", Section(low, "last"));
 
-		string atLimit = Game.Play(Replies("{}", login => { login["heros"][0]["herolv"] = 30; login["heros"][0]["sForce"] = 2; }),
-			InCity("call CityUI ButtonHeroTrainOnclick", "call HelpTipOnceDialog CloseButtonOnClick",
-				"call HeroTrainingUI HeroImageOnClick", ChooseFirstHero, "call HeroTrainingUI ButtonUpgradeOnClick"));
-		Assert.Contains("HeroTrainingUIScene/warningForceLabel : \"君主殿等级不足\"", LastScreen(atLimit));
+		string atLimit = Play(Replies(login => { login["heros"][0]["herolv"] = 30; login["heros"][0]["sForce"] = 2; }),
+			"call CityUI ButtonHeroTrainOnclick", "call HelpTipOnceDialog CloseButtonOnClick",
+			"call HeroTrainingUI HeroImageOnClick", ChooseFirstHero, "call HeroTrainingUI ButtonUpgradeOnClick");
+		Assert.Contains("HeroTrainingUIScene/warningForceLabel : \"君主殿等级不足\"", Section(atLimit, "last"));
 		Assert.DoesNotContain("pomelo request area.heroHandler.train", atLimit);
 	}
 
 	[Fact]
 	public void AHeroIsDispatchedToTheArmy()
 	{
-		string run = Game.Play(null, InCity(Army, ArmyInfo, "call ArmyInfoItem ButtonChooseHeroOnClick", ChooseFirstHero, "screen", Save));
+		string run = Play(null, Army, ArmyInfo, "call ArmyInfoItem ButtonChooseHeroOnClick", ChooseFirstHero, "screen", Save);
 
 		Assert.Contains("HeroChoosingUIScene/selectedHeroItemList0/heroNameLabel : \"大法尼章\"", run);
 		Assert.Contains("pomelo request area.heroHandler.dispatchToSoldier {\"sid\":1,\"heros\":[1001]}", run);
-		string after = LastScreen(run);
+		string after = Section(run, "last");
 		Assert.Contains("grid/1/fightingPowerLabel : \"战斗力:  1700\"", after);
 		Assert.Contains("grid/1/heroImpactAttackLabel : \"7.5%\"", after);
 		Assert.DoesNotContain("HeroChoosingUIScene", after);
@@ -306,38 +269,38 @@ public class ArmyHeroTests
 	public void AHeroIdleInTheFamilyTeamLeavesItBeforeJoiningTheArmy()
 	{
 		// The player is in the start's family (501, which its getInfo reply names), his hero idle in its team.
-		string replies = Replies("""{"area.familyHandler.quitTeam": {"code": 200, "heroid": 1001}}""",
-			login => { login["heros"][0]["busy"] = 3; login["player"]["teamid"] = 501; });
-		string run = Game.Play(replies, InCity(Army, ArmyInfo, "call ArmyInfoItem ButtonChooseHeroOnClick", "screen", ChooseFirstHero, Save));
+		string replies = Replies(login => { login["heros"][0]["busy"] = 3; login["player"]["teamid"] = 501; },
+			""" "area.familyHandler.quitTeam": {"code": 200, "heroid": 1001}""");
+		string run = Play(replies, Army, ArmyInfo, "call ArmyInfoItem ButtonChooseHeroOnClick", "screen", ChooseFirstHero, Save);
 
 		Assert.Contains("HeroChoosingItem(Clone)/heroStateValueLabel : \"[b]家族队伍待命[/b]\"", run);
 		int quit = run.IndexOf("pomelo request area.familyHandler.quitTeam {\"teamid\":501,\"heroid\":1001}", StringComparison.Ordinal);
 		int dispatch = run.IndexOf("pomelo request area.heroHandler.dispatchToSoldier {\"sid\":1,\"heros\":[1001]}", StringComparison.Ordinal);
 		Assert.True(quit >= 0 && dispatch > quit);
-		Assert.Contains("grid/1/fightingPowerLabel : \"战斗力:  1700\"", LastScreen(run));
+		Assert.Contains("grid/1/fightingPowerLabel : \"战斗力:  1700\"", Section(run, "last"));
 	}
 
 	[Fact]
 	public void AHeroIsDispatchedToABuildingAndARefusalLeavesHimFree()
 	{
-		string[] input = InCity("call MainUI ButtonBuildingOnClick", "call BuildingUI QuickBuildingItemOnClick QuickBuildingItem#1",
-			"call BuildingUI HeroSlotOnClock", ChooseFirstHero, Save, Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick");
+		string[] input = { "call MainUI ButtonBuildingOnClick", "call BuildingUI QuickBuildingItemOnClick QuickBuildingItem#1",
+			"call BuildingUI HeroSlotOnClock", ChooseFirstHero, Save, Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick" };
 
-		string run = Game.Play(null, input);
+		string run = Play(null, input);
 		Assert.Contains("pomelo request area.heroHandler.dispatchToBuilding {\"bid\":1002,\"heros\":[1001]}", run);
-		Assert.DoesNotContain("heroStateLabel : \"空闲\"", LastScreen(run));
+		Assert.DoesNotContain("heroStateLabel : \"空闲\"", Section(run, "last"));
 
-		string refused = Game.Play("""{"requests": {"area.heroHandler.dispatchToBuilding": {"code": 500}}}""", input);
+		string refused = Play(Replies(routes: """ "area.heroHandler.dispatchToBuilding": {"code": 500}"""), input);
 		Assert.Contains("pomelo request area.heroHandler.dispatchToBuilding {\"bid\":1002,\"heros\":[1001]}", refused);
-		Assert.Contains("heroStateLabel : \"空闲\"", LastScreen(refused));
+		Assert.Contains("heroStateLabel : \"空闲\"", Section(refused, "last"));
 	}
 
 	[Fact]
 	public void ASavedHeroGroupIsAppliedAndSavedAgain()
 	{
-		string replies = Replies("""{"area.heroHandler.getHeroGroup": {"code": 200, "list": [{"lineid": 0, "data": {"gname": "主力", "group": [{"sid": 1, "hids": [1001]}]}}]}}""");
-		string run = Game.Play(replies, InCity(Army, "call ArmyGroupUI ButtonHeroGroupOnClick", "screen", "call HeroGroupUI ButtonApplyCurrentHeroGroups",
-			"screen", "call ArmyGroupUI ButtonHeroGroupOnClick", "call HeroGroupUI ButtonSaveHeroConfigToCurrentHeroGroups"));
+		string replies = Replies(routes: """ "area.heroHandler.getHeroGroup": {"code": 200, "list": [{"lineid": 0, "data": {"gname": "主力", "group": [{"sid": 1, "hids": [1001]}]}}]}""");
+		string run = Play(replies, Army, "call ArmyGroupUI ButtonHeroGroupOnClick", "screen", "call HeroGroupUI ButtonApplyCurrentHeroGroups",
+			"screen", "call ArmyGroupUI ButtonHeroGroupOnClick", "call HeroGroupUI ButtonSaveHeroConfigToCurrentHeroGroups");
 
 		Assert.Contains("buttonGrid/0/pressedLabel : \"主力\"", run);
 		Assert.Contains("buttonGrid/1/pressedLabel : \"兵团2\"", run);
@@ -345,55 +308,55 @@ public class ArmyHeroTests
 		Assert.Contains("pomelo request area.heroHandler.dispatchToSoldier {\"sid\":1,\"heros\":[1001]}", run);
 		Assert.Contains("commonDlg/contentLabel : \"派遣成功\"", run);
 		Assert.Contains("pomelo request area.heroHandler.setHeroGroup {\"index\":0,\"data\":{\"group\":[{\"sid\":1,\"hids\":[1001]}],\"gname\":\"主力\"}}", run);
-		Assert.Contains("commonDlg/contentLabel : \"保存成功\"", LastScreen(run));
+		Assert.Contains("commonDlg/contentLabel : \"保存成功\"", Section(run, "last"));
 	}
 
 	[Fact]
 	public void AGroupHeroTheServerDidNotPlaceIsNamed()
 	{
-		string replies = Replies("""{"area.heroHandler.getHeroGroup": {"code": 200, "list": [{"lineid": 0, "data": {"gname": "主力", "group": [{"sid": 1, "hids": [1001]}]}}]},"""
-			+ "\"area.heroHandler.dispatchToSoldier\": {\"code\": 200, \"armyid\": 1, \"heroids\": [], \"affectedBuilding\": []}}");
-		string run = Game.Play(replies, InCity(Army, "call ArmyGroupUI ButtonHeroGroupOnClick", "call HeroGroupUI ButtonApplyCurrentHeroGroups"));
+		string replies = Replies(routes: """ "area.heroHandler.getHeroGroup": {"code": 200, "list": [{"lineid": 0, "data": {"gname": "主力", "group": [{"sid": 1, "hids": [1001]}]}}]},"""
+			+ """ "area.heroHandler.dispatchToSoldier": {"code": 200, "armyid": 1, "heroids": [], "affectedBuilding": []}""");
+		string run = Play(replies, Army, "call ArmyGroupUI ButtonHeroGroupOnClick", "call HeroGroupUI ButtonApplyCurrentHeroGroups");
 
 		Assert.Contains("pomelo request area.heroHandler.dispatchToSoldier {\"sid\":1,\"heros\":[1001]}", run);
-		Assert.Contains("commonDlg/contentLabel : \"派遣完成，但大法尼章未能派遣\"", LastScreen(run));
+		Assert.Contains("commonDlg/contentLabel : \"派遣完成，但大法尼章未能派遣\"", Section(run, "last"));
 	}
 
 	[Fact]
 	public void AFreeAdvanceSummonGivesHeroSouls()
 	{
-		string run = Game.Play(null, InCity("call CityUI ButtonDiamondDrawOnClick", "screen", "call PortralUI AdvanceSummonOnClick", "frames 30",
+		string run = Play(null, "call CityUI ButtonDiamondDrawOnClick", "screen", "call PortralUI AdvanceSummonOnClick", "frames 30",
 			"call AnimationHelper#6 AnimationFinished", "frames 30", "call SummonResourceItem#6 ItemOnClick", "frames 30", "screen",
-			"call SummonResourceItem#6 get_IsResultShowed", "call PortralUI ConfirmResultOnClick", Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick"));
+			"call SummonResourceItem#6 get_IsResultShowed", "call PortralUI ConfirmResultOnClick", Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick");
 
 		Assert.Contains("PortralUIScene/nextFreeDrawTimeLabel : \"本次免费\"", run);
 		Assert.Contains("pomelo request area.heroHandler.advanceSummon {\"isFree\":1}", run);
 		Assert.Contains("advanceSummonItem/nameLabel : \"大法尼章之魂x10\"", run);
 		Assert.Contains("= True", run);
-		Assert.Contains("wrapContent/1/soulSummaryLabel : \"10/40\"", LastScreen(run));
+		Assert.Contains("wrapContent/1/soulSummaryLabel : \"10/40\"", Section(run, "last"));
 	}
 
 	[Fact]
 	public void AnExtremeSummonOpensSixCards()
 	{
 		string[] cardsAppear = Enumerable.Range(0, 6).Select(i => "call AnimationHelper#" + i + " AnimationFinished").ToArray();
-		string run = Game.Play(null, InCity(new[] { "call CityUI ButtonDiamondDrawOnClick", "call PortralUI ExtremeSummonOnClick", "frames 90" }
-			.Concat(cardsAppear).Concat(new[] { "frames 30", "call PortralUI OpenAllOnClick", "frames 60", "screen", "call PortralUI ConfirmResultOnClick",
-				Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick" }).ToArray()));
+		string run = Play(null, "call CityUI ButtonDiamondDrawOnClick", "call PortralUI ExtremeSummonOnClick", "frames 90", cardsAppear,
+			"frames 30", "call PortralUI OpenAllOnClick", "frames 60", "screen", "call PortralUI ConfirmResultOnClick",
+			Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem HeroItemOnClick");
 
 		Assert.Contains("pomelo request area.heroHandler.extremeSummon {}", run);
 		Assert.Contains("extremeSummonItemArray5/nameLabel : \"大法尼章之魂x10\"", run);
-		Assert.Contains("wrapContent/1/soulSummaryLabel : \"35/40\"", LastScreen(run));
+		Assert.Contains("wrapContent/1/soulSummaryLabel : \"35/40\"", Section(run, "last"));
 	}
 
 	[Fact]
 	public void SummonsWithoutDiamondsAreRefused()
 	{
-		string run = Game.Play(Replies("{}", login => { SetResource(login, 9999, 5); login["draw"]["lastFreeTime"] = 1700000000000L; }),
-			InCity("call CityUI ButtonDiamondDrawOnClick", "call PortralUI AdvanceSummonOnClick", "screen", "call PortralUI ExtremeSummonOnClick"));
+		string run = Play(Replies(login => { SetResource(login, 9999, 5); login["draw"]["lastFreeTime"] = 1700000000000L; }),
+			"call CityUI ButtonDiamondDrawOnClick", "call PortralUI AdvanceSummonOnClick", "screen", "call PortralUI ExtremeSummonOnClick");
 
 		Assert.Contains("PortralUIScene/nextFreeDrawTimeLabel : \"距下次免费：0:00:", run);
-		Assert.Contains("commonDlg/contentLabel : \"元宝不足\"", LastScreen(run));
+		Assert.Contains("commonDlg/contentLabel : \"元宝不足\"", Section(run, "last"));
 		Assert.DoesNotContain("Summon {", run);
 	}
 }

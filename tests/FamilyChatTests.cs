@@ -1,8 +1,7 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
+using static Game;
 
 // The family screen (joining, creating, checking in, the shop, money packets, appointments, family chat, family
 // teams, leaving) and the world chat screen (world and private chat, the blacklist), played from the launcher.
@@ -11,69 +10,15 @@ public class FamilyChatTests
 	const string Family = "UISystem/familyUI/";
 	const string Chat = "UISystem/uiRoot/WorldChatUIScene/";
 
-	static readonly JsonObject Start = JsonNode.Parse(File.ReadAllText(Path.Combine(Checkout(), "stubs", "Pomelo", "start.json"))).AsObject();
-
-	static string Checkout()
-	{
-		for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-			if (Directory.Exists(Path.Combine(dir.FullName, "002_Assets")))
-				return dir.FullName;
-		throw new DirectoryNotFoundException("the checkout");
-	}
-
-	// The start's login with some of the player's fields ("cityLevel": 2, ...), resource counts (rid -> count) and
-	// other login fields changed, and the test's own replies ("route": reply, ...) and pushes laid over the start's.
-	static string Replies(string player, string requests = "", string pushes = null, string resources = "", string login = "")
-	{
-		JsonObject entry = Start["requests"]["connector.entryHandler.entry"].DeepClone().AsObject();
-		foreach (var field in JsonNode.Parse("{" + player + "}").AsObject().ToList())
-			entry["player"][field.Key] = field.Value?.DeepClone();
-		foreach (var field in JsonNode.Parse("{" + login + "}").AsObject().ToList())
-			entry[field.Key] = field.Value?.DeepClone();
-		foreach (var count in JsonNode.Parse("{" + resources + "}").AsObject().ToList())
-		{
-			JsonArray list = entry["resource"].AsArray();
-			JsonNode row = list.FirstOrDefault(r => (int)r["rid"] == int.Parse(count.Key));
-			if (row != null)
-				row["num"] = count.Value.DeepClone();
-			else
-				list.Add(new JsonObject { ["rid"] = int.Parse(count.Key), ["num"] = count.Value.DeepClone() });
-		}
-		JsonObject own = JsonNode.Parse("{\"requests\": {" + requests + "}}").AsObject();
-		own["requests"]["connector.entryHandler.entry"] = entry;
-		if (pushes != null)
-			own["pushes"] = JsonNode.Parse(pushes);
-		return own.ToJsonString();
-	}
-
-	// Plays from the start into the city, then the steps: each is a name, its input lines and a screen print.
-	static string Play(string replies, params string[][] steps)
-	{
-		return Game.Play(replies, Game.IntoCity.Concat(steps.SelectMany(step => step)).ToArray());
-	}
-
-	static string[] Step(string name, params string[] input)
-	{
-		return input.Prepend("-- " + name).Append("screen").ToArray();
-	}
-
-	// What the game printed in a step: from its name (the launcher echoes "-- name" as "? -- name") to the next step.
-	static string Section(string run, string name)
-	{
-		int start = run.IndexOf("? -- " + name + "\n", StringComparison.Ordinal);
-		Assert.True(start >= 0, "no step " + name);
-		int end = run.IndexOf("? -- ", start + 5, StringComparison.Ordinal);
-		return end < 0 ? run.Substring(start) : run.Substring(start, end - start);
-	}
-
 	// The widget lines of a screen print, without the game's log.
 	static string Widgets(string run)
 	{
 		return string.Join("\n", run.Split('\n').Where(l => l.StartsWith("UISystem/") || l.StartsWith("GameManager/")));
 	}
 
-	const string Level2 = "\"cityLevel\": 2";
-	const string InFamily = "\"cityLevel\": 2, \"teamid\": 501";
+	// The player at city level 2, where the family opens, and in the start's family 501.
+	static void Level2(JsonObject login) => login["player"]["cityLevel"] = 2;
+	static void InFamily(JsonObject login) { Level2(login); login["player"]["teamid"] = 501; }
 	const string OpenFamily = "call CityUI ButtonFamilyOnClick";
 
 	// A family where the player is the chief and 关羽 a member.
@@ -95,7 +40,7 @@ public class FamilyChatTests
 	[Fact]
 	public void APlayerJoinsAFamilyFromTheListAndSeesItsMembersAndChat()
 	{
-		string run = Play(Replies(Level2),
+		string run = PlayInCity(Replies(Level2),
 			Step("list", OpenFamily, "frames 5"),
 			Step("join", "call UIEventTrigger#-2 OnClick", "call FamilyUI ButtonJoinFamilyOnClick", "frames 5"),
 			Step("close", "call FamilyUI BlackOnClick", "frames 2"));
@@ -120,11 +65,11 @@ public class FamilyChatTests
 	[Fact]
 	public void APlayerCreatesAFamilyAndBecomesItsChief()
 	{
-		string run = Play(Replies(Level2, """
+		string run = PlayInCity(Replies(login => { Level2(login); SetResource(login, 9999, 600); }, """
 			"area.familyHandler.getInfo": {"code": 200, "info": {"teamid": 503, "lv": 1, "activeness": 0, "name": "蜀汉", "icon": 0, "outline": 0,
 			  "highRank": 0, "iconStr": "", "enterType": 0, "minlv": 1, "userNum": 1, "slogan": "", "bulletin": ""},
 			  "member": [{"uid": 10001, "nick": "玩家一", "role": 3, "cityLevel": 2, "headIcon": 1001, "loginTime": 0}], "chat": []}
-			""", resources: "\"9999\": 600"),
+			"""),
 			Step("create", OpenFamily, "frames 5", "call FamilyUI ButtonCreateFamilyOnClick"),
 			Step("created", "call UIInput#5 set_value 蜀汉", "call FamilyUI ButtonConfirmCreateFamilyOnClick", "frames 5"));
 		Assert.Contains(Family + "createFamilyTipLabel : \"x500\"", Section(run, "create"));
@@ -140,7 +85,7 @@ public class FamilyChatTests
 	[Fact]
 	public void AMemberChecksInForTheDayAndGetsItsReward()
 	{
-		string run = Play(Replies(InFamily, """
+		string run = PlayInCity(Replies(InFamily, """
 			"area.familyHandler.checkIn": {"code": 200, "activeness": 40, "reward": {"type": [1], "id": [1002], "num": [50]}},
 			"area.familyHandler.getLog": [{"code": 200, "data": [{"log": "玩家一,2"}, {"log": "刘备,5"}]},
 			  {"code": 200, "data": [{"log": "玩家一,1"}, {"log": "玩家一,2"}, {"log": "刘备,5"}]}]
@@ -165,14 +110,12 @@ public class FamilyChatTests
 	[Fact]
 	public void CheckingInIsOncePerDay()
 	{
-		string run = Play(Replies(InFamily),
+		string run = PlayInCity(Replies(InFamily),
 			Step("twice", OpenFamily, "frames 5", "call FamilyUI CheckInTabOnClick", "call FamilyUI ButtonCheckInOnClick", "frames 3",
 				"call FamilyUI ButtonCheckInOnClick", "frames 3"));
-		Assert.Single(run.Split('\n'), l => l.StartsWith("pomelo request area.familyHandler.checkIn"));
+		Assert.Equal(1, Count(run, "\npomelo request area.familyHandler.checkIn"));
 
-		JsonNode daily = Start["requests"]["connector.entryHandler.entry"]["daily"].DeepClone();
-		daily["teamCheckin"] = 1;
-		string checkedAtLogin = Play(Replies(InFamily, login: "\"daily\": " + daily.ToJsonString()),
+		string checkedAtLogin = PlayInCity(Replies(login => { InFamily(login); login["daily"]["teamCheckin"] = 1; }),
 			Step("checked at login", OpenFamily, "frames 5", "call FamilyUI CheckInTabOnClick", "call FamilyUI ButtonCheckInOnClick", "frames 3"));
 		Assert.Contains("pomelo request area.familyHandler.getLog", checkedAtLogin);
 		Assert.DoesNotContain("area.familyHandler.checkIn", checkedAtLogin);
@@ -182,7 +125,7 @@ public class FamilyChatTests
 	public void AMemberBuysFromTheFamilyShopWithFamilyCoins()
 	{
 		// the shop tab shows its content, which asks for the shop when it is enabled
-		string run = Play(Replies(InFamily, resources: "\"9995\": 30"),
+		string run = PlayInCity(Replies(login => { InFamily(login); SetResource(login, 9995, 30); }),
 			Step("shop", OpenFamily, "frames 5", "call FamilyUI ShopTabOnClick", "call FamilyShopContent OnEnable", "frames 3"),
 			Step("buy", "call FamilyShopItem#0 ButtonBuyOnClick"),
 			Step("confirm", "call AutoDialog YesButtonOnClick", "frames 3"));
@@ -202,12 +145,12 @@ public class FamilyChatTests
 	[Fact]
 	public void TheShopSellsEachItemOnceAndOnlyForEnoughCoins()
 	{
-		string run = Play(Replies(InFamily, resources: "\"9995\": 30"),
+		string run = PlayInCity(Replies(login => { InFamily(login); SetResource(login, 9995, 30); }),
 			Step("bought", OpenFamily, "frames 5", "call FamilyShopContent OnEnable", "frames 3",
 				"call FamilyShopItem#0 ButtonBuyOnClick", "call AutoDialog YesButtonOnClick", "frames 3"),
 			Step("again", "call FamilyShopItem#0 ButtonBuyOnClick", "frames 3"),
 			Step("too dear", "call FamilyShopItem#1 ButtonBuyOnClick", "frames 3"));
-		Assert.Single(run.Split('\n'), l => l.StartsWith("pomelo request area.familyHandler.buyShopItem"));
+		Assert.Equal(1, Count(run, "\npomelo request area.familyHandler.buyShopItem"));
 		Assert.DoesNotContain("确定购买吗", Section(run, "again"));
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"家族币不足\"", Section(run, "too dear"));
 	}
@@ -216,7 +159,7 @@ public class FamilyChatTests
 	public void AMemberGrabsAMoneyPacketAndSeesWhoGotWhat()
 	{
 		const string packet = Family + "familyMoneyPacketContent/table/999992/";
-		string run = Play(Replies(InFamily),
+		string run = PlayInCity(Replies(InFamily),
 			Step("packets", OpenFamily, "frames 5", "call FamilyUI RankOnClick", "frames 3"),
 			Step("grab", "call MoneyPacketGiverItem ReceiveMoneyPacketOnClick", "frames 3"),
 			Step("detail", "call AutoDialog CloseButtonOnClick", "frames 3"));
@@ -240,7 +183,7 @@ public class FamilyChatTests
 	{
 		string receivers = string.Join(", ", Enumerable.Range(1, 20).Select(i =>
 			"{\"uid\": " + (20000 + i) + ", \"nick\": \"族人" + i + "\", \"ybget\": 5, \"headIcon\": 1001, \"vip\": 0, \"tget\": 1700000070000}"));
-		string run = Play(Replies(InFamily, "\"area.familyHandler.receiveMoneyPacket\": {\"code\": 500, \"msg\": \"empty\"},"
+		string run = PlayInCity(Replies(InFamily, "\"area.familyHandler.receiveMoneyPacket\": {\"code\": 500, \"msg\": \"empty\"},"
 			+ "\"area.familyHandler.getMoneyPacketDetail\": {\"code\": 200, \"list\": [" + receivers + "]}"),
 			Step("refused", OpenFamily, "frames 5", "call MoneyPacketGiverItem ReceiveMoneyPacketOnClick", "frames 3"),
 			Step("again", "call MoneyPacketGiverItem ReceiveMoneyPacketOnClick", "frames 3"));
@@ -256,7 +199,7 @@ public class FamilyChatTests
 	[Fact]
 	public void TheChiefAppointsAMemberViceChiefThenPutsHimOut()
 	{
-		string run = Play(Replies(InFamily, ChiefOfFamily + ", \"area.familyHandler.appoint\": {\"code\": 200}, \"area.familyHandler.kickMember\": {\"code\": 200}"),
+		string run = PlayInCity(Replies(InFamily, ChiefOfFamily + ", \"area.familyHandler.appoint\": {\"code\": 200}, \"area.familyHandler.kickMember\": {\"code\": 200}"),
 			Step("members", OpenFamily, "frames 5", "call FamilyUI ManageTabOnClick"),
 			// the manage tab refills the list: 关羽 now sits in the older of the two items
 			Step("member", "call UIEventTrigger#-2 OnClick", "frames 5"),
@@ -285,7 +228,7 @@ public class FamilyChatTests
 	[Fact]
 	public void OnlyTheChiefChangesTheFamilyAndAppoints()
 	{
-		string run = Play(Replies(InFamily, "\"area.playerHandler.getPlayerInfo\": {\"code\": 200, \"uid\": 10002, \"houseLevel\": 1, \"rank\": [],"
+		string run = PlayInCity(Replies(InFamily, "\"area.playerHandler.getPlayerInfo\": {\"code\": 200, \"uid\": 10002, \"houseLevel\": 1, \"rank\": [],"
 			+ " \"player\": {\"nick\": \"刘备\", \"cityLevel\": 2, \"headIcon\": 1001, \"cityNO\": 101, \"vip\": 1, \"subNum\": 0, \"teamid\": 501, \"teamName\": \"桃园\", \"role\": 3}}"),
 			Step("settings", OpenFamily, "frames 5", "call FamilyUI ButtonSettingsOnClick"),
 			// the manage tab refills the list: the chief 刘备 now sits in the newer of the two items
@@ -306,12 +249,12 @@ public class FamilyChatTests
 			  "member": [{"uid": 10002, "nick": "刘备", "role": 3, "cityLevel": 2, "headIcon": 1001, "loginTime": 0},
 			             {"uid": 10001, "nick": "玩家一", "role": 1, "cityLevel": 2, "headIcon": 1001, "loginTime": 0}], "chat": CHAT}
 			""";
-		string old = info.Replace("CHAT", "[{\"uid\": 10002, \"nick\": \"刘备\", \"words\": \"欢迎新成员\", \"time\": 1700000050000, \"headIcon\": 1001, \"vip\": 1}]");
-		string newer = info.Replace("CHAT", "[{\"uid\": 10002, \"nick\": \"刘备\", \"words\": \"明天一起攻城\", \"time\": 1700000200000, \"headIcon\": 1001, \"vip\": 1}]");
+		string old = info.Replace("CHAT", """[{"uid": 10002, "nick": "刘备", "words": "欢迎新成员", "time": 1700000050000, "headIcon": 1001, "vip": 1}]""");
+		string newer = info.Replace("CHAT", """[{"uid": 10002, "nick": "刘备", "words": "明天一起攻城", "time": 1700000200000, "headIcon": 1001, "vip": 1}]""");
 		const string table = Family + "chatContentTable/";
 		// the family is asked for at login, when the screen opens, and when the server pushes new family chat
-		string run = Play(Replies(InFamily, "\"area.familyHandler.getInfo\": [" + old + ", " + old + ", " + newer + "]",
-			"[{\"route\": \"onFamilyChat\", \"after\": \"area.familyHandler.speak\", \"body\": {}}]"),
+		string run = PlayInCity(Replies(InFamily, "\"area.familyHandler.getInfo\": [" + old + ", " + old + ", " + newer + "]",
+			"""[{"route": "onFamilyChat", "after": "area.familyHandler.speak", "body": {}}]"""),
 			Step("open", OpenFamily, "frames 5"),
 			Step("say", "call UIInput#0 set_value 我来了", "call FamilyUI ButtonSendChatMessageOnClick", "frames 5"));
 		Assert.Contains(table + "1700000050000-d/root/CommonChatItem(Clone)/wordsLabel : \"欢迎新成员\"", Section(run, "open"));
@@ -330,7 +273,7 @@ public class FamilyChatTests
 	{
 		// the tab's content asks once per opening of the screen, when it is enabled; the stand-in enables it at the
 		// start, before the player is in the family, so the screen is opened a second time
-		string run = Play(Replies(InFamily),
+		string run = PlayInCity(Replies(InFamily),
 			Step("enemies", OpenFamily, "frames 5", "call FamilyUI BlackOnClick", "frames 2", OpenFamily, "frames 5",
 				"call FamilyUI EnemyOnClick", "call FamilyEnemyLogContent OnEnable", "frames 3"));
 		string enemies = Section(run, "enemies");
@@ -349,14 +292,17 @@ public class FamilyChatTests
 	public void AFamilyTeamsFinishPushedByTheServerOffersItsRewardAndHoldsTheMemberIn()
 	{
 		// the player's hero is in a family team at login: its team is asked for, then again when the server pushes its new state
-		string run = Play(Replies(InFamily,
+		string run = PlayInCity(Replies(login =>
+			{
+				InFamily(login);
+				login["heros"] = Json("""[{"heroid": 1001, "herolv": 1, "star": 0, "armyid": 0, "bid": 0, "sForce": 0, "sLeader": 0, "sWisdom": 0, "busy": 3}]""");
+			},
 			"\"area.familyHandler.getTeamData\": [" + TeamMembers.Replace("STATE", "0") + ", " + TeamMembers.Replace("STATE", "2") + "]",
-			"[{\"route\": \"onFamilyTeamState\", \"after\": \"area.familyHandler.getMoneyPacketList\", \"body\": {}}]",
-			login: "\"heros\": [{\"heroid\": 1001, \"herolv\": 1, \"star\": 0, \"armyid\": 0, \"bid\": 0, \"sForce\": 0, \"sLeader\": 0, \"sWisdom\": 0, \"busy\": 3}]"),
+			"""[{"route": "onFamilyTeamState", "after": "area.familyHandler.getMoneyPacketList", "body": {}}]"""),
 			Step("open", OpenFamily, "frames 5"),
 			Step("team tab", "call FamilyUI FamilyTeamTabOnClick", "frames 3"),
 			Step("quit", "call FamilyUI ManageTabOnClick", "call FamilyUI ButtonDismissOnClick", "call AutoDialog YesButtonOnClick", "frames 3"));
-		Assert.Equal(2, run.Split('\n').Count(l => l.StartsWith("pomelo request area.familyHandler.getTeamData {\"teamid\":501}")));
+		Assert.Equal(2, Count(run, "\npomelo request area.familyHandler.getTeamData {\"teamid\":501}"));
 		Assert.Contains("pomelo push onFamilyTeamState {}", run);
 		Assert.Contains(Family + "buttonNormalLabel : \"领取奖励\"", Section(run, "open"));
 		// the team tab is switched off (Constant.ENABLE_FAMILY_TEAM): it asks for nothing
@@ -369,7 +315,7 @@ public class FamilyChatTests
 	[Fact]
 	public void AMemberLeavesTheFamilyAndTheScreenCloses()
 	{
-		string run = Play(Replies(InFamily),
+		string run = PlayInCity(Replies(InFamily),
 			Step("leave", OpenFamily, "frames 5", "call FamilyUI ManageTabOnClick", "call FamilyUI ButtonDismissOnClick"),
 			Step("confirm", "call AutoDialog YesButtonOnClick", "frames 5"),
 			Step("again", OpenFamily, "frames 5"));
@@ -385,11 +331,11 @@ public class FamilyChatTests
 	[Fact]
 	public void TheFamilyRefusesWhatThePlayerCannotDoWithoutAskingTheServer()
 	{
-		string tooLow = Play(null, Step("city level 1", OpenFamily, "frames 3"));
+		string tooLow = PlayInCity(null, Step("city level 1", OpenFamily, "frames 3"));
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"城池2级开启家族\"", Section(tooLow, "city level 1"));
 		Assert.DoesNotContain("area.familyHandler", tooLow);
 
-		string run = Play(Replies(Level2),
+		string run = PlayInCity(Replies(Level2),
 			Step("join", OpenFamily, "frames 5", "call UIEventTrigger#-1 OnClick", "call FamilyUI ButtonJoinFamilyOnClick", "frames 3"),
 			Step("create", "call FamilyUI ButtonCreateFamilyOnClick", "call UIInput#5 set_value 蜀汉", "call FamilyUI ButtonConfirmCreateFamilyOnClick", "frames 3"));
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"城池等级不足，无法加入该家族\"", Section(run, "join"));
@@ -401,7 +347,7 @@ public class FamilyChatTests
 	[Fact]
 	public void AFamilyRefusedByTheServerIsNotJoined()
 	{
-		string run = Play(Replies(Level2, "\"area.familyHandler.join\": {\"code\": 500, \"msg\": \"full\"}"),
+		string run = PlayInCity(Replies(Level2, """ "area.familyHandler.join": {"code": 500, "msg": "full"}"""),
 			Step("list", OpenFamily, "frames 5"),
 			Step("join", "call UIEventTrigger#-2 OnClick", "call FamilyUI ButtonJoinFamilyOnClick", "frames 5"));
 		string refused = Section(run, "join");
@@ -416,7 +362,7 @@ public class FamilyChatTests
 	public void WorldChatShowsTheWorldAndTheMessageThePlayerSent()
 	{
 		const string table = Chat + "chatScrollView/chatTable/";
-		string run = Play(null,
+		string run = PlayInCity(null,
 			Step("open", "call CityUI ButtonWorldChatOnClick", "frames 10"),
 			Step("send", "call UIInput#11 set_value 大家好", "call WorldChatUI ButtonSendOnClick", "frames 20"),
 			Step("close", "call WorldChatUI ButtonCloseOnClick", "frames 5"));
@@ -439,7 +385,7 @@ public class FamilyChatTests
 	[Fact]
 	public void APlayerChatsPrivatelyWithSomeoneFromTheWorldChat()
 	{
-		string run = Play(Replies("", ZhangFei),
+		string run = PlayInCity(Replies(routes: ZhangFei),
 			Step("player", "call CityUI ButtonWorldChatOnClick", "frames 10", "call CommonChatItem#-1 HeadIconOnClick", "frames 5"),
 			Step("send", "call SimplePlayerInfoDialog ButtonChatToHimOnClick", "call UIInput#12 set_value 你好", "call WorldChatUI ButtonSendToTargetOnClick", "frames 5"));
 		string player = Section(run, "player");
@@ -462,9 +408,9 @@ public class FamilyChatTests
 			{"code": 200, "data": [{"uid": 10004, "nick": "张飞", "words": "还在吗", "time": 1700000300000, "headIcon": 1001, "vip": 0},
 			  {"uid": 10002, "nick": "刘备", "words": "我在", "time": 1700000310000, "headIcon": 1001, "vip": 0}]}
 			""";
-		string getWorld = Start["requests"]["chat.chatHandler.getWorld"][0].ToJsonString();
-		string run = Play(Replies("\"cityLevel\": 1", ZhangFei + ", \"chat.chatHandler.getWorld\": [" + getWorld + ", " + pushed + "]",
-			"[{\"route\": \"onWorldChat\", \"after\": \"chat.chatHandler.addBlacklist\", \"body\": {}}]"),
+		string getWorld = StartReply("chat.chatHandler.getWorld")[0].ToJsonString();
+		string run = PlayInCity(Replies(login => login["player"]["cityLevel"] = 1, ZhangFei + ", \"chat.chatHandler.getWorld\": [" + getWorld + ", " + pushed + "]",
+			"""[{"route": "onWorldChat", "after": "chat.chatHandler.addBlacklist", "body": {}}]"""),
 			Step("blacklist him", "call CityUI ButtonWorldChatOnClick", "frames 10", "call CommonChatItem#-1 HeadIconOnClick", "frames 5",
 				"call SimplePlayerInfoDialog ButtonAddToBlacklistOnClick"),
 			Step("confirm", "call AutoDialog YesButtonOnClick", "frames 20"),
@@ -482,7 +428,7 @@ public class FamilyChatTests
 	[Fact]
 	public void ChatRefusesEmptyOrLongWordsAndPrivateWordsWithoutATarget()
 	{
-		string run = Play(null,
+		string run = PlayInCity(null,
 			Step("empty", "call CityUI ButtonWorldChatOnClick", "frames 10", "call WorldChatUI ButtonSendOnClick"),
 			Step("long", "call UIInput#11 set_value " + new string('话', 101), "call WorldChatUI ButtonSendOnClick"),
 			Step("nobody", "call WorldChatUI ButtonPrivateChatOnClick", "call UIInput#12 set_value 你好", "call WorldChatUI ButtonSendToTargetOnClick"));

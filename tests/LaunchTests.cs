@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using Pomelo.DotNetClient;
 using SimpleJson;
 using UnityEngine;
@@ -13,7 +12,7 @@ public class LaunchTests
 	[Fact]
 	public void ThePlayerLogsInAndEntersTheCity()
 	{
-		string run = Game.Play(null, Game.IntoCity.Append("screen").ToArray());
+		string run = Game.PlayInCity(null, "screen");
 		Assert.Contains("pomelo request gate.gateHandler.getServerList", run);
 		Assert.Contains("pomelo request connector.entryHandler.entry {\"deviceid\"", run);
 		Assert.Contains("CityUIScene/myCityLabel : \"玩家一村\"", run);
@@ -23,8 +22,7 @@ public class LaunchTests
 	[Fact]
 	public void AFailedLoginIsReportedAndTheCityStaysClosed()
 	{
-		string run = Game.Play("{\"requests\": {\"connector.entryHandler.entry\": {\"code\": 500, \"msg\": \"server full\"}}}",
-			Game.IntoCity.Append("screen").ToArray());
+		string run = Game.PlayInCity(Game.Replies(routes: "\"connector.entryHandler.entry\": {\"code\": 500, \"msg\": \"server full\"}"), "screen");
 		Assert.Contains("server full", run);
 		Assert.DoesNotContain("myCityLabel", run);
 	}

@@ -1,29 +1,9 @@
-using System;
-using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
+using static Game;
 
 // The mail, task and ranking screens, played from the city as a player would.
 public class MailTaskRankingTests
 {
-	static string Play(string replies, params string[] lines)
-	{
-		return Game.Play(replies, Game.IntoCity.Concat(lines).ToArray());
-	}
-
-	// What the game printed from the first line holding the marker on.
-	static string After(string run, string marker)
-	{
-		int at = run.IndexOf(marker, StringComparison.Ordinal);
-		Assert.True(at >= 0, "not printed: " + marker);
-		return run.Substring(at);
-	}
-
-	static int Count(string run, string text)
-	{
-		return Regex.Matches(run, Regex.Escape(text)).Count;
-	}
-
 	const string Grain = "StoreHouseResourceItem(Clone)/resName : \"粮食\"\n";
 	const string MailTable = "MailUIScene/mailTable/MailItem(Clone)/titleLabel : ";
 
@@ -32,14 +12,14 @@ public class MailTaskRankingTests
 	[Fact]
 	public void TheMailScreenListsTheMailsAndTakesAnAttachment()
 	{
-		string run = Play(null,
+		string run = PlayInCity(null,
 			"call CityUI ButtonMailOnClick", "frames 5", "screen",
 			"call MailItem OnClick", "frames 2", "screen",
 			"call MailUI ConfirmButtonOnClick", "frames 60", "screen",
 			"call MailUI CloseOnClick", "frames 2", "screen");
 		string list = After(run, "pomelo request area.mailHandler.getMailList {}");
 		Assert.Contains(MailTable + "\"开服礼包\"", list);
-		Assert.DoesNotContain(MailTable + "\"防守战报\"", list.Substring(0, list.IndexOf("readMail")));
+		Assert.DoesNotContain(MailTable + "\"防守战报\"", Before(list, "readMail"));
 		string detail = After(list, "MailUIScene/mailTitleLabel");
 		Assert.Contains("MailUIScene/confirmButtonLabel : \"领取\"", detail);
 		Assert.Contains("attachmentGrid/MailAttachmentItem(Clone)/nameLabel : \"50\"", detail);
@@ -54,7 +34,7 @@ public class MailTaskRankingTests
 	[Fact]
 	public void ABattleReportReplaysItsBattleFromTheMail()
 	{
-		string run = Play(null,
+		string run = PlayInCity(null,
 			"call CityUI ButtonMailOnClick", "frames 5",
 			"call MailUI TabBattleInfoOnClick", "call MailItem OnClick", "frames 2", "screen",
 			"call MailUI ConfirmButtonOnClick", "frames 3", "screen");
@@ -67,18 +47,20 @@ public class MailTaskRankingTests
 		Assert.DoesNotContain("CityUIScene/myCityLabel", replay);
 	}
 
-	const string MailList = @"{""requests"": {""area.mailHandler.getMailList"": {""code"": 200, ""mails"": [
-		{""mid"": 5, ""type"": 1, ""title"": ""旧礼包"", ""content"": ""已领"", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 2, ""hasAttach"": 1, ""reward"": {""type"": [1], ""id"": [1003], ""num"": [9]}},
-		{""mid"": 6, ""type"": 1, ""title"": ""旧通知"", ""content"": ""已读"", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 2, ""hasAttach"": 0},
-		{""mid"": 1, ""type"": 1, ""title"": ""开服礼包"", ""content"": ""粮草"", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 1, ""reward"": {""type"": [1], ""id"": [1003], ""num"": [50]}},
-		{""mid"": 2, ""type"": 2, ""title"": ""防守战报"", ""content"": ""战报"", ""from"": ""张三"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 0, ""reward"": 77},
-		{""mid"": 3, ""type"": 3, ""title"": ""维护公告"", ""content"": ""维护"", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 0}]},
-		""area.mailHandler.readMail"": READ}}";
+	const string MailList = """
+		{"requests": {"area.mailHandler.getMailList": {"code": 200, "mails": [
+		{"mid": 5, "type": 1, "title": "旧礼包", "content": "已领", "from": "系统", "begin": 1, "end": 2, "state": 2, "hasAttach": 1, "reward": {"type": [1], "id": [1003], "num": [9]}},
+		{"mid": 6, "type": 1, "title": "旧通知", "content": "已读", "from": "系统", "begin": 1, "end": 2, "state": 2, "hasAttach": 0},
+		{"mid": 1, "type": 1, "title": "开服礼包", "content": "粮草", "from": "系统", "begin": 1, "end": 2, "state": 1, "hasAttach": 1, "reward": {"type": [1], "id": [1003], "num": [50]}},
+		{"mid": 2, "type": 2, "title": "防守战报", "content": "战报", "from": "张三", "begin": 1, "end": 2, "state": 1, "hasAttach": 0, "reward": 77},
+		{"mid": 3, "type": 3, "title": "维护公告", "content": "维护", "from": "系统", "begin": 1, "end": 2, "state": 1, "hasAttach": 0}]},
+		"area.mailHandler.readMail": READ}}
+		""";
 
 	[Fact]
 	public void TakenAttachmentsLeaveTheListAndAnUnreadNoticeIsReadOnClosing()
 	{
-		string run = Play(MailList.Replace("READ", "{\"code\": 200}"),
+		string run = PlayInCity(MailList.Replace("READ", "{\"code\": 200}"),
 			"call CityUI ButtonMailOnClick", "frames 5", "screen", "call MailUI CheckUnreadMail",
 			"call MailItem OnClick", "call MailUI ConfirmButtonOnClick", "frames 2",
 			"call MailUI TabAnnounceOnClick", "screen", "call MailItem OnClick", "call MailUI CloseOnClick", "frames 60", "screen",
@@ -98,7 +80,7 @@ public class MailTaskRankingTests
 	[Fact]
 	public void ARefusedReadLeavesTheMailItsAttachmentAndTheUnreadCount()
 	{
-		string run = Play(MailList.Replace("READ", "{\"code\": 500}"),
+		string run = PlayInCity(MailList.Replace("READ", "{\"code\": 500}"),
 			"call CityUI ButtonMailOnClick", "frames 5",
 			"call MailItem#1 OnClick", "call MailUI ConfirmButtonOnClick", "frames 60", "screen",
 			"call MailUI get_UnreadCount");
@@ -112,12 +94,14 @@ public class MailTaskRankingTests
 	[Fact]
 	public void TakingAllAttachmentsReadsEachAttachmentMailInTurn()
 	{
-		string replies = @"{""requests"": {""area.mailHandler.getMailList"": {""code"": 200, ""mails"": [
-			{""mid"": 1, ""type"": 1, ""title"": ""粮草"", ""content"": """", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 1, ""reward"": {""type"": [1], ""id"": [1003], ""num"": [50]}},
-			{""mid"": 6, ""type"": 1, ""title"": ""通知"", ""content"": """", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 0},
-			{""mid"": 4, ""type"": 1, ""title"": ""木材"", ""content"": """", ""from"": ""系统"", ""begin"": 1, ""end"": 2, ""state"": 1, ""hasAttach"": 1, ""reward"": {""type"": [1], ""id"": [1004], ""num"": [30]}}]},
-			""area.mailHandler.readMail"": [{""code"": 200, ""reward"": {""type"": [1], ""id"": [1004], ""num"": [30]}}, {""code"": 200, ""reward"": {""type"": [1], ""id"": [1003], ""num"": [50]}}]}}";
-		string run = Play(replies,
+		string replies = """
+			{"requests": {"area.mailHandler.getMailList": {"code": 200, "mails": [
+			{"mid": 1, "type": 1, "title": "粮草", "content": "", "from": "系统", "begin": 1, "end": 2, "state": 1, "hasAttach": 1, "reward": {"type": [1], "id": [1003], "num": [50]}},
+			{"mid": 6, "type": 1, "title": "通知", "content": "", "from": "系统", "begin": 1, "end": 2, "state": 1, "hasAttach": 0},
+			{"mid": 4, "type": 1, "title": "木材", "content": "", "from": "系统", "begin": 1, "end": 2, "state": 1, "hasAttach": 1, "reward": {"type": [1], "id": [1004], "num": [30]}}]},
+			"area.mailHandler.readMail": [{"code": 200, "reward": {"type": [1], "id": [1004], "num": [30]}}, {"code": 200, "reward": {"type": [1], "id": [1003], "num": [50]}}]}}
+			""";
+		string run = PlayInCity(replies,
 			"call CityUI ButtonMailOnClick", "frames 5",
 			"call MailUI ButtonReadAllAttachmentMailOnClick", "frames 30", "screen");
 		string reads = After(run, "pomelo request area.mailHandler.readMail {\"mailid\":4}");
@@ -135,7 +119,7 @@ public class MailTaskRankingTests
 	[Fact]
 	public void TheTaskScreenShowsTheLoginTasksAndJumpsToTheTasksPage()
 	{
-		string run = Play(null,
+		string run = PlayInCity(null,
 			"call CityUI ButtonTaskOnClick", "frames 2", "screen", "call TaskActionButton get_TaskState",
 			"call TaskUI MinorTaskTabOnclick", "screen", "call TaskActionButton get_TaskState",
 			"call TaskUI MajorTaskTabOnclick", "call TaskUI OnTaskDetailButtonClick", "frames 5", "screen");
@@ -156,7 +140,7 @@ public class MailTaskRankingTests
 	[Fact]
 	public void GrainFromTheMailFinishesTheSubmitTaskWhichPaysItsReward()
 	{
-		string run = Play(null,
+		string run = PlayInCity(null,
 			"call CityUI ButtonMailOnClick", "frames 5", "call MailItem OnClick", "call MailUI ConfirmButtonOnClick", "frames 60",
 			"call MailUI CloseOnClick", "call TaskUI RemoveNotifiedTask 2 2", "call TaskUI AddNotifiedTaskId 2 2",
 			"call CityUI ButtonTaskOnClick", "call TaskUI MinorTaskTabOnclick", "frames 2", "screen",
@@ -177,7 +161,7 @@ public class MailTaskRankingTests
 	public void ATaskIsFinishedOnlyWhenItsTargetIsMetAndTheServerAgrees()
 	{
 		// at 200 of 250 grain the button sends nothing; at 250 it asks, and the server refuses
-		string run = Play("{\"requests\": {\"area.taskHandler.finishTask\": {\"code\": 500}}}",
+		string run = PlayInCity("""{"requests": {"area.taskHandler.finishTask": {"code": 500}}}""",
 			"call CityUI ButtonTaskOnClick", "call TaskUI MinorTaskTabOnclick", "call TaskUI OnTaskDetailButtonClick", "frames 2",
 			"call TaskUI BlackOnClick", "call CityUI ButtonMailOnClick", "frames 5", "call MailItem OnClick", "call MailUI ConfirmButtonOnClick", "frames 60",
 			"call MailUI CloseOnClick", "call CityUI ButtonTaskOnClick", "call TaskUI MinorTaskTabOnclick", "call TaskUI OnTaskDetailButtonClick", "frames 2", "screen");
@@ -193,7 +177,7 @@ public class MailTaskRankingTests
 	[Fact]
 	public void TheRankingScreenListsPlayersAndOpensAnotherPlayersInfo()
 	{
-		string run = Play(null,
+		string run = PlayInCity(null,
 			"call CityUI ButtonRankingOnClick", "frames 2", "screen",
 			"call RankingItem#1 OpenPlayerInfo", "frames 5", "screen",
 			"call PlayerInfoUI ButtonCloseOnClick", "frames 30", "call RankingUI BlackOnClick", "frames 2", "screen");
@@ -221,10 +205,12 @@ public class MailTaskRankingTests
 	[Fact]
 	public void TheFamilyRankingListsFamiliesAndOpensAFamilysInfo()
 	{
-		string replies = @"{""requests"": {""area.rankHandler.getRanking"": [
-			{""code"": 200, ""self"": {""rtype"": 2, ""rnow"": 2, ""rlast"": 3, ""rval"": 150}, ""top"": ""10002,1001,1,1,300,张三,3""},
-			{""code"": 200, ""self"": {""rtype"": 5, ""rnow"": 0, ""rlast"": 0, ""rval"": 0}, ""top"": ""501,1,1,1,900,桃园,2,1,""}]}}";
-		string run = Play(replies,
+		string replies = """
+			{"requests": {"area.rankHandler.getRanking": [
+			{"code": 200, "self": {"rtype": 2, "rnow": 2, "rlast": 3, "rval": 150}, "top": "10002,1001,1,1,300,张三,3"},
+			{"code": 200, "self": {"rtype": 5, "rnow": 0, "rlast": 0, "rval": 0}, "top": "501,1,1,1,900,桃园,2,1,"}]}}
+			""";
+		string run = PlayInCity(replies,
 			"call CityUI ButtonRankingOnClick", "frames 2", "call RankingUI ButtonFamilyOnClick", "frames 2", "screen",
 			"call RankingItem#1 OpenPlayerInfo", "frames 5", "screen");
 		string family = After(run, "pomelo request area.rankHandler.getRanking {\"type\":5}");
@@ -243,18 +229,20 @@ public class MailTaskRankingTests
 	[Fact]
 	public void EachRankingTypeIsAskedOnceARefusalIsAskedAgainAndMyEntryOpensMyInfo()
 	{
-		string replies = @"{""requests"": {""area.rankHandler.getRanking"": [{""code"": 500},
-			{""code"": 200, ""self"": {""rtype"": 3, ""rnow"": 1, ""rlast"": 1, ""rval"": 1}, ""top"": ""10001,1001,1,1,1,玩家一,1""},
-			{""code"": 500}],
-			""area.playerHandler.getPlayerInfo"": {""code"": 200, ""uid"": 10001, ""houseLevel"": 1, ""player"": {""nick"": ""玩家一"", ""cityLevel"": 1, ""headIcon"": 1001, ""cityNO"": 101, ""vip"": 0, ""subNum"": 0, ""teamid"": 0, ""teamName"": """"}, ""rank"": []}}}";
-		string run = Play(replies,
+		string replies = """
+			{"requests": {"area.rankHandler.getRanking": [{"code": 500},
+			{"code": 200, "self": {"rtype": 3, "rnow": 1, "rlast": 1, "rval": 1}, "top": "10001,1001,1,1,1,玩家一,1"},
+			{"code": 500}],
+			"area.playerHandler.getPlayerInfo": {"code": 200, "uid": 10001, "houseLevel": 1, "player": {"nick": "玩家一", "cityLevel": 1, "headIcon": 1001, "cityNO": 101, "vip": 0, "subNum": 0, "teamid": 0, "teamName": ""}, "rank": []}}}
+			""";
+		string run = PlayInCity(replies,
 			"call CityUI ButtonRankingOnClick", "frames 2", "screen",
 			"call RankingUI ButtonRankingHerosOnClick", "frames 2", "call RankingUI ButtonRankingBuildingOnClick", "frames 2",
 			"call RankingUI ButtonRankingHerosOnClick", "frames 2", "screen",
 			"call RankingItem OpenPlayerInfo", "frames 5", "screen");
 		string refused = After(run, "GetRankingDataCallback --------------- with code:500");
 		Assert.Contains("RankingUIScene/myRankingItem/rankingNotDemandLabel : \"统计中\"", refused);
-		Assert.DoesNotContain("RankingUIScene/grid/", refused.Substring(0, refused.IndexOf("type\":3")));
+		Assert.DoesNotContain("RankingUIScene/grid/", Before(refused, "type\":3"));
 		Assert.Equal(2, Count(run, "pomelo request area.rankHandler.getRanking {\"type\":2}"));
 		Assert.Equal(1, Count(run, "pomelo request area.rankHandler.getRanking {\"type\":3}"));
 		string mine = After(run, "pomelo request area.playerHandler.getPlayerInfo {\"uid\":10001}");
@@ -266,10 +254,12 @@ public class MailTaskRankingTests
 	[Fact]
 	public void AChatSpeakersShortInfoOpensFromTheWorldChat()
 	{
-		string replies = @"{""requests"": {""chat.chatHandler.getBlacklist"": {""code"": 200, ""data"": []},
-			""chat.chatHandler.getWorld"": {""code"": 200, ""data"": [{""uid"": 10002, ""nick"": ""张三"", ""words"": ""有人吗"", ""time"": 1700000000000, ""headIcon"": 1001, ""vip"": 1}]},
-			""chat.chatHandler.getPrivate"": {""code"": 200, ""data"": []}}}";
-		string run = Play(replies,
+		string replies = """
+			{"requests": {"chat.chatHandler.getBlacklist": {"code": 200, "data": []},
+			"chat.chatHandler.getWorld": {"code": 200, "data": [{"uid": 10002, "nick": "张三", "words": "有人吗", "time": 1700000000000, "headIcon": 1001, "vip": 1}]},
+			"chat.chatHandler.getPrivate": {"code": 200, "data": []}}}
+			""";
+		string run = PlayInCity(replies,
 			"call CityUI ButtonWorldChatOnClick", "frames 5", "call CommonChatItem HeadIconOnClick", "frames 5", "screen");
 		string info = After(run, "pomelo request area.playerHandler.getPlayerInfo {\"uid\":10002}");
 		Assert.Contains("UISystem/playerInfoDialog/playerNameLabel : \"张三\"", info);

@@ -1,42 +1,36 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using Xunit;
+using static Game;
 
 public class TutorialSoundTests
 {
-	// The login reply of start.json with the tutorial field the server keeps ("index;version;0", "" when not started).
-	static string Player(string tutorial, string moreRequests = "")
+	// The start's login with the tutorial step the server keeps ("index;version;0", "" when not started).
+	static string Player(string tutorial, string routes = "")
 	{
-		string dir = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(dir, "stubs")))
-			dir = Path.GetDirectoryName(dir);
-		JsonNode entry = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "stubs", "Pomelo", "start.json")))["requests"]["connector.entryHandler.entry"];
-		entry["tutorial"]["content"] = tutorial;
-		return "{\"requests\": {\"connector.entryHandler.entry\": " + entry.ToJsonString() + moreRequests + "}}";
-	}
-
-	static string[] Lines(params object[] parts)
-	{
-		return parts.SelectMany(p => p is string s ? new[] { s } : (string[])p).ToArray();
+		return Replies(login => login["tutorial"]["content"] = tutorial, routes);
 	}
 
 	// The sound system's players, in its order: 0 battle lose, 1 battle, 2 battle win, 3 main, 4 prebattle,
 	// 5 attack city war, 6 login; then the channels of the batch players (7: the first UI sound).
 	static string[] Sound(int i, string what) { return new[] { "call BaseSoundPlayer#" + i + " get_Clip", "call BaseSoundPlayer#" + i + " get_" + what }; }
 
+	// The values the calls returned, as the launcher prints them ("= value").
+	static string[] Said(string run)
+	{
+		return run.Split('\n').Where(l => l.StartsWith("= ")).ToArray();
+	}
+
 	const string Saved = "pomelo request area.playerHandler.updateTutorial {\"content\":\"";
 
 	[Fact]
 	public void ANewPlayerIsGuidedStepByStepAndEachStepIsSaved()
 	{
-		string run = Game.Play(Player(""), Lines(Game.IntoCity, Sound(6, "IsPlaying"), Sound(4, "IsPlaying"),
+		string run = PlayInCity(Player(""), Sound(6, "IsPlaying"), Sound(4, "IsPlaying"),
 			"call TutorialIndicator get_name",
 			"call TutorialUI ButtonNextOnClick", "frames 2", "call TutorialUI ButtonNextOnClick", "frames 2", "call TutorialUI ButtonNextOnClick", "frames 2",
 			"call TutorialIndicator get_name",
 			"call MainUI ButtonBuildingOnClick", "frames 5",
-			"call TutorialIndicator get_name", "call TutorialIndicator#1 get_name", "screen"));
+			"call TutorialIndicator get_name", "call TutorialIndicator#1 get_name", "screen");
 		Assert.Contains("Tutorial Index Change : 0", run);
 		Assert.DoesNotContain("欢迎回来", run);
 		// the tutorial's city plays the prebattle music, and the login's is over
@@ -55,11 +49,11 @@ public class TutorialSoundTests
 	[Fact]
 	public void TheLastStepEndsTheTutorialOnce()
 	{
-		string run = Game.Play(Player("83;2;0"), Lines(Game.IntoCity,
+		string run = PlayInCity(Player("83;2;0"),
 			"call CityUI CityComponentHomeTownOnClick", "frames 5", "screen",
-			"call CityDetailUI CloseButtonOnClick", "frames 5", "call CityUI CityComponentHomeTownOnClick", "frames 5"));
+			"call CityDetailUI CloseButtonOnClick", "frames 5", "call CityUI CityComponentHomeTownOnClick", "frames 5");
 		Assert.Contains("Tutorial Index Init : 83", run);
-		Assert.Single(run.Split('\n'), l => l.StartsWith(Saved));
+		Assert.Equal(1, Count(run, "\n" + Saved));
 		Assert.Contains(Saved + "84;2;0\"}", run);
 		Assert.Contains("Tutorial Index Change : 84", run);
 		Assert.Contains("CityDetailUIScene/cityNameLabel : \"玩家一村\"", run);
@@ -71,7 +65,7 @@ public class TutorialSoundTests
 	[InlineData("20;2;0", 13)]  // left during the first battle's preparations: back to entering it
 	public void AReturningPlayerResumesWhereTheSavedStepLeadsTo(string saved, int index)
 	{
-		string run = Game.Play(Player(saved), Lines(Game.IntoCity, "screen"));
+		string run = PlayInCity(Player(saved), "screen");
 		Assert.Contains("Tutorial Index Init : " + index + "\n", run);
 		Assert.Equal(index == 84, run.Contains("欢迎回来，主公！"));
 	}
@@ -79,10 +73,10 @@ public class TutorialSoundTests
 	[Fact]
 	public void OnlyTheIndicatedButtonGoesOnAndARefusedSaveDoesNotHoldThePlayerBack()
 	{
-		string run = Game.Play(Player("3;2;0", ", \"area.playerHandler.updateTutorial\": {\"code\": 500}"), Lines(Game.IntoCity,
+		string run = PlayInCity(Player("3;2;0", "\"area.playerHandler.updateTutorial\": {\"code\": 500}"),
 			"call MainUI ButtonPopulationOnClick", "frames 5",
-			"call MainUI ButtonBuildingOnClick", "frames 5", "call TutorialIndicator get_name"));
-		Assert.Single(run.Split('\n'), l => l.StartsWith(Saved));
+			"call MainUI ButtonBuildingOnClick", "frames 5", "call TutorialIndicator get_name");
+		Assert.Equal(1, Count(run, "\n" + Saved));
 		Assert.Contains(Saved + "4;2;0\"}\nUpdateTutorialDataFinish --------------- {\"code\":500}", run);
 		Assert.Contains("= 4.IndicatorItem", run);
 	}
@@ -90,11 +84,11 @@ public class TutorialSoundTests
 	[Fact]
 	public void TheMusicFollowsTheScreensAndButtonsSound()
 	{
-		string run = Game.Play(null, Lines("frames 300", Sound(6, "IsPlaying"),
+		string run = Play(null, "frames 300", Sound(6, "IsPlaying"),
 			"call InitialUI ButtonStartGameOnClick", "frames 100", Sound(6, "IsPlaying"), Sound(3, "IsPlaying"),
 			"call MainUI ButtonExpandOnClick", Sound(7, "IsPlaying"),
-			"call MainUI ButtonArmyOnClick", "frames 40", Sound(4, "IsPlaying"), Sound(3, "IsPlaying")));
-		string[] said = run.Split('\n').Where(l => l.StartsWith("= ")).ToArray();
+			"call MainUI ButtonArmyOnClick", "frames 40", Sound(4, "IsPlaying"), Sound(3, "IsPlaying"));
+		string[] said = Said(run);
 		Assert.Equal(new[] { "= bgm_login (AudioClip)", "= True", "= bgm_login (AudioClip)", "= False" }, said.Take(4));
 		Assert.Matches("^= bgm_main2? \\(AudioClip\\)$", said[4]);
 		Assert.Equal(new[] { "= True", "= sfx_button_press (AudioClip)", "= True", "= bgm_prebattle (AudioClip)", "= True" }, said.Skip(5).Take(5));
@@ -105,12 +99,12 @@ public class TutorialSoundTests
 	public void TheSettingsMuteTheMusicAndTheSoundsApart()
 	{
 		string[] settings = { "call CityUI ButtonMyInfoOnClick", "frames 10", "call PlayerInfoUI ButtonSettingOnClick", "frames 5" };
-		string run = Game.Play(null, Lines(Game.IntoCity, settings,
+		string run = PlayInCity(null, settings,
 			"call SettingContent ButtonMusicOnClick", "frames 5", "call SoundSystem get_MusicMute", Sound(3, "OutputVolume"), Sound(7, "Mute"),
 			"call SettingContent ButtonSoundOnClick", "call SoundSystem get_SoundMute", Sound(7, "Mute"),
-			"call SettingContent ButtonMusicOnClick", "frames 5", "call SoundSystem get_MusicMute", "call BaseSoundPlayer#3 get_Mute"));
+			"call SettingContent ButtonMusicOnClick", "frames 5", "call SoundSystem get_MusicMute", "call BaseSoundPlayer#3 get_Mute");
 		Assert.Contains("pomelo request area.playerHandler.getPlayerInfo {\"uid\":10001}", run);
-		string[] said = run.Split('\n').Where(l => l.StartsWith("= ")).ToArray();
+		string[] said = Said(run);
 		Assert.Equal("= True", said[0]);
 		Assert.Matches("^= bgm_main2? \\(AudioClip\\)$", said[1]);
 		Assert.Equal(new[] { "= 0", "= sfx_button_press (AudioClip)", "= False" }, said.Skip(2).Take(3));
@@ -120,14 +114,14 @@ public class TutorialSoundTests
 	[Fact]
 	public void ADevicePauseSilencesAllAndItsEndBringsBackThePlayersChoice()
 	{
-		string run = Game.Play(null, Lines(Game.IntoCity,
+		string run = PlayInCity(null,
 			"call CityUI ButtonMyInfoOnClick", "frames 10", "call PlayerInfoUI ButtonSettingOnClick", "frames 5",
 			"call SettingContent ButtonMusicOnClick", "frames 5",
 			"call SoundSystem OnSoundPause device", "call SoundSystem get_MusicMute", "call SoundSystem get_SoundMute",
 			// sounds starting while the others play get channels of their own, silent as the others
 			"call MainUI ButtonExpandOnClick", "call MainUI ButtonExpandOnClick", "call MainUI ButtonExpandOnClick", "call BaseSoundPlayer#9 get_Mute",
-			"call SoundSystem OnSoundResume device", "call SoundSystem get_MusicMute", "call SoundSystem get_SoundMute", "call BaseSoundPlayer#9 get_Mute"));
-		string[] said = run.Split('\n').Where(l => l.StartsWith("= ")).ToArray();
+			"call SoundSystem OnSoundResume device", "call SoundSystem get_MusicMute", "call SoundSystem get_SoundMute", "call BaseSoundPlayer#9 get_Mute");
+		string[] said = Said(run);
 		Assert.Equal(new[] { "= True", "= True", "= True", "= True", "= False", "= False" }, said);
 	}
 }
