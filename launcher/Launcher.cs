@@ -2,7 +2,8 @@
 // from standard input, one a line:
 //   frames N                      run N frames
 //   call Type[#i] Method [arg…]   call the handler of the (i-th) live component of that type, as NGUI
-//                                 would from the prefab's wiring (#-1: the newest); an argument may name a component too
+//                                 would from the prefab's wiring (#-1: the newest; Type.field: the component it
+//                                 holds in that field); an argument may name a component too
 //                                 (or, for a GameObject parameter, the object holding it); Type{field=value,…}
 //                                 is the sender a prefab's button hands over: an object holding that component
 //                                 with the prefab's values (a gate button's Tag{intValue=2})
@@ -17,9 +18,11 @@ using UnityEngine;
 
 static class Launcher
 {
-	// The screens that UISystem holds in the first scene; the others come with their own scenes.
-	static readonly Type[] FirstSceneScreens = { typeof(FamilyUI), typeof(WorldMapUI), typeof(NoticeUI), typeof(InputNameUI), typeof(InputFamilyIconStringUI),
-		typeof(RewardDialog), typeof(RewardHeroSoulDialog), typeof(HeroDescDialog), typeof(ProvicyDialog) };
+	// The screens that UISystem holds in the first scene; the others come with their own scenes. Of these,
+	// the ones that register themselves in their Start sit under UISystem without its reference until then.
+	static readonly Type[] SelfRegistering = { typeof(FamilyUI), typeof(WorldMapUI), typeof(NoticeUI) };
+	static readonly Type[] FirstSceneScreens = SelfRegistering.Concat(new[] { typeof(InputNameUI), typeof(InputFamilyIconStringUI),
+		typeof(RewardDialog), typeof(RewardHeroSoulDialog), typeof(HeroDescDialog), typeof(ProvicyDialog) }).ToArray();
 
 	static void Main()
 	{
@@ -28,7 +31,9 @@ static class Launcher
 		foreach (Type manager in new[] { typeof(GameSystem), typeof(SoundSystem), typeof(NetworkWaitingMask), typeof(VFXManager), typeof(ParticleSimpleManager), typeof(CellPhoneOutLog) })
 			SceneLoader.Create(manager, manager.Name, false);
 		GameObject ui = SceneLoader.Create(typeof(UISystem), "UISystem", false, field => typeof(BaseUI).IsAssignableFrom(field.FieldType)
-			&& !typeof(FixedDialog).IsAssignableFrom(field.FieldType) && !FirstSceneScreens.Contains(field.FieldType));
+			&& !typeof(FixedDialog).IsAssignableFrom(field.FieldType) && !FirstSceneScreens.Except(SelfRegistering).Contains(field.FieldType));
+		foreach (Type screen in SelfRegistering)
+			SceneLoader.Create(screen, char.ToLower(screen.Name[0]) + screen.Name.Substring(1), false).transform.parent = ui.transform;
 		// the first scene holds its screens' pages hidden until they are shown
 		foreach (BaseUI screen in ui.GetComponentsInChildren<BaseUI>(true).Where(s => FirstSceneScreens.Contains(s.GetType())))
 			screen.pageGameObject.SetActive(false);
@@ -76,10 +81,20 @@ static class Launcher
 		return Directory.GetCurrentDirectory();
 	}
 
+	// Type[#i] names a live component; Type[#i].field[.field…] the component that one holds in that field.
 	static Component Find(string spec)
 	{
 		if (spec.EndsWith("}"))
 			return Sender(spec);
+		string[] path = spec.Split('.');
+		Component found = Live(path[0]);
+		foreach (string field in path.Skip(1))
+			found = (Component)found.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(found);
+		return found;
+	}
+
+	static Component Live(string spec)
+	{
 		string[] parts = spec.Split('#');
 		List<Component> found = EngineLoop.SceneObjects().Where(g => g.activeInHierarchy)
 			.SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Name == parts[0]).ToList();

@@ -71,7 +71,7 @@ public class FamilyChatTests
 			  "member": [{"uid": 10001, "nick": "玩家一", "role": 3, "cityLevel": 2, "headIcon": 1001, "loginTime": 0}], "chat": []}
 			"""),
 			Step("create", OpenFamily, "frames 5", "call FamilyUI ButtonCreateFamilyOnClick"),
-			Step("created", "call UIInput#5 set_value 蜀汉", "call FamilyUI ButtonConfirmCreateFamilyOnClick", "frames 5"));
+			Step("created", "call FamilyUI.familyNameInput set_value 蜀汉", "call FamilyUI ButtonConfirmCreateFamilyOnClick", "frames 5"));
 		Assert.Contains(Family + "createFamilyTipLabel : \"x500\"", Section(run, "create"));
 		string created = Section(run, "created");
 		Assert.Contains("pomelo request area.familyHandler.create {\"icon\":0,\"name\":\"蜀汉\"}", created);
@@ -256,7 +256,7 @@ public class FamilyChatTests
 		string run = PlayInCity(Replies(InFamily, "\"area.familyHandler.getInfo\": [" + old + ", " + old + ", " + newer + "]",
 			"""[{"route": "onFamilyChat", "after": "area.familyHandler.speak", "body": {}}]"""),
 			Step("open", OpenFamily, "frames 5"),
-			Step("say", "call UIInput#0 set_value 我来了", "call FamilyUI ButtonSendChatMessageOnClick", "frames 5"));
+			Step("say", "call FamilyUI.chatInput set_value 我来了", "call FamilyUI ButtonSendChatMessageOnClick", "frames 5"));
 		Assert.Contains(table + "1700000050000-d/root/CommonChatItem(Clone)/wordsLabel : \"欢迎新成员\"", Section(run, "open"));
 		Assert.DoesNotContain("明天一起攻城", Section(run, "open"));
 		string said = Section(run, "say");
@@ -337,7 +337,7 @@ public class FamilyChatTests
 
 		string run = PlayInCity(Replies(Level2),
 			Step("join", OpenFamily, "frames 5", "call UIEventTrigger#-1 OnClick", "call FamilyUI ButtonJoinFamilyOnClick", "frames 3"),
-			Step("create", "call FamilyUI ButtonCreateFamilyOnClick", "call UIInput#5 set_value 蜀汉", "call FamilyUI ButtonConfirmCreateFamilyOnClick", "frames 3"));
+			Step("create", "call FamilyUI ButtonCreateFamilyOnClick", "call FamilyUI.familyNameInput set_value 蜀汉", "call FamilyUI ButtonConfirmCreateFamilyOnClick", "frames 3"));
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"城池等级不足，无法加入该家族\"", Section(run, "join"));
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"元宝不足\"", Section(run, "create"));
 		Assert.DoesNotContain("area.familyHandler.join", run);
@@ -364,7 +364,7 @@ public class FamilyChatTests
 		const string table = Chat + "chatScrollView/chatTable/";
 		string run = PlayInCity(null,
 			Step("open", "call CityUI ButtonWorldChatOnClick", "frames 10"),
-			Step("send", "call UIInput#11 set_value 大家好", "call WorldChatUI ButtonSendOnClick", "frames 20"),
+			Step("send", "call WorldChatUI.wordsInput set_value 大家好", "call WorldChatUI ButtonSendOnClick", "frames 20"),
 			Step("close", "call WorldChatUI ButtonCloseOnClick", "frames 5"));
 		string open = Section(run, "open");
 		Assert.Contains("pomelo request chat.chatHandler.getBlacklist {}", open);
@@ -387,7 +387,7 @@ public class FamilyChatTests
 	{
 		string run = PlayInCity(Replies(routes: ZhangFei),
 			Step("player", "call CityUI ButtonWorldChatOnClick", "frames 10", "call CommonChatItem#-1 HeadIconOnClick", "frames 5"),
-			Step("send", "call SimplePlayerInfoDialog ButtonChatToHimOnClick", "call UIInput#12 set_value 你好", "call WorldChatUI ButtonSendToTargetOnClick", "frames 5"));
+			Step("send", "call SimplePlayerInfoDialog ButtonChatToHimOnClick", "call WorldChatUI.privateChatInput set_value 你好", "call WorldChatUI ButtonSendToTargetOnClick", "frames 5"));
 		string player = Section(run, "player");
 		Assert.Contains("pomelo request area.playerHandler.getPlayerInfo {\"uid\":10004}", player);
 		Assert.Contains("UISystem/playerInfoDialog/playerNameLabel : \"张飞\"", player);
@@ -430,8 +430,8 @@ public class FamilyChatTests
 	{
 		string run = PlayInCity(null,
 			Step("empty", "call CityUI ButtonWorldChatOnClick", "frames 10", "call WorldChatUI ButtonSendOnClick"),
-			Step("long", "call UIInput#11 set_value " + new string('话', 101), "call WorldChatUI ButtonSendOnClick"),
-			Step("nobody", "call WorldChatUI ButtonPrivateChatOnClick", "call UIInput#12 set_value 你好", "call WorldChatUI ButtonSendToTargetOnClick"));
+			Step("long", "call WorldChatUI.wordsInput set_value " + new string('话', 101), "call WorldChatUI ButtonSendOnClick"),
+			Step("nobody", "call WorldChatUI ButtonPrivateChatOnClick", "call WorldChatUI.privateChatInput set_value 你好", "call WorldChatUI ButtonSendToTargetOnClick"));
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"请输入聊天内容\"", Section(run, "empty"));
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"聊天内容不能超过100字\"", Section(run, "long"));
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"未选择私聊对象\"", Section(run, "nobody"));
