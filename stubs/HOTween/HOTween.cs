@@ -47,7 +47,6 @@ namespace Holoville.HOTween
 
 	public enum LoopType
 	{
-		Restart,
 		Yoyo,
 	}
 

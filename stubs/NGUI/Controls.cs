@@ -4,59 +4,28 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
-// A call to make later: a C# delegate, or a method of a MonoBehaviour called by name.
+// A call to make later: a C# delegate.
 public class EventDelegate
 {
 	public delegate void Callback();
 
 	readonly Callback callback;
-	readonly MonoBehaviour target;
-	readonly string methodName;
 
 	public bool oneShot;
 
 	public EventDelegate(Callback call) { callback = call; }
 
-	public EventDelegate(MonoBehaviour target, string methodName)
-	{
-		this.target = target;
-		this.methodName = methodName;
-	}
-
 	bool Calls(Callback call) { return callback != null && callback.Equals(call); }
 
-	// Runs the call; false when there is nothing to call (no delegate, a destroyed target, no such method).
+	// Runs the call; false when there is nothing to call.
 	public bool Execute()
 	{
-		if (callback != null)
-		{
-			callback();
-			return true;
-		}
-		if (target == null || string.IsNullOrEmpty(methodName))
+		if (callback == null)
 			return false;
-		MethodInfo method = null;
-		for (Type t = target.GetType(); t != null && method == null; t = t.BaseType)
-			method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-				.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == 0);
-		if (method == null)
-		{
-			Debug.LogError("EventDelegate: " + target.GetType().Name + " has no method " + methodName + "()");
-			return false;
-		}
-		try
-		{
-			method.Invoke(target, null);
-		}
-		catch (TargetInvocationException e)
-		{
-			ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-		}
+		callback();
 		return true;
 	}
 
@@ -155,8 +124,6 @@ public class UIProgressBar : MonoBehaviour
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField] float valueField = 1f;
-	// The bar's background widget, which its prefab holds as its first widget.
-	[SerializeField] UIWidget backgroundWidget;
 
 	public float value
 	{

@@ -29,13 +29,8 @@ public class UIWidget : UIRect
 	{
 		TopLeft,
 		Top,
-		TopRight,
-		Left,
-		Center,
-		Right,
-		BottomLeft,
+		BottomLeft = 6,
 		Bottom,
-		BottomRight,
 	}
 
 	[SerializeField] Color colorValue = Color.white;

@@ -49,11 +49,6 @@ namespace Pomelo.DotNetClient
 				handshakeCallback(reply);
 		}
 
-		public void request(string route, Action<JsonObject> action)
-		{
-			request(route, new JsonObject(), action);
-		}
-
 		public void request(string route, JsonObject msg, Action<JsonObject> action)
 		{
 			Console.WriteLine("pomelo request " + route + " " + Text(msg));
@@ -62,11 +57,6 @@ namespace Pomelo.DotNetClient
 			if (action != null)
 				action(reply);
 			DeliverPushes();
-		}
-
-		public void notify(string route, JsonObject msg)
-		{
-			Console.WriteLine("pomelo notify " + route + " " + Text(msg));
 		}
 
 		public void on(string eventName, Action<JsonObject> action)

@@ -13,9 +13,6 @@ namespace UnityEngine
 {
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-
-		public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
 	}
 
 	public class TextAsset : Object
@@ -23,8 +20,6 @@ namespace UnityEngine
 		internal byte[] data;
 
 		public string text { get { return System.Text.Encoding.UTF8.GetString(data); } }
-
-		public byte[] bytes { get { return data; } }
 	}
 
 	public class Texture : Object
@@ -42,21 +37,16 @@ namespace UnityEngine
 			this.height = height;
 		}
 
-		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
-
 		public byte[] EncodeToPNG() { return new byte[0]; }
 	}
 
 	public enum FilterMode
 	{
-		Point = 0,
 		Bilinear = 1,
-		Trilinear = 2,
 	}
 
 	public class Shader : Object
 	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
 	public class Material : Object
@@ -191,8 +181,6 @@ namespace UnityEngine
 			return asset;
 		}
 
-		public bool Contains(string name) { return assets.ContainsKey(name); }
-
 		public void Unload(bool unloadAllLoadedObjects) { }
 
 		static IEnumerable<Type> Types(Assembly a)
@@ -226,8 +214,6 @@ namespace UnityEngine
 		public string error { get; private set; }
 
 		public bool isDone { get { return true; } }
-
-		public float progress { get { return 1f; } }
 
 		public byte[] bytes { get { return data; } }
 

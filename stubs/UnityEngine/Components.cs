@@ -58,7 +58,6 @@ namespace UnityEngine
 	public enum ParticleSystemSimulationSpace
 	{
 		Local = 0,
-		World = 1,
 	}
 
 	// Remembers the clip it plays; the clips themselves are art that is not here.
@@ -98,7 +97,6 @@ namespace UnityEngine
 
 	public enum RenderTextureFormat
 	{
-		ARGB32 = 0,
 	}
 
 	public class RenderTexture : Texture

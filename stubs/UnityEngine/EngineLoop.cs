@@ -163,7 +163,7 @@ namespace UnityEngine
 				toDestroy.Add(o);
 		}
 
-		internal static void DestroyLater(Object o, float delay) { timers.Add(new Timer { at = Time.time + delay, destroy = o, repeat = -1 }); }
+		internal static void DestroyLater(Object o, float delay) { timers.Add(new Timer { at = Time.time + delay, destroy = o }); }
 
 		internal static void DestroyNow(Object o)
 		{
@@ -219,11 +219,11 @@ namespace UnityEngine
 			timers.RemoveAll(t => t.owner == b);
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName = null)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null)
 				return null;
-			var c = new Coroutine(owner, routine, methodName);
+			var c = new Coroutine(owner, routine);
 			if (!owner.gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
@@ -241,35 +241,21 @@ namespace UnityEngine
 				c.done = true;
 		}
 
-		internal static void Invoke(MonoBehaviour owner, string methodName, float time, float repeat)
+		internal static void Invoke(MonoBehaviour owner, string methodName, float time)
 		{
-			timers.Add(new Timer { at = Time.time + time, owner = owner, methodName = methodName, repeat = repeat });
-		}
-
-		internal static void CancelInvoke(MonoBehaviour owner, string methodName)
-		{
-			timers.RemoveAll(t => t.owner == owner && (methodName == null || t.methodName == methodName));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-		{
-			return timers.Any(t => t.owner == owner && t.methodName == methodName);
+			timers.Add(new Timer { at = Time.time + time, owner = owner, methodName = methodName });
 		}
 
 		class Timer
 		{
 			public float at;
-			public float repeat;
 			public MonoBehaviour owner;
 			public string methodName;
 			public Object destroy;
 
 			public void Fire()
 			{
-				if (repeat > 0)
-					at += repeat;
-				else
-					timers.Remove(this);
+				timers.Remove(this);
 				if (destroy != null)
 					DestroyNow(destroy);
 				else if (!owner.destroyed && owner.gameObject.activeInHierarchy)
@@ -285,21 +271,17 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour owner;
-		internal readonly string methodName;
 		internal bool done;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		object waitingFor;
 		int yieldedFrame;
 		float resumeAt;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			this.owner = owner;
-			this.methodName = methodName;
 			stack.Push(routine);
 		}
-
-		internal bool Runs(IEnumerator routine) { return stack.Contains(routine); }
 
 		internal bool Ready()
 		{
@@ -314,8 +296,6 @@ namespace UnityEngine
 				return ((WWW)waitingFor).isDone;
 			if (waitingFor is Coroutine)
 				return ((Coroutine)waitingFor).done;
-			if (waitingFor is AsyncOperation)
-				return ((AsyncOperation)waitingFor).isDone;
 			return EngineLoop.FrameCount > yieldedFrame;
 		}
 
@@ -362,15 +342,5 @@ namespace UnityEngine
 		internal readonly float seconds;
 
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
-	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction
-	{
-	}
-
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
 	}
 }

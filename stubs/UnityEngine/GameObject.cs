@@ -60,20 +60,12 @@ namespace UnityEngine
 
 		internal bool InScene { get { return !destroyed && !IsAsset; } }
 
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
-
 		public void SetActive(bool value)
 		{
 			if (activeSelfField == value)
 				return;
 			EngineLoop.ChangeActivation(this, () => activeSelfField = value);
 		}
-
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
@@ -105,10 +97,6 @@ namespace UnityEngine
 			return SceneLoader.AddPart(this, type);
 		}
 
-		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
-
-		public Component[] GetComponents(Type type) { return components.Where(type.IsInstanceOfType).ToArray(); }
-
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
 
 		public Component GetComponentInChildren(Type type)
@@ -117,8 +105,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponentInChildren<T>() { return (T)(object)(GetComponentInChildren(typeof(T)) ?? StandInPart(typeof(T))); }
-
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
@@ -156,12 +142,6 @@ namespace UnityEngine
 					yield return g;
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
@@ -171,48 +151,14 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		public void BroadcastMessage(string methodName, object parameter)
 		{
 			bool received = false;
 			foreach (GameObject g in Hierarchy(false).ToList())
 				foreach (Component c in g.components.ToList())
 					received |= Messages.Send(c, methodName, parameter);
-			if (!received && options == SendMessageOptions.RequireReceiver)
+			if (!received)
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		// A name, or a path of names from a root ("UI Root/Camera/Panel"); only active objects.
-		public static GameObject Find(string name)
-		{
-			string[] parts = name.Trim('/').Split('/');
-			foreach (GameObject go in EngineLoop.SceneObjects())
-			{
-				if (!go.activeInHierarchy || go.name != parts[parts.Length - 1])
-					continue;
-				Transform t = go.transform;
-				bool match = true;
-				for (int i = parts.Length - 2; i >= 0 && match; i--)
-				{
-					t = t.parent;
-					match = t != null && t.name == parts[i];
-				}
-				if (match && (!name.StartsWith("/") || t.parent == null))
-					return go;
-			}
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return EngineLoop.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 		}
 
 		internal override void OnDestroyObject()

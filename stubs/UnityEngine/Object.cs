@@ -19,8 +19,6 @@ namespace UnityEngine
 		public virtual string name { get { return nameField; } set { nameField = value; } }
 		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return instanceId; }
-
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
@@ -42,18 +40,6 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original); }
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object copy = Cloner.Clone(original);
-			Transform t = Cloner.TransformOf(copy);
-			if (t != null)
-			{
-				t.position = position;
-				t.rotation = rotation;
-			}
-			return copy;
-		}
-
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
@@ -70,11 +56,7 @@ namespace UnityEngine
 
 		public static void DestroyImmediate(Object obj) { EngineLoop.DestroyNow(obj); }
 
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { EngineLoop.DestroyNow(obj); }
-
 		public static void DestroyObject(Object obj) { Destroy(obj); }
-
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 
 		public static void DontDestroyOnLoad(Object target) { }
 
@@ -103,11 +85,6 @@ namespace UnityEngine
 
 	public enum HideFlags
 	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSave = 4,
-		NotEditable = 8,
 		HideAndDontSave = 13,
 	}
 

@@ -8,10 +8,6 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
 		IPhonePlayer = 8,
 		Android = 11,
 		LinuxPlayer = 13,
@@ -83,15 +79,9 @@ namespace UnityEngine
 	{
 		public static void Log(object message) { Write(LogType.Log, message); }
 
-		public static void Log(object message, Object context) { Write(LogType.Log, message); }
-
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-
 		public static void LogError(object message) { Write(LogType.Error, message); }
-
-		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
 
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
 
@@ -111,7 +101,6 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
 		public static float timeScale { get; set; } = 1f;
-		public static int frameCount { get { return EngineLoop.FrameCount; } }
 
 		internal static void Advance(float step)
 		{
@@ -149,7 +138,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
 		Tab = 9,
 		Return = 13,
 		Escape = 27,

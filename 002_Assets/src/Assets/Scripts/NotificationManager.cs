@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 // Local notifications: the reminders the game leaves with the device when it goes to the background or
@@ -11,13 +10,6 @@ public static class NotificationManager
 	{
 		public string text;
 		public DateTime fireDate;
-	}
-
-	private static List<LocalNotification> scheduled = new List<LocalNotification>();
-
-	public static IList<LocalNotification> Scheduled
-	{
-		get { return scheduled.AsReadOnly(); }
 	}
 
 	public static void StartNotification()
@@ -47,7 +39,6 @@ public static class NotificationManager
 
 	public static void CleanNotification()
 	{
-		scheduled.Clear();
 		DeviceCancelAll();
 	}
 
@@ -56,7 +47,6 @@ public static class NotificationManager
 		LocalNotification notification = new LocalNotification();
 		notification.text = text;
 		notification.fireDate = fireDate;
-		scheduled.Add(notification);
 		DeviceSchedule(notification);
 	}
 

@@ -1,13 +1,10 @@
 using UnityEngine;
 
 // Stand-in for the App Store in-app purchase (iOS payment). The store is not reached from here: no
-// products come back and every purchase answers unpaid. Only a test may make purchases pay, by setting
-// PurchasesPayForTest; no game code, setting or date sets it.
+// products come back and every purchase answers unpaid.
 public class IAPManager
 {
     private static IAPManager instance;
-
-    public static bool PurchasesPayForTest;
 
     public static IAPManager GetInstance()
     {
@@ -26,8 +23,7 @@ public class IAPManager
     // Whether the purchase was paid.
     public bool StartPurchase(NewRechargeData rechargeData)
     {
-        bool paid = PurchasesPayForTest;
-        Debug.Log(string.Format("IAPManager.StartPurchase : {0} ({1}) {2}", rechargeData.ID, rechargeData.Price, paid ? "paid" : "unpaid"));
-        return paid;
+        Debug.Log(string.Format("IAPManager.StartPurchase : {0} ({1}) unpaid", rechargeData.ID, rechargeData.Price));
+        return false;
     }
 }

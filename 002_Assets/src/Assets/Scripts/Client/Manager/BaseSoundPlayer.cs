@@ -22,11 +22,6 @@ public class BaseSoundPlayer : MonoBehaviour
         get { return clip; }
     }
 
-    public bool Loop
-    {
-        get { return loop; }
-    }
-
     public bool IsPlaying
     {
         get { return isPlaying; }

@@ -11,13 +11,11 @@ public class Task
     public int taskId;
     public TaskData taskData;
 
-    private int state;
     private BaseTaskWatcher mTaskWatcher;
 
     public Task(int pTaskId, int pState)
     {
         taskId = pTaskId;
-        state = pState;
         taskData = DataManager.GetTaskData(taskId);
         mTaskWatcher = TaskWatcherCreator.CreateTaskWatcher(taskData.TargetType, taskData.TargetID, taskData.TargetValue, OnTaskProcessChanged);
 
