@@ -137,7 +137,7 @@ public class ArmyHeroTests
 			"call ArmyAcademyResearchItem ResearchOnClick", "call ArmyAcademyUI ButtonInstantFinishOnClick");
 
 		Assert.Contains("nameLabel : \"学习兵法：铁壁\"", run);
-		Assert.Contains("conditionLabel : \"需要兵学院2级\"", run);
+		Assert.Contains("conditionLabel : \"需要军学院2级\"", run);
 		Assert.DoesNotContain("\"type\":2", run);
 		Assert.Contains("pomelo request area.armyHandler.startResearch {\"sid\":1,\"type\":1,\"value\":1}", run);
 		Assert.Contains("commonDlg/contentLabel : \"元宝不足\"", Section(run, "last"));
@@ -248,7 +248,7 @@ public class ArmyHeroTests
 		string atLimit = Play(Replies(login => { login["heros"][0]["herolv"] = 30; login["heros"][0]["sForce"] = 2; }),
 			"call CityUI ButtonHeroTrainOnclick", "call HelpTipOnceDialog CloseButtonOnClick",
 			"call HeroTrainingUI HeroImageOnClick", ChooseFirstHero, "call HeroTrainingUI ButtonUpgradeOnClick");
-		Assert.Contains("HeroTrainingUIScene/warningForceLabel : \"君主殿等级不足\"", Section(atLimit, "last"));
+		Assert.Contains("HeroTrainingUIScene/warningForceLabel : \"演武场等级不足\"", Section(atLimit, "last"));
 		Assert.DoesNotContain("pomelo request area.heroHandler.train", atLimit);
 	}
 

@@ -115,6 +115,23 @@ public class BattleMapTests
 	}
 
 	[Fact]
+	public void TheProtectionsTellTheTimeTheyHaveLeft()
+	{
+		long outPkTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + (3 * 60 + 10) * 60000;
+		string run = PlayInCity(Replies(login => login["player"]["outPkTime"] = outPkTime),
+			Step("protected", "call CityContent ButtonProtectedOnClick", "frames 5"),
+			Step("newcomer", "call CityContent ButtonNewBProtectedOnClick", "frames 5"));
+
+		string shown = Section(run, "protected");
+		Assert.Contains("UISystem/protectDialog/titleLabel : \"保护期\"", shown);
+		Assert.Contains("UISystem/protectDialog/contentLabel : \"保护期剩余3小时", shown);
+		// the start's player registered at the server's time: a newcomer is protected for three days
+		string newcomer = Section(run, "newcomer");
+		Assert.Contains("UISystem/newbProtectDialog/titleLabel : \"新手保护\"", newcomer);
+		Assert.Contains("UISystem/newbProtectDialog/contentLabel : \"新手保护剩余71小时", newcomer);
+	}
+
+	[Fact]
 	public void TheArenaListsRivalsAndAWinOpensTheFirstBox()
 	{
 		string run = PlayInCity(null, "call CityUI ButtonTournamentOnClick", "frames 10", Step("arena"),

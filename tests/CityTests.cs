@@ -264,7 +264,7 @@ public class CityTests
 		Assert.Contains("WorkerItem_3/workerNumberLabel : \"1/5\"", changed);
 		Assert.Contains("ResourceItem_1002/numberLabel : \"+45\"", changed);
 		Assert.Contains("ResourceItem_1003/numberLabel : \"-34\"", changed);
-		Assert.Contains("saveDialog/titleLabel : \"是否保存人口调配？\"", changed);
+		Assert.Contains("saveDialog/titleLabel : \"是否保存当前的修改？\"", changed);
 
 		string saved = Section(run, "saved");
 		Assert.Contains("pomelo request area.buildingHandler.dispatchPeople {\"people\":[{\"wid\":2,\"num\":5},{\"wid\":3,\"num\":1}]}", saved);

@@ -383,6 +383,18 @@ public class FamilyChatTests
 	}
 
 	[Fact]
+	public void TheServersBroadcastOfANewPlayerNamesTheirStateAndCity()
+	{
+		string run = PlayInCity(Replies(pushes: """
+			[{"route": "onBroadcast", "after": "connector.entryHandler.entry", "body": {"nick": "玩家二", "type": 1, "value1": "101", "value2": 0}}]
+			"""), Step("city"));
+		// either of the two new player's texts, with the name, the state and the city coloured
+		string broadcast = After(Section(run, "city"), "UISystem/broadcastLabel : ").Split('\n')[0];
+		Assert.Contains("[00FF00]玩家二[-]", broadcast);
+		Assert.Contains("[FF0000]冀州[-][FF0000]邺城[-]", broadcast);
+	}
+
+	[Fact]
 	public void APlayerChatsPrivatelyWithSomeoneFromTheWorldChat()
 	{
 		string run = PlayInCity(Replies(routes: ZhangFei),
