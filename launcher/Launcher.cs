@@ -81,15 +81,15 @@ static class Launcher
 		return Directory.GetCurrentDirectory();
 	}
 
-	// Type[#i] names a live component; Type[#i].field[.field…] the component that one holds in that field.
-	static Component Find(string spec)
+	// Type[#i] names a live component; Type[#i].field[.field…] the component or object that one holds in that field.
+	static object Find(string spec)
 	{
 		if (spec.EndsWith("}"))
 			return Sender(spec);
 		string[] path = spec.Split('.');
-		Component found = Live(path[0]);
+		object found = Live(path[0]);
 		foreach (string field in path.Skip(1))
-			found = (Component)found.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(found);
+			found = found.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(found);
 		return found;
 	}
 
@@ -123,7 +123,7 @@ static class Launcher
 
 	static void Call(string spec, string method, string[] args)
 	{
-		Component target = Find(spec);
+		object target = Find(spec);
 		MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 			.First(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && x.GetParameters().Length >= args.Length);
 		ParameterInfo[] ps = m.GetParameters();
@@ -138,7 +138,7 @@ static class Launcher
 		if (typeof(Component).IsAssignableFrom(type))
 			return Find(arg);
 		if (type == typeof(GameObject))
-			return Find(arg).gameObject;
+			return Find(arg) is Component part ? part.gameObject : Find(arg);
 		if (type.IsEnum)
 			return Enum.Parse(type, arg);
 		return System.Convert.ChangeType(arg, type);

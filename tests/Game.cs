@@ -15,7 +15,7 @@ static class Game
 	// From the start into the city: the login page, the start button, the loading.
 	public static readonly string[] IntoCity = { "frames 300", "call InitialUI ButtonStartGameOnClick", "frames 100" };
 
-	static readonly string Checkout = FindCheckout();
+	public static readonly string Checkout = FindCheckout();
 
 	static string FindCheckout()
 	{

@@ -85,13 +85,14 @@ public class TutorialSoundTests
 	public void TheMusicFollowsTheScreensAndButtonsSound()
 	{
 		string run = Play(null, "frames 300", Sound(6, "IsPlaying"),
-			"call InitialUI ButtonStartGameOnClick", "frames 100", Sound(6, "IsPlaying"), Sound(3, "IsPlaying"),
+			"call InitialUI ButtonStartGameOnClick", "frames 100", Sound(6, "IsPlaying"), Sound(3, "OutputVolume"),
 			"call MainUI ButtonExpandOnClick", Sound(7, "IsPlaying"),
 			"call MainUI ButtonArmyOnClick", "frames 40", Sound(4, "IsPlaying"), Sound(3, "IsPlaying"));
 		string[] said = Said(run);
 		Assert.Equal(new[] { "= bgm_login (AudioClip)", "= True", "= bgm_login (AudioClip)", "= False" }, said.Take(4));
 		Assert.Matches("^= bgm_main2? \\(AudioClip\\)$", said[4]);
-		Assert.Equal(new[] { "= True", "= sfx_button_press (AudioClip)", "= True", "= bgm_prebattle (AudioClip)", "= True" }, said.Skip(5).Take(5));
+		// the main music plays its clip through, at full volume: no restart with a fade-in
+		Assert.Equal(new[] { "= 1", "= sfx_button_press (AudioClip)", "= True", "= bgm_prebattle (AudioClip)", "= True" }, said.Skip(5).Take(5));
 		Assert.Equal("= False", said[11]);
 	}
 

@@ -27,7 +27,8 @@ namespace Pomelo.DotNetClient
 
 		JsonObject handshake;
 		Dictionary<string, List<JsonObject>> replies = new Dictionary<string, List<JsonObject>>();
-		Dictionary<string, int> repliesUsed = new Dictionary<string, int>();
+		// counted for the whole run, so a new connection's retry gets the next reply
+		static Dictionary<string, int> repliesUsed = new Dictionary<string, int>();
 		List<Push> pushes = new List<Push>();
 		HashSet<string> answeredRoutes = new HashSet<string>();
 		Dictionary<string, List<Action<JsonObject>>> handlers = new Dictionary<string, List<Action<JsonObject>>>();

@@ -74,6 +74,8 @@ namespace UnityEngine
 
 	public sealed class AudioClip : Object
 	{
+		// Setting: UNITY_AUDIO_CLIP_LENGTH, the seconds that a placeholder clip lasts (default 60).
+		public float length { get; } = float.Parse(Environment.GetEnvironmentVariable("UNITY_AUDIO_CLIP_LENGTH") ?? "60", System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public static class Resources

@@ -71,7 +71,16 @@ public class DownloadManager
 		string address = string.Format(NetworkManager.Instance.dataServerAddress, AssetManager.SERVER_DATA_VERSION, targetPlatform, dataVerifyFile);
 		
 		WebClient wc = new WebClient();  
-		Stream stream = wc.OpenRead(address);     
+		Stream stream;
+		try
+		{
+			stream = wc.OpenRead(address);     
+		}
+		catch (WebException)
+		{
+			UISystem.ShowDialog(TextManager.GetText("sync_server_data_error"), null, ConfirmStyle.NoButton, XiaoChanStyle.normal, null, null, "", "", true);
+			return;
+		}
 		StreamReader sr = new StreamReader(stream);  
 		String res = sr.ReadToEnd();  
 		

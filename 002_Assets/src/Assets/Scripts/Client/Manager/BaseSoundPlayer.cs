@@ -12,7 +12,7 @@ public class BaseSoundPlayer : MonoBehaviour
     private bool loop;
     private bool isPlaying;
     private bool isStopping;
-    private bool playedOneFrame;
+    private float playedTime;
     private float volume = 1f;
     private float fade = 1f;
     private bool mute;
@@ -56,7 +56,7 @@ public class BaseSoundPlayer : MonoBehaviour
         loop = isLoop;
         isPlaying = true;
         isStopping = false;
-        playedOneFrame = false;
+        playedTime = 0f;
         fade = fadeIn && fadeTime > 0f ? 0f : 1f;
     }
 
@@ -99,17 +99,11 @@ public class BaseSoundPlayer : MonoBehaviour
         {
             fade = Mathf.Min(1f, fade + step);
         }
-        // A clip without loop is played once; the stand-in's clips hold no samples, so it is over one frame after it is heard in full.
-        else if (!loop)
+        // A clip without loop is played once: it is over once its length is heard.
+        playedTime += Time.unscaledDeltaTime;
+        if (!loop && playedTime >= clip.length)
         {
-            if (playedOneFrame)
-            {
-                Finish();
-            }
-            else
-            {
-                playedOneFrame = true;
-            }
+            Finish();
         }
     }
 

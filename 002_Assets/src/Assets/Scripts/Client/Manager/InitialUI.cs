@@ -42,6 +42,7 @@ public class InitialUI : BaseUI
         serverListPage.SetActive(false);
         currentServerItem.gameObject.SetActive(false);
         pageGameObject.SetActive(true);
+        GameManager.Instance.gameLaunchUI.pageObject.SetActive(!UISystem.isFontLoaded);
         SoundSystem.Instance.PlayBgmLogin();
     }
 
