@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 using static Game;
 
@@ -22,28 +24,88 @@ public class TutorialSoundTests
 
 	const string Saved = "pomelo request area.playerHandler.updateTutorial {\"content\":\"";
 
-	[Fact]
-	public void ANewPlayerIsGuidedStepByStepAndEachStepIsSaved()
+	// A new player: no step kept, the farm, the mill and the wood and rock fields to build, no workers, a house
+	// that lets the city grow twice, and the three armies of the first battle.
+	static string NewPlayer()
 	{
-		string run = PlayInCity(Player(""), Sound(6, "IsPlaying"), Sound(4, "IsPlaying"),
-			"call TutorialIndicator get_name",
-			"call TutorialUI ButtonNextOnClick", "frames 2", "call TutorialUI ButtonNextOnClick", "frames 2", "call TutorialUI ButtonNextOnClick", "frames 2",
-			"call TutorialIndicator get_name",
-			"call MainUI ButtonBuildingOnClick", "frames 5",
-			"call TutorialIndicator get_name", "call TutorialIndicator#1 get_name", "screen");
+		int[] fields = { 1002, 1003, 1004, 1005 };
+		JsonNode fight = StartReply("area.fightHandler.robberFight");
+		fight["defNick"] = "张角";
+		fight["turorialRess"] = Json("""[{"rid": 1002, "num": 100}, {"rid": 1004, "num": 100}]""");
+		string cityLevel = """{"code": 200, "upper": {"upperNick": "", "upperClass": 0, "upperID": 0}, "newSoldier": "0", "cityLevel": """;
+		return Replies(login =>
+		{
+			login["tutorial"]["content"] = "";
+			foreach (JsonNode field in login["building"].AsArray().Where(b => fields.Contains((int)b["bid"])).ToList())
+				login["building"].AsArray().Remove(field);
+			login["building"][0]["Level"] = 2;
+			login["worker"] = new JsonArray();
+			login["army"] = Json(string.Join(", ", new[] { 1, 2001, 2002 }.Select((sid, i) => $$"""{"sid": {{sid}}, "num": 10, "pos": {{i + 1}}, "trainLv": 0, "tTrainEnd": 0}""")).Insert(0, "[") + "]");
+			SetResource(login, 1001, 25);
+		}, $$"""
+			"area.buildingHandler.upgrade": [{{string.Join(", ", fields.Select(bid => $$"""{"code": 200, "building": {"bid": {{bid}}, "Level": 0, "tBegin": 1700000000000, "CD": 1}, "res": {"rids": [], "nums": []} }"""))}}],
+			"area.buildingHandler.finishCD": [{{string.Join(", ", fields.Select((bid, i) => $$"""{"code": 200, "leftTime": 0, "isInstant": 1, "diamond": 90, "building": {"bid": {{bid}}, "Level": 1}, "newWorker": {"wid": {{i + 2}} } }"""))}}],
+			"area.playerHandler.randomName": {"code": 200, "name": "刘关张"},
+			"area.playerHandler.rename": {"code": 200},
+			"area.cityHandler.levelUp": [{{cityLevel}}2, "class": 1}, {{cityLevel}}3, "class": 2}],
+			"area.fightHandler.tutorialFight": {{fight.ToJsonString()}},
+			"area.buildingHandler.dispatchPeople": {"code": 200, "people": [{"wid": 2, "num": 5}, {"wid": 3, "num": 5}, {"wid": 4, "num": 5}, {"wid": 5, "num": 5}], "civilian": 5},
+			"area.heroHandler.randomEvent": {"code": 200, "eventID": 2, "gotStuff": {}, "newAPValue": 29},
+			"area.heroHandler.upgrade": {"code": 200, "res": [], "level": 10},
+			"area.resourceHandler.makeEquipment": {"code": 200, "equipments": [{"eid": 2006, "num": 10}], "newResources": {} }
+			""");
+	}
+
+	const string Next = "TutorialUI ButtonNextOnClick";
+
+	// What the new player clicks, step by step, as the tutorial shows it; each click is given 5 frames.
+	static readonly string[] Guided = {
+		Next, Next, Next, "MainUI ButtonBuildingOnClick",
+		"BuildingUI UpgradeBuildingOnClick", "BuildingUI UpgradeBuildingOnClick", "frames 300", "MainUI ButtonCityOnClick", Next,
+		"InputNameUI ButtonRandomNameOnClick", "InputNameUI ButtonConfirmOnClick",
+		"CityContent ButtonLevelUpOnClick", "AutoDialog YesButtonOnClick", "frames 40", "CityLevelUpUI ButtonCollapseOnClick",
+		Next, Next, Next, Next, Next, Next, Next,
+		"BattleUI ArmyUpOnClick PreBattleArmyItem#0", "BattleUI ArmyUpOnClick PreBattleArmyItem#1", "BattleUI ArmyUpOnClick PreBattleArmyItem#2",
+		"BattleUI StartBattleOnClick", "frames 60", "BattleUI SkipBattleOnClick", "frames 100", "BattleUI BattleResultOnClick", "BattleUI BattleFinishOnClick",
+		Next, Next, Next, Next, "MainUI ButtonBuildingOnClick",
+		"BuildingUI UpgradeBuildingOnClick", "BuildingUI UpgradeBuildingOnClick", "BuildingUI UpgradeBuildingOnClick",
+		"BuildingUI UpgradeBuildingOnClick", "BuildingUI UpgradeBuildingOnClick", "BuildingUI UpgradeBuildingOnClick",
+		"MainUI ButtonPopulationOnClick",
+		"WorkerItem#0.adjustNumberControl AdjustNumberOnClick", "WorkerItem#0.adjustNumberControl IncreaseOnClick",
+		"WorkerItem#1.adjustNumberControl AdjustNumberOnClick", "WorkerItem#1.adjustNumberControl IncreaseOnClick",
+		"WorkerItem#2.adjustNumberControl AdjustNumberOnClick", "WorkerItem#2.adjustNumberControl IncreaseOnClick",
+		"WorkerItem#3.adjustNumberControl AdjustNumberOnClick", "WorkerItem#3.adjustNumberControl IncreaseOnClick",
+		"SaveDialog YesButtonOnClick", Next, Next, "MainUI ButtonCityOnClick",
+		"CityContent ButtonLevelUpOnClick", "AutoDialog YesButtonOnClick", "frames 40", "CityLevelUpUI ButtonCollapseOnClick", Next, Next,
+		"CityUI CityComponentRandomEventOnClick", "frames 200", "CityUI CloseRandomEventOnClick", Next,
+		"CityUI CityComponentRandomEventOnClick", "frames 200", "CityUI CloseRandomEventOnClick",
+		"MainUI ButtonHeroOnClick", "HeroUI ButtonOnClick_A", "HeroItem HeroItemOnClick", Next, Next, "HeroDetailItem#1 ButtonUpgradeOnClick",
+		"MainUI ButtonWorkshopOnClick", "EquipmentItem.adjustNumberControl AdjustNumberOnClick", "EquipmentItem.adjustNumberControl IncreaseOnClick",
+		"SaveDialog YesButtonOnClick",
+		"MainUI ButtonArmyOnClick", "ArmyGroupItem ButtonEnterArmyInfoOnClick", "ArmyInfoItem.adjustNumberControl IncreaseOnClick",
+		"SaveDialog YesButtonOnClick", "ArmyInfoItem ButtonChooseHeroOnClick", "HeroChoosingItem#7 TokenOnClick", "SaveDialog YesButtonOnClick",
+		"ArmyInfoUI ButtonCloseOnClick", "ArmyGroupUI ButtonAttackRobberOnClick", "frames 30", "PreBattleUI ButtonAttackOnClick",
+		"BattleUI ArmyUpOnClick PreBattleArmyItem#0", "BattleUI ArmyUpOnClick PreBattleArmyItem#1", "BattleUI ArmyUpOnClick PreBattleArmyItem#2",
+		"BattleUI StartBattleOnClick", "frames 60", "BattleUI SkipBattleOnClick", "frames 100", "BattleUI BattleResultOnClick", "BattleUI BattleFinishOnClick",
+		Next, "MainUI ButtonCityOnClick", "CityUI CityComponentHomeTownOnClick",
+	};
+
+	[Fact]
+	public void ANewPlayerIsGuidedFromTheFirstStepToTheEndAndEachStepIsSaved()
+	{
+		string run = PlayInCity(NewPlayer(), Sound(6, "IsPlaying"), Sound(4, "IsPlaying"), "call TutorialIndicator get_name",
+			Guided.SelectMany(l => l.StartsWith("frames") ? new[] { l } : new[] { "call " + l, "frames 5" }), Step("end"));
 		Assert.Contains("Tutorial Index Change : 0", run);
 		Assert.DoesNotContain("欢迎回来", run);
 		// the tutorial's city plays the prebattle music, and the login's is over
-		Assert.Contains("= bgm_login (AudioClip)\n= False\n= bgm_prebattle (AudioClip)\n= True\n", run);
-		Assert.Contains("= 0.IndicatorItem", run);
-		Assert.Contains(Saved + "1;2;0\"}", run);
-		Assert.Contains(Saved + "2;2;0\"}", run);
-		Assert.Contains(Saved + "3;2;0\"}", run);
-		Assert.Contains("= 3.IndicatorItem", run);
-		// the building button goes to the building page, centred on the farm, and on to the next step
-		Assert.Contains(Saved + "4;2;0\"}\nUpdateTutorialDataFinish --------------- {\"code\":200}", run);
-		Assert.Contains("= 4.IndicatorItem\n! System.ArgumentException: no live TutorialIndicator#1", run);
-		Assert.Contains("BuildingUIScene/quickBuildingGrid/QuickBuildingItem_1002/nameLabel", run);
+		Assert.Contains("= bgm_login (AudioClip)\n= False\n= bgm_prebattle (AudioClip)\n= True\n= 0.IndicatorItem\n", run);
+		Assert.Equal(Enumerable.Range(1, 84), Regex.Matches(run, Regex.Escape(Saved) + "(\\d+);2;0").Select(m => int.Parse(m.Groups[1].Value)));
+		Assert.Contains("pomelo request area.fightHandler.tutorialFight {}", run);
+		Assert.Contains("pomelo request area.fightHandler.robberFight {\"robberid\":7", run);
+		string end = Section(run, "end");
+		Assert.Contains("CityDetailUIScene/cityNameLabel : \"刘关张镇\"", end);
+		Assert.Contains("CityDetailUIScene/cityLevelLabel : \"三级城池\"", end);
+		Assert.Contains("1005.BuildingDetailItem/numberLabel : \"1级\"", end);
 	}
 
 	[Fact]

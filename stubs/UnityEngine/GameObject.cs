@@ -12,6 +12,8 @@ namespace UnityEngine
 		internal bool asset;
 		// Made in place of a prefab's or scene's object: it holds whatever component the code asks it for.
 		internal bool standIn;
+		// how deep a part made up on it is wired: no deeper than the wiring that made the object
+		internal int wiring = SceneLoader.WiringDepth;
 		readonly Transform transformField;
 
 		public GameObject() : this("New Game Object") { }

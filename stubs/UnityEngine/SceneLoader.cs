@@ -20,7 +20,7 @@ namespace UnityEngine
 	{
 		// deep enough for a screen that UISystem holds, its content, the content's item and the item's parts
 		// (FamilyUI.familyAttackCityContent.arrowIndicatorItem.arrowLeftSprite)
-		const int WiringDepth = 4;
+		internal const int WiringDepth = 4;
 
 		// Loads a scene now: its root object, awake. Returns null when no script is named after it.
 		public static GameObject Load(string sceneName)
@@ -53,7 +53,7 @@ namespace UnityEngine
 		{
 			Component part;
 			using (EngineLoop.HoldAwake())
-				Wire(part = go.AddComponentRaw(type), WiringDepth);
+				Wire(part = go.AddComponentRaw(type), go.wiring);
 			EngineLoop.AwakeHierarchy(go);
 			return part;
 		}
@@ -159,7 +159,7 @@ namespace UnityEngine
 		// A fresh child of the component's object, named after the field, holding a wired part of the type.
 		static object Part(Component c, string name, Type t, int depth)
 		{
-			var child = new GameObject(name) { standIn = true };
+			var child = new GameObject(name) { standIn = true, wiring = depth - 1 };
 			child.transform.SetParentRaw(c.transform);
 			if (t == typeof(GameObject))
 				return child;

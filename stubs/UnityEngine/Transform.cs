@@ -25,6 +25,13 @@ namespace UnityEngine
 		{
 			if (parentField == newParent)
 				return;
+			// as the engine does, a transform is never its own ancestor
+			for (Transform t = newParent; t != null; t = t.parentField)
+				if (t == this)
+				{
+					Debug.LogError("Cannot make " + name + " a child of itself or of its own child " + newParent.name);
+					return;
+				}
 			Vector3 world = position;
 			EngineLoop.ChangeActivation(gameObject, () => SetParentRaw(newParent));
 			if (worldPositionStays)

@@ -32,9 +32,14 @@ public class TutorialUI : MonoBehaviour
 		Refresh();
 	}
 
-	// a step that only talks goes on when its words are clicked
+	// a step that only talks goes on when its words are clicked; Zhang Jiao's words lead into the first battle
 	public void ButtonNextOnClick()
 	{
+		if (TutorialManager.CurrentIndex == TutorialManager.Index_EnterBattle)
+		{
+			UISystem.Instance.preBattleUI.BattleType = BattleType.Tutorial;
+			UISystem.Instance.battleUI.BattleFieldPrepare(0, Player.HeadIconId, 0, Player.PlayerName, LocalizationTool.GetText("tutorial_enemy_name"));
+		}
 		TutorialManager.NextStep();
 	}
 
@@ -54,6 +59,17 @@ public class TutorialUI : MonoBehaviour
 			{
 				indicators[i].Hide();
 			}
+		}
+
+		// the player names himself in a page that no button opens; the first battle's result and the way back
+		// are those of the battle against Zhang Jiao
+		if (show && index == TutorialManager.Index_EnterName)
+		{
+			UISystem.ShowRenameDialog(RenameType.NewName);
+		}
+		else if (index == TutorialManager.Index_CloseBattleResult)
+		{
+			UISystem.Instance.preBattleUI.BattleType = BattleType.TutorialVSZhangJiaoAgain;
 		}
 	}
 }
