@@ -14,7 +14,7 @@ public class ArmyHeroTests
 	const string ArmyTraining = "call CityUI ButtonArmyTrainOnClick";
 	const string AcademyBuilding = "call UIButton#6 OnClick";
 	const string Heroes = "call MainUI ButtonHeroOnClick";
-	const string ChooseFirstHero = "call HeroChoosingItem#7 TokenOnClick";
+	const string ChooseFirstHero = "call HeroChoosingItem TokenOnClick";
 	const string HeroDetail = "call HeroDetailItem#1";
 	const string Save = "call SaveDialog YesButtonOnClick";
 
@@ -74,7 +74,7 @@ public class ArmyHeroTests
 	public void ASoldierTypeIsTrainedAndItsTrainingBoughtOff()
 	{
 		string run = Play(null, ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI SoldierImageOnClick",
-			"call ArmyTrainChoosingItem#7 ItemOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick", "screen", "call ArmyTrainingUI ButtonUpgradeOnClick");
+			"call ArmyTrainChoosingItem ItemOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick", "screen", "call ArmyTrainingUI ButtonUpgradeOnClick");
 
 		Assert.Contains("ArmyTrainingUIScene/nextHPLabel : \"110\"", run);
 		Assert.Contains("requiredResourceItemList0/numberLabel : \"100\"", run);
@@ -104,7 +104,7 @@ public class ArmyHeroTests
 	{
 		string noGold = Play(Replies(login => SetResource(login, 9998, 50)),
 			ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI SoldierImageOnClick",
-			"call ArmyTrainChoosingItem#7 ItemOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick");
+			"call ArmyTrainChoosingItem ItemOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick");
 		Assert.Contains("commonDlg/contentLabel : \"金币不足\"", noGold);
 		Assert.DoesNotContain("pomelo request area.armyHandler.train", noGold);
 

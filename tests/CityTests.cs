@@ -236,6 +236,20 @@ public class CityTests
 		Assert.Contains("StoreHouseResourceItem(Clone)/count : \"310\"", sync);
 	}
 
+	[Fact]
+	public void AStrollRollsToTheServersEventAndTheNextStrollGoesOut()
+	{
+		// event 3, the shop discount: the tiger machine rolls, stops on it and shows its item
+		string run = PlayInCity(Replies(routes: """ "area.heroHandler.randomEvent": {"code": 200, "eventID": 3, "gotStuff": {}, "newAPValue": 9}"""),
+			Step("stroll", "call CityUI CityComponentRandomEventOnClick", "frames 150"),
+			Step("again", "call CityUI CloseRandomEventOnClick", "call CityUI CityComponentRandomEventOnClick", "frames 2"));
+
+		string stroll = Section(run, "stroll");
+		Assert.Contains("CityUI::HandleTigerMachineRollEnd::ShopDiscount", stroll);
+		Assert.Contains("CityUIScene/randomEventItem/resourceSprite : [resource_9004]", stroll);
+		Assert.Contains("pomelo request area.heroHandler.randomEvent {}", Section(run, "again"));
+	}
+
 	// ---- the workers
 
 	[Fact]

@@ -90,9 +90,12 @@ public class FamilyChatTests
 			"area.familyHandler.getLog": [{"code": 200, "data": [{"log": "玩家一,2"}, {"log": "刘备,5"}]},
 			  {"code": 200, "data": [{"log": "玩家一,1"}, {"log": "玩家一,2"}, {"log": "刘备,5"}]}]
 			"""),
-			Step("tab", OpenFamily, "frames 5", "call FamilyUI CheckInTabOnClick", "frames 2"),
+			Step("tab", OpenFamily, "frames 5", "call FamilyUI CheckInTabOnClick", "frames 2", "call FamilyUI.checkInFamilyIconContent.outlineSprite get_atlas"),
 			Step("check in", "call FamilyUI ButtonCheckInOnClick", "frames 5"));
 		string tab = Section(run, "tab");
+		// the family art, not yet unpacked when the family's icon asked for it at the start, is loaded when the page shows
+		Assert.Contains("= Family (UIAtlas)", tab);
+		Assert.DoesNotContain("DynamicAtlasProvider", tab);
 		Assert.Contains("pomelo request area.familyHandler.getLog {}", tab);
 		Assert.Contains(Family + "checkInLogLabel : \"刘备创建了家族\n玩家一加入了家族\n\"", tab);
 		Assert.Contains(Family + "checkItemList0/prizeResource : [resource_9995]", tab);
@@ -126,7 +129,7 @@ public class FamilyChatTests
 	{
 		// the shop tab shows its content, which asks for the shop when it is enabled
 		string run = PlayInCity(Replies(login => { InFamily(login); SetResource(login, 9995, 30); }),
-			Step("shop", OpenFamily, "frames 5", "call FamilyUI ShopTabOnClick", "call FamilyShopContent OnEnable", "frames 3"),
+			Step("shop", OpenFamily, "frames 5", "call FamilyUI ShopTabOnClick", "frames 3"),
 			Step("buy", "call FamilyShopItem#0 ButtonBuyOnClick"),
 			Step("confirm", "call AutoDialog YesButtonOnClick", "frames 3"));
 		string shop = Section(run, "shop");
@@ -146,7 +149,7 @@ public class FamilyChatTests
 	public void TheShopSellsEachItemOnceAndOnlyForEnoughCoins()
 	{
 		string run = PlayInCity(Replies(login => { InFamily(login); SetResource(login, 9995, 30); }),
-			Step("bought", OpenFamily, "frames 5", "call FamilyShopContent OnEnable", "frames 3",
+			Step("bought", OpenFamily, "frames 5", "call FamilyUI ShopTabOnClick", "frames 3",
 				"call FamilyShopItem#0 ButtonBuyOnClick", "call AutoDialog YesButtonOnClick", "frames 3"),
 			Step("again", "call FamilyShopItem#0 ButtonBuyOnClick", "frames 3"),
 			Step("too dear", "call FamilyShopItem#1 ButtonBuyOnClick", "frames 3"));
@@ -185,7 +188,7 @@ public class FamilyChatTests
 			"{\"uid\": " + (20000 + i) + ", \"nick\": \"族人" + i + "\", \"ybget\": 5, \"headIcon\": 1001, \"vip\": 0, \"tget\": 1700000070000}"));
 		string run = PlayInCity(Replies(InFamily, "\"area.familyHandler.receiveMoneyPacket\": {\"code\": 500, \"msg\": \"empty\"},"
 			+ "\"area.familyHandler.getMoneyPacketDetail\": {\"code\": 200, \"list\": [" + receivers + "]}"),
-			Step("refused", OpenFamily, "frames 5", "call MoneyPacketGiverItem ReceiveMoneyPacketOnClick", "frames 3"),
+			Step("refused", OpenFamily, "frames 5", "call FamilyUI RankOnClick", "call MoneyPacketGiverItem ReceiveMoneyPacketOnClick", "frames 3"),
 			Step("again", "call MoneyPacketGiverItem ReceiveMoneyPacketOnClick", "frames 3"));
 		string refused = Section(run, "refused");
 		Assert.Contains("pomelo request area.familyHandler.receiveMoneyPacket {\"packetid\":7}", refused);
@@ -271,11 +274,8 @@ public class FamilyChatTests
 	[Fact]
 	public void TheEnemyTabListsWhoAttackedTheFamily()
 	{
-		// the tab's content asks once per opening of the screen, when it is enabled; the stand-in enables it at the
-		// start, before the player is in the family, so the screen is opened a second time
-		string run = PlayInCity(Replies(InFamily),
-			Step("enemies", OpenFamily, "frames 5", "call FamilyUI BlackOnClick", "frames 2", OpenFamily, "frames 5",
-				"call FamilyUI EnemyOnClick", "call FamilyEnemyLogContent OnEnable", "frames 3"));
+		// the tab shows its content, which asks once per opening of the screen, when it is enabled
+		string run = PlayInCity(Replies(InFamily), Step("enemies", OpenFamily, "frames 5", "call FamilyUI EnemyOnClick", "frames 3"));
 		string enemies = Section(run, "enemies");
 		Assert.Contains("pomelo request area.familyHandler.getEnemyLog {}", enemies);
 		Assert.Contains(Family + "familyEnemyLogContent/table/FamilyEnemyLogItem(Clone)/logLabel : "
@@ -287,6 +287,17 @@ public class FamilyChatTests
 		  {"uid": 10001, "nick": "玩家一", "status": STATE, "formid": 9001, "formpower": 300, "heropower": 300, "heroid": 1001, "herolv": 1, "star": 0, "sForce": 0, "sLeader": 0, "sWisdom": 0},
 		  {"uid": 10002, "nick": "刘备", "status": STATE, "formid": 9001, "formpower": 200, "heropower": 200, "heroid": 1001, "herolv": 1, "star": 0, "sForce": 0, "sLeader": 0, "sWisdom": 0}]}
 		""";
+
+	[Fact]
+	public void TheTeamTabDrawsTheFamilysTeamsWithTheirMembers()
+	{
+		string run = PlayInCity(Replies(login => { InFamily(login); login["global"]["familyTeamSwitch"] = 1; },
+			"\"area.familyHandler.getTeamData\": " + TeamMembers.Replace("STATE", "0").Replace("10001, \"nick\": \"玩家一\"", "10003, \"nick\": \"关羽\"")),
+			Step("teams", OpenFamily, "frames 5", "call FamilyUI FamilyTeamTabOnClick", "frames 3"));
+		string teams = Section(run, "teams");
+		Assert.Contains(Family + "familyTeamTable/9001/familyTeamMemberItemList0/playerNameLabel : \"关羽\"", teams);
+		Assert.Contains(Family + "familyTeamTable/9001/familyTeamMemberItemList1/playerNameLabel : \"刘备\"", teams);
+	}
 
 	[Fact]
 	public void AFamilyTeamsFinishPushedByTheServerOffersItsRewardAndHoldsTheMemberIn()

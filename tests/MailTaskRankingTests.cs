@@ -172,6 +172,30 @@ public class MailTaskRankingTests
 		Assert.DoesNotContain("rewardDlg", refused);
 	}
 
+	[Fact]
+	public void ANewTaskPushedByTheServerJoinsTheTaskScreen()
+	{
+		string replies = Replies(pushes: """[{"route": "onNewTask", "after": "area.mailHandler.getMailList", "body": {"code": 200, "tasks": [{"tid": 3, "state": 0}]}}]""");
+		string run = PlayInCity(replies, "call CityUI ButtonMailOnClick", "frames 5", "call MailUI CloseOnClick",
+			Step("tasks", "call CityUI ButtonTaskOnClick", "call TaskUI MinorTaskTabOnclick", "frames 2"));
+		Assert.Contains("pomelo push onNewTask", run);
+		Assert.Contains("TaskUIScene/grid/TaskItem(Clone)/titleUnpressedlabel : \"升级城池\"", Section(run, "tasks"));
+	}
+
+	[Fact]
+	public void AGoldenHeroFromTheMailMovesTheFamousHeroesTask()
+	{
+		// task 4 asks for a golden hero; the mail's attachment is 赵云, a golden one
+		string replies = Replies(login => login["task"].AsArray().Add(Json("""{"tid": 4, "state": 0}""")),
+			""" "area.mailHandler.readMail": {"code": 200, "reward": {"type": [4], "id": [1002], "num": [1]}}""");
+		string run = PlayInCity(replies,
+			"call CityUI ButtonMailOnClick", "frames 5", "call MailItem OnClick", "call MailUI ConfirmButtonOnClick", "frames 60", "call MailUI CloseOnClick",
+			"call TaskUI RemoveNotifiedTask 4 3", Step("task", "call CityUI ButtonTaskOnClick", "call TaskUI DelegateTaskTabOnclick", "frames 2"));
+		// the watcher flagged the task as done as the hero came
+		Assert.Contains("\n= True\n", After(run, "ReadMailFinish"));
+		Assert.Contains("TaskUIScene/taskProgressLabel : \"1/1\"", Section(run, "task"));
+	}
+
 	// ---------------------------------------------------------------- ranking and a player's info
 
 	[Fact]
@@ -249,6 +273,15 @@ public class MailTaskRankingTests
 		Assert.Contains("RankingUIScene/titleLabel : \"名将排行\"", run.Substring(run.LastIndexOf("type\":2}")));
 		Assert.Contains("PlayerInfoUIScene/uidLabel : \"UID: 10001\"", mine);
 		Assert.DoesNotContain("PlayerInfoUIScene/playerFamilyLabel", mine);
+	}
+
+	[Fact]
+	public void MyHeadIconChoicesShowTheirIconsFromTheirAtlases()
+	{
+		string run = PlayInCity(null, "call CityUI ButtonMyInfoOnClick", "frames 5", "call PlayerInfoUI ButtonChangeHeadIconOnClick", "frames 5",
+			Step("workers", "call HeadIconChoosingUI ButtonNormalOnClick", "frames 2"), Step("others", "call HeadIconChoosingUI ButtonOthersOnClick", "frames 2"));
+		Assert.Contains("HeadIconChoosingUIScene/headIconGrid/10002/iconSprite : [worker_2]", Section(run, "workers"));
+		Assert.Contains("HeadIconChoosingUIScene/headIconGrid/40001/iconSprite : [shop_npc]", Section(run, "others"));
 	}
 
 	[Fact]

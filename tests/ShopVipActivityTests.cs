@@ -380,6 +380,15 @@ public class ShopVipActivityTests
 		Assert.Contains("RechargeUIScene/currentVipLabel : \"VIP0\"", recharge);
 	}
 
+	[Fact]
+	public void TheVipArrowsPageTheLevels()
+	{
+		string run = Play(null, "call CityUI ButtonRechargeOnClick", "frames 5", "call RechargeUI VipInfoOnClick", "frames 5",
+			"call VipUI ButtonRightOnClick", "call VipUI ButtonLeftOnClick", "call VipUI.centerOnChild get_centeredObject");
+
+		Assert.Contains("= 001 (GameObject)", run);
+	}
+
 	// ---- activities ----
 
 	[Fact]
@@ -440,6 +449,7 @@ public class ShopVipActivityTests
 		string pushed = Section(run, "pushed");
 		Assert.Contains("pomelo request area.activityHandler.jobReward {\"jobid\":2}", pushed);
 		Assert.Contains("rewardDlg/itemList/GiftBagItem(Clone)/numLabel : \"x50\"", pushed);
+		Assert.DoesNotContain("rewardDlg/recycle", pushed);
 
 		string box = Section(run, "box");
 		Assert.Contains("pomelo request area.activityHandler.jobBoxReward {}", box);
@@ -558,11 +568,11 @@ public class ShopVipActivityTests
 	{
 		string run = Play(null,
 			"call CityUI ButtonActivityOnClick", "frames 10", "call ActivitySummaryItem#2 ItemOnClick", "frames 5", "screen",
-			"-- exchange", "call ActivityUI CDKeyExchangeButtonOnClick", "frames 10", "screen");
+			"-- exchange", "call ActivityUI.exchangeInput set_value SG2024", "call ActivityUI CDKeyExchangeButtonOnClick", "frames 10", "screen");
 
 		Assert.Contains("ActivityUIScene/titleLabel : \"兑换码\"", Before(run, "-- exchange"));
 		string exchange = Section(run, "exchange");
-		Assert.Contains("pomelo request area.playerHandler.cdkeyExchange {\"cdkey\":\"\"}", exchange);
+		Assert.Contains("pomelo request area.playerHandler.cdkeyExchange {\"cdkey\":\"SG2024\"}", exchange);
 		Assert.Contains("rewardDlg/itemList/GiftBagItem(Clone)/nameLabel : \"金币\"\nUISystem/rewardDlg/itemList/GiftBagItem(Clone)/numLabel : \"x100\"", exchange);
 	}
 

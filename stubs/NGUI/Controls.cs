@@ -95,9 +95,10 @@ public class UIEventTrigger : MonoBehaviour
 	}
 }
 
-// A text field: setting a different value runs onChange.
+// A text field: setting a different value writes it into its label and runs onChange.
 public class UIInput : MonoBehaviour
 {
+	public UILabel label;
 	public bool selectAllTextOnFocus = true;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
@@ -112,6 +113,8 @@ public class UIInput : MonoBehaviour
 			if (v == valueField)
 				return;
 			valueField = v;
+			if (label != null)
+				label.text = v;
 			EventDelegate.Execute(onChange);
 		}
 	}

@@ -6,9 +6,11 @@
 // serialized arrays are made as long as the prefab's (002_Assets/PrefabArrays.json, else empty), and its
 // serialized lists, null or empty, hold as many wired items as the prefab's (the same file, else none).
 // Where the prefab holds a referenced component on another field's object (a UIWrapContent on its UIGrid's
-// object), the same file names that field and the component goes there. Where the prefab holds a field's
+// object), the same file names that field and the component goes there; where it is that field's own part (an
+// input's label), the file names the two ("exchangeInput.label"). Where the prefab holds a field's
 // object inactive, or its component disabled, until the code shows it, the same file says so for the field
-// ({ "active": false }, { "enabled": false }).
+// ({ "active": false }, { "enabled": false }), and names the tab whose click shows it ({ "tab": "ShopTabOnClick" })
+// or the atlas its sprite was linked to ({ "atlas": "Atlas/Person" }).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -96,7 +98,8 @@ namespace UnityEngine
 		}
 
 		// The field's object held inactive, or its component disabled, as PrefabArrays.json says the prefab held
-		// it until the code shows it ({ "CityUI": { "randomEventItem": { "active": false } } }).
+		// it until the code shows it ({ "CityUI": { "randomEventItem": { "active": false } } }); a sprite's atlas
+		// the art the prefab linked it to ({ "atlas": "Atlas/Person" }).
 		static void HeldOff(Type type, string field, object part)
 		{
 			System.Text.Json.JsonElement held = Prefab(type, field), flag;
@@ -106,18 +109,40 @@ namespace UnityEngine
 				(part as GameObject ?? ((Component)part).gameObject).activeSelfField = flag.GetBoolean();
 			if (held.TryGetProperty("enabled", out flag))
 				((Behaviour)part).enabledField = flag.GetBoolean();
+			if (held.TryGetProperty("atlas", out flag))
+				part.GetType().GetProperty("atlas").SetValue(part, Resources.Load(flag.GetString(), part.GetType().GetProperty("atlas").PropertyType));
 		}
 
-		// The field's part on the object of the field that PrefabArrays.json names for it ({ "TaskUI": { "wrapContent": "grid" } }).
+		// A click on a screen's tab, as the prefab's toggles did: the contents that PrefabArrays.json gives a tab
+		// ({ "FamilyUI": { "familyShopContent": { "active": false, "tab": "ShopTabOnClick" } } }) are shown by their
+		// tab's click and hidden by another of those tabs'.
+		public static void ClickTab(Component screen, string handler)
+		{
+			List<FieldInfo> contents = Cloner.SerializedFields(screen.GetType()).Where(f => Tab(screen.GetType(), f.Name) != null).ToList();
+			if (contents.Any(f => Tab(screen.GetType(), f.Name) == handler))
+				foreach (FieldInfo f in contents)
+					(f.GetValue(screen) as GameObject ?? ((Component)f.GetValue(screen)).gameObject).SetActive(Tab(screen.GetType(), f.Name) == handler);
+		}
+
+		static string Tab(Type type, string field)
+		{
+			System.Text.Json.JsonElement held = Prefab(type, field), tab;
+			return held.ValueKind == System.Text.Json.JsonValueKind.Object && held.TryGetProperty("tab", out tab) ? tab.GetString() : null;
+		}
+
+		// The field's part on the object of the field that PrefabArrays.json names for it ({ "TaskUI": { "wrapContent": "grid" } }),
+		// or that field's own part ({ "ActivityUI": { "exchangeCodeLabel": "exchangeInput.label" } }).
 		static object SameObject(Component c, string field, Type t, int depth)
 		{
-			string host = Prefab(c.GetType(), field).ValueKind == System.Text.Json.JsonValueKind.String ? Prefab(c.GetType(), field).GetString() : null;
-			FieldInfo hostField = host == null ? null : Cloner.SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == host && Wireable(x.FieldType));
+			string[] host = Prefab(c.GetType(), field).ValueKind == System.Text.Json.JsonValueKind.String ? Prefab(c.GetType(), field).GetString().Split('.') : null;
+			FieldInfo hostField = host == null ? null : Cloner.SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == host[0] && Wireable(x.FieldType));
 			if (hostField == null)
 				return null;
 			if (hostField.GetValue(c) == null)
-				hostField.SetValue(c, Part(c, host, hostField.FieldType, depth));
+				hostField.SetValue(c, Part(c, host[0], hostField.FieldType, depth));
 			object value = hostField.GetValue(c);
+			if (host.Length > 1)
+				return value.GetType().GetField(host[1]).GetValue(value);
 			GameObject go = value as GameObject ?? ((Component)value).gameObject;
 			if (t == typeof(GameObject))
 				return go;

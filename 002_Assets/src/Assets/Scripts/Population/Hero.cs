@@ -166,6 +166,10 @@ public class Hero : Population
             {
                 //获得
                 qualityNumberDict[heroData.Quality]++;
+                if (heroData.Quality == (int)HeroQualityMask.HeroGolden && Player.Instance.Event_HireFamousHero != null)
+                {
+                    Player.Instance.Event_HireFamousHero(this);
+                }
 
                 if (Event_Gain != null)
                 {

@@ -113,6 +113,8 @@ public class DynamicAtlasProvider
             if (bundle == null)
             {
                 Debug.LogWarning("DynamicAtlasProvider : atlas bundle " + dynamicAtlas.resPath + " not loaded " + error);
+                // not kept: a later request loads the bundle once it is there
+                ArtResManager.UnloadAtlasRes(dynamicAtlas.resPath, null);
                 return;
             }
 
@@ -120,6 +122,10 @@ public class DynamicAtlasProvider
             dynamicAtlas.bundle = bundle;
             dynamicAtlas.atlas = atlasObject != null ? atlasObject.GetComponent<UIAtlas>() : null;
             dynamicAtlas.loaded = true;
+            foreach (Holder holder in dynamicAtlas.holders)
+            {
+                SetSpritesAtlas(holder.sprites, dynamicAtlas.atlas);
+            }
         });
     }
 

@@ -180,7 +180,7 @@ public class NetworkManager {
         On("onBroadcast", delegate(JsonObject data) { UISystem.Instance.mainUI.AddNewBroadcast(data); });
         On("onJobProgress", delegate(JsonObject data) { UISystem.Instance.activityUI.PushRefreshTaskProgress(data); });
         On("onEatBread", delegate(JsonObject data) { UISystem.Instance.activityUI.PushRefreshChiBaoZi(data); });
-        On("onNewTask", Task_Old.OnNetGotNewTask);
+        On("onNewTask", delegate(JsonObject data) { UISystem.Instance.taskUI.AddNewTask(data); });
         On("onFamilyTeamState", delegate(JsonObject data) { UISystem.Instance.familyUI.RefreshAfterServerPushedFamilyTeamState(); });
         On("onWorldChat", delegate(JsonObject data) { UISystem.Instance.worldChatUI.MarkAsNeedUpdateWroldChatData(); });
         On("onPrivateChat", delegate(JsonObject data) { UISystem.Instance.worldChatUI.ReceivePrivateChatData(data); });

@@ -18,6 +18,8 @@ public class FamousHeroCountTaskWatcher: BaseTaskWatcher
 
     public override int GetCurrentProcess()
     {
+        if (!Hero.qualityNumberDict.ContainsKey((int)HeroQualityMask.HeroGolden))
+            return 0;
         int count = (int)Hero.qualityNumberDict[(int)HeroQualityMask.HeroGolden];
         return count;
     }
