@@ -54,6 +54,23 @@ public class ArmyHeroTests
 	}
 
 	[Fact]
+	public void TheArchersOfTheSecondCityLevelAreRecruitedAndPlacedBesideTheInfantry()
+	{
+		string replies = Replies(login => { login["player"]["cityLevel"] = 2; SetResource(login, 2007, 10); },
+			""" "area.armyHandler.soldierDispatch": {"code": 200, "equip": {"eids": [2006, 2007], "nums": [49, 9]}, "armys": [{"sid": 1, "num": 11}, {"sid": 2, "num": 1}]}""");
+		string run = Play(replies, Army, ArmyInfo, "call ArmyInfoItem#0.adjustNumberControl IncreaseOnClick", "call ArmyInfoItem#1.adjustNumberControl IncreaseOnClick",
+			"screen", Save, "call ArmyInfoUI ButtonCloseOnClick", "call ArmyGroupItem#1 TokenOnClick", Save);
+
+		Assert.Contains("grid/2/topTitleLabel : \"弓兵\"", run);
+		Assert.Contains("grid/2/resourceIconSprite0 : [resource_2007]", run);
+		Assert.Contains("pomelo request area.armyHandler.soldierDispatch {\"armys\":[{\"sid\":1,\"num\":1},{\"sid\":2,\"num\":1}]}", run);
+		Assert.Contains("pomelo request area.armyHandler.setPkArmys {\"armys\":[{\"sid\":1,\"pos\":1},{\"sid\":2,\"pos\":2}]}", run);
+		string after = Section(run, "last");
+		Assert.Contains("2_ArmyGroupItem(Clone)/soldierNameLabel : \"弓兵\"", after);
+		Assert.Contains("2_ArmyGroupItem(Clone)/soldierNumberLabel : \"1/200\"", after);
+	}
+
+	[Fact]
 	public void AutoAddFillsTheArmyMakingTheMissingBricksFromStone()
 	{
 		string replies = Replies(login => SetResource(login, 2006, 5),
@@ -85,6 +102,21 @@ public class ArmyHeroTests
 		Assert.Contains("ArmyTrainingUIScene/currentLevelLabel : \"步兵2级\"", after);
 		Assert.Contains("ArmyTrainingUIScene/currentHPLabel : \"110\"", after);
 		Assert.Contains("ArmyTrainingUIScene/nextLevelLabel : \"已达当前最高等级\"", after);
+	}
+
+	[Fact]
+	public void ASoldierTrainedToLevel3EndsItsTrainingAndShowsItsLevel()
+	{
+		string replies = Replies(login => { login["army"][0]["trainLv"] = 1; login["building"].AsArray().First(b => (int)b["bid"] == 1103)["Level"] = 3; },
+			""" "area.armyHandler.trainFinishCD": {"code": 200, "leftTime": 0, "isInstant": 1, "diamond": 96, "trainLv": 2}""");
+		string run = Play(replies, ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI SoldierImageOnClick",
+			"call ArmyTrainChoosingItem#7 ItemOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick");
+
+		Assert.Contains("pomelo request area.armyHandler.trainFinishCD {\"sid\":1,\"instant\":1}", run);
+		string after = Section(run, "last");
+		Assert.Contains("ArmyTrainingUIScene/currentLevelLabel : \"步兵3级\"", after);
+		Assert.Contains("ArmyTrainingUIScene/currentHPLabel : \"120\"", after);
+		Assert.Contains("ArmyTrainingUIScene/nextLevelLabel : \"步兵4级\"", after);
 	}
 
 	[Fact]
@@ -133,7 +165,7 @@ public class ArmyHeroTests
 	public void TheAcademyKeepsALockedResearchAndAnUnpaidSpeedUp()
 	{
 		string run = Play(Replies(login => SetResource(login, 9999, 0)),
-			"call MainUI ButtonBuildingOnClick", AcademyBuilding, "call ArmyAcademyResearchItem#1 ResearchOnClick",
+			"call MainUI ButtonBuildingOnClick", AcademyBuilding, "call ArmyAcademyResearchItem#2 ResearchOnClick",
 			"call ArmyAcademyResearchItem ResearchOnClick", "call ArmyAcademyUI ButtonInstantFinishOnClick");
 
 		Assert.Contains("nameLabel : \"学习兵法：铁壁\"", run);
@@ -186,6 +218,21 @@ public class ArmyHeroTests
 		Assert.Contains("wrapContent/1/hpLabel : \"373\"", after);
 		Assert.Contains("wrapContent/1/consumeResourceCountLabel : \"600\"", after);
 		Assert.Contains("wrapContent/1/gouyuSumLabel : \"库存：200\"", after);
+	}
+
+	[Fact]
+	public void AHeroTabListsEachHeroOfItsQuality()
+	{
+		string replies = Replies(login => login["heros"].AsArray().Add(Json("""{"heroid": 1002, "herolv": 1, "star": 0, "armyid": 0, "bid": 0, "sForce": 0, "sLeader": 0, "sWisdom": 0, "busy": 0}""")));
+		string run = Play(replies, Heroes, "call HeroUI ButtonOnClick_A", "screen", "call HeroItem#1 HeroItemOnClick");
+
+		Assert.Contains("HeroItem(Clone)/nameLabel1 : \"大法尼章\"", run);
+		Assert.Contains("HeroItem(Clone)/nameLabel1 : \"赵云\"", run);
+		Assert.Contains("HeroItem(Clone)/nameLabel1 : \"黄忠\"", run);
+		string after = Section(run, "last");
+		Assert.Contains("wrapContent/1/heroNameLabel : \"赵云\"", after);
+		Assert.Contains("wrapContent/1/skillTable/1.HeroSkillItem/skillNameLabel : \"屯田\"", after);
+		Assert.Contains("wrapContent/1/heroStoryLabel : \"赵云，常山名将，一身是胆\"", after);
 	}
 
 	[Fact]

@@ -150,6 +150,25 @@ public class CityTests
 		Assert.Matches("BuildingUIScene/leftTimeLabel : \"0[45]:", going);
 	}
 
+	[Fact]
+	public void ALoginWithBuildingsAtLevel3OpensTheCityAndTheHouseStopsAtItsHighestLevel()
+	{
+		string run = PlayInCity(Replies(login => { foreach (JsonNode b in login["building"].AsArray()) b["Level"] = 3; Building(login, 1001)["Level"] = 5; }),
+			Step("city"),
+			Step("house", "call MainUI ButtonBuildingOnClick", "frames 5", "call QuickBuildingItem#0 QuickBuildingItemOnClick", "frames 5"),
+			Step("farm", "call QuickBuildingItem#1 QuickBuildingItemOnClick", "frames 5"));
+
+		Assert.Contains("playerInfoContent/buildingInfoLabel : \"29\"", Section(run, "city"));
+		string house = Section(run, "house");
+		Assert.Contains("BuildingItem_1001/descriptionLabel : \"百姓居住之所，人口上限170\"", house);
+		Assert.Contains("BuildingUIScene/requiredBuildingLabel : \"[622602]已达最高等级[-]\"", house);
+		Assert.DoesNotContain("buildButtonLabel", house);
+		string farm = Section(run, "farm");
+		Assert.Contains("BuildingItem_1002/titleLabel : \"农田 3级\"", farm);
+		Assert.Contains("requiredResourceItems0/numberLabel : \"200\"", farm);
+		Assert.Contains("BuildingUIScene/buildButtonLabel : \"升级\"", farm);
+	}
+
 	// ---- the city
 
 	[Fact]
@@ -314,5 +333,78 @@ public class CityTests
 		Assert.Contains("PopulationUIScene/civilianNumberLabel : \"20\"", refused);
 		Assert.Contains("ResourceItem_1002/numberLabel : \"+20\"", refused);
 		Assert.Contains("pomelo request connector.entryHandler.entry", refused);
+	}
+
+	// ---- the workshop, the props and the random events
+
+	[Fact]
+	public void TheWorkshopMakesBricksAndBows()
+	{
+		string run = PlayInCity(Replies(login => login["player"]["cityLevel"] = 2, """
+			"area.resourceHandler.makeEquipment": {"code": 200, "equipments": [{"eid": 2006, "num": 51}, {"eid": 2007, "num": 1}], "newResources": {"1004": 298, "1005": 298}}
+			"""),
+			"call MainUI ButtonWorkshopOnClick", "frames 5",
+			Step("made", "call EquipmentItem#0.adjustNumberControl IncreaseOnClick", "call EquipmentItem#1.adjustNumberControl IncreaseOnClick", "frames 5"),
+			Step("saved", "call SaveDialog YesButtonOnClick", "frames 5"));
+
+		string made = Section(run, "made");
+		Assert.Contains("produceEquipmentGrid/2007/nameLabel : \"木弓\"", made);
+		Assert.Contains("produceEquipmentGrid/2007/requiredResourceItemArray0/iconSprite : [resource_1004]", made);
+		Assert.Contains("produceEquipmentGrid/2006/nameLabel : \"砖块\"", made);
+		Assert.Contains("pomelo request area.resourceHandler.makeEquipment {\"equips\":[{\"rid\":2006,\"num\":1},{\"rid\":2007,\"num\":1}]}", run);
+		string saved = Section(run, "saved");
+		Assert.Contains("StoreHouseResourceItem(Clone)/resName : \"木弓\"\nUISystem/uiRoot/MainUIScene/expand/StoreHouseResourceItem(Clone)/count : \"1\"", saved);
+		Assert.Contains("StoreHouseResourceItem(Clone)/count : \"298\"", saved);
+	}
+
+	[Fact]
+	public void AMarchOrderDoesNotMoveTheCityAndTheMigrationPropDoes()
+	{
+		string run = PlayInCity(Replies(login => login["prop"] = Json("""[{"pid": 1, "num": 1}, {"pid": 2, "num": 1}, {"pid": 1006, "num": 2}]"""),
+			""" "area.cityHandler.useMigrationProp": {"code": 200, "cityID": 102, "propNum": 0}"""),
+			"call MainUI ButtonWorkshopOnClick", "frames 5", "call WorkShopUI TabStockPropOnClick", "frames 5",
+			Step("order", "call PropResourceItem#2 ItemOnClick", "frames 5"),
+			Step("used", "call UISystem.resourceDialog YesButtonOnClick", "frames 10"),
+			Step("migration", "call PropResourceItem#1 ItemOnClick", "frames 5", "call UISystem.resourceDialog YesButtonOnClick", "frames 10",
+				"call WorldMapUI StateItemOnClick StateItem{stateId=1}", "frames 10", "call StateCityItem#1 ItemOnClick", "frames 10"),
+			Step("moved", "call AutoDialog YesButtonOnClick", "frames 10"));
+
+		Assert.Contains("resourceDialog/titleLabel : \"行军令\"", Section(run, "order"));
+		string used = Section(run, "used");
+		Assert.Contains("pomelo request area.playerHandler.useProp {\"propID\":1006,\"useNum\":1}", used);
+		Assert.DoesNotContain("worldMapUI", used);
+		Assert.Contains("worldMapUI/stateCityItems1/cityNameLabel : \"宛城\"", Section(run, "migration"));
+		Assert.Contains("pomelo request area.cityHandler.useMigrationProp {\"propID\":2,\"cityid\":102}", Section(run, "moved"));
+		Assert.DoesNotContain("stockPropGrid/2/", Section(run, "moved"));
+	}
+
+	[Fact]
+	public void ARandomEventOfEachKindPlaysToItsItem()
+	{
+		// each kind's event id, what the server says was found, and what its item shows
+		(int id, string found, string shows)[] events = {
+			(1002, """{"heroid": 1002, "state": 1, "herolv": 1}""", "eventLabel : \"赵云慕名来投，已收入麾下\""),
+			(7, """{"rid": 1004, "getNum": 30, "newNum": 330}""", "eventLabel : \"路遇商队，获得木材x30\""),
+			(8, """{"rid": 1002, "getNum": 60, "newNum": 260}""", "eventLabel : \"丰收之年，获得双倍小麦x60\""),
+			(1, "{}", "resourceSprite : [resource_9001]"),
+			(9, "{}", "eventLabel : \"四处巡视一番，一无所获\""),
+			(10, "{}", "eventLabel : \"百姓热情高涨，快去疯狂采集吧！\""),
+			(2, "{}", "resourceSprite : [resource_9003]"),
+			(3, "{}", "resourceSprite : [resource_9004]"),
+			(4, "{}", "resourceSprite : [resource_9005]"),
+			(5, """{"exist": false}""", "resourceSprite : [resource_9006]"),
+			(11, """{"propID": 2, "getNum": 1, "newNum": 1}""", "eventLabel : \"意外获得迁城令x1\""),
+			(6, """{"mysticShopTime": 1700000000000}""", "resourceSprite : [resource_9007]"),
+			(12, """{"sid": 1003, "state": 2, "newNumber": 5}""", "eventLabel : \"寻访名士，获得黄忠之魂x5\""),
+		};
+		string replies = string.Join(", ", events.Select(e => $$"""{"code": 200, "eventID": {{e.id}}, "newAPValue": 28, "gotStuff": {{e.found}}}"""));
+		// the house is being built, so that finishing a building has one to finish
+		string run = PlayInCity(Replies(login => Building(login, 1001)["tBegin"] = ServerTime, $""" "area.heroHandler.randomEvent": [{replies}]"""),
+			"call CityUI ButtonDiamondDrawOnClick", "frames 5",
+			events.Select(e => Step(e.id.ToString(), "call PortralUI NormalSummonOnClick", "frames 30",
+				"call PortralUI.normalSummonItemAniamtion AnimationFinished", "frames 30").Append("call PortralUI CloseRandomEventOnClick")));
+
+		foreach (var e in events)
+			Assert.Contains("PortralUIScene/randomEventItem/" + e.shows, Section(run, e.id.ToString()));
 	}
 }
