@@ -185,9 +185,9 @@ public class MailTaskRankingTests
 	[Fact]
 	public void AGoldenHeroFromTheMailMovesTheFamousHeroesTask()
 	{
-		// task 4 asks for a golden hero; the mail's attachment is 赵云, a golden one
+		// task 4 asks for a golden hero; the mail's attachment is 吕布, a golden one
 		string replies = Replies(login => login["task"].AsArray().Add(Json("""{"tid": 4, "state": 0}""")),
-			""" "area.mailHandler.readMail": {"code": 200, "reward": {"type": [4], "id": [1002], "num": [1]}}""");
+			""" "area.mailHandler.readMail": {"code": 200, "reward": {"type": [4], "id": [1004], "num": [1]}}""");
 		string run = PlayInCity(replies,
 			"call CityUI ButtonMailOnClick", "frames 5", "call MailItem OnClick", "call MailUI ConfirmButtonOnClick", "frames 60", "call MailUI CloseOnClick",
 			"call TaskUI RemoveNotifiedTask 4 3", Step("task", "call CityUI ButtonTaskOnClick", "call TaskUI DelegateTaskTabOnclick", "frames 2"));
