@@ -168,6 +168,26 @@ public class BattleMapTests
 	}
 
 	[Fact]
+	public void EveryStateOpensWithItsCitiesAndAnUnownedCitysSummaryNamesItsSatrap()
+	{
+		string[] states = { "冀州 邺城", "幽州 蓟城", "并州 晋阳", "青州 临淄", "兖州 濮阳", "徐州 下邳", "豫州 许昌", "司隶 洛阳", "荆州 襄阳", "扬州 建业", "益州 成都", "凉州 武威" };
+		string open = """ "area.siegeHandler.getMyFamilyCityData": {"code": 200, "phase": 2, "tSendEnd": 1700086400000, "tSiegeStart": 1700090000000, "pkCityID": 0, "openCityIDs": [801], "myCityIDs": []}, "area.siegeHandler.getStateCityData": {"code": 200, "data": []}""";
+		string run = PlayInCity(Replies(routes: open), "call CityUI ButtonWorldMapOnClick", "frames 10",
+			Enumerable.Range(1, 12).Select(s => Lines(Step("state " + s, $"call WorldMapUI StateItemOnClick StateItem{{stateId={s}}}", "frames 5"), "call WorldMapUI CloseButtonOnClick")),
+			"call WorldMapUI StateItemOnClick StateItem{stateId=8}", "frames 5", Step("city", "call StateCityItem#0 ItemOnClick", "frames 10"));
+
+		for (int s = 1; s <= 12; s++)
+		{
+			string[] names = states[s - 1].Split(' ');
+			Assert.Contains("worldMapUI/titleLabel : \"" + names[0] + "\"", Section(run, "state " + s));
+			Assert.Contains("cityNameLabel : \"" + names[1] + "\"", Section(run, "state " + s));
+		}
+		Assert.Contains("pomelo request area.siegeHandler.getCitySummary {\"cityid\":801,", run);
+		Assert.Contains("AttackCityUIScene/cityNameLabel : \"洛阳\"", Section(run, "city"));
+		Assert.Contains("AttackCityUIScene/cityFamilyLabel : \"董卓\"", Section(run, "city"));
+	}
+
+	[Fact]
 	public void AFamilyChiefDeclaresWarOnACityAndSendsTroopsToAGate()
 	{
 		string run = PlayInCity(InFamily(Chief), OpenCity102, "call AttackCityUI DeclareWarOnClick", "frames 5", Step("confirm"),

@@ -359,6 +359,50 @@ public class FamilyChatTests
 	}
 
 	[Fact]
+	public void ALevel2FamilyIsFoundJoinedAndShownWithItsMembers()
+	{
+		const string info = """{"teamid": 504, "lv": 2, "activeness": 120, "name": "铜雀", "icon": 11005, "outline": 103, "highRank": 0, "iconStr": "", "enterType": 0, "minlv": 1, "userNum": 21, "slogan": "广纳贤才", "bulletin": ""}""";
+		string run = PlayInCity(Replies(Level2, $$"""
+			"area.familyHandler.searchById": {"code": 200, "info": {{info}}},
+			"area.familyHandler.getInfo": {"code": 200, "info": {{info}}, "chat": [],
+			  "member": [{"uid": 10006, "nick": "曹丕", "role": 3, "cityLevel": 3, "headIcon": 1001, "loginTime": 0},
+			             {"uid": 10001, "nick": "玩家一", "role": 1, "cityLevel": 2, "headIcon": 1001, "loginTime": 0}]}
+			"""),
+			OpenFamily, "frames 5", "call FamilyUI ButtonSearchFamilyOnClick", "call FamilyUI.familyIDInput set_value 504",
+			Step("found", "call FamilyUI ButtonDoSearchFamilyOnClick", "frames 5"),
+			Step("join", "call UIEventTrigger#-1 OnClick", "call FamilyUI ButtonJoinFamilyOnClick", "frames 5", "call FamilyUI CheckInTabOnClick", "frames 2"));
+		string found = Section(run, "found");
+		Assert.Contains("pomelo request area.familyHandler.searchById {\"teamid\":504}", found);
+		Assert.Contains(Family + "familyItemTable/FamilyItem(Clone)/nameLabel : \"2级  铜雀\"", found);
+		Assert.Contains(Family + "familyItemTable/FamilyItem(Clone)/memeberCountLabel : \"21/25\"", found);
+		Assert.Contains(Family + "familyItemTable/FamilyItem(Clone)/familyIconContent/iconSprite : [resource_1005]", found);
+
+		string joined = Section(run, "join");
+		Assert.Contains("pomelo request area.familyHandler.join {\"teamid\":504}", joined);
+		Assert.Contains(Family + "inFamilyContentTitleLabel : \"2级  铜雀\"", joined);
+		Assert.Contains(Family + "familyMemberItemTable/0/memberNameLabel : \"曹丕\"", joined);
+		Assert.Contains(Family + "familyMemberCountLabel : \"成员 21/25\"", joined);
+		Assert.Contains(Family + "levelUpInfoLabel : \"还需180活跃度升到3级\"", joined);
+		Assert.Contains(Family + "checkItemList0/numberLabel : \"80\"", joined);
+	}
+
+	[Fact]
+	public void AVip6MemberSendsAMoneyPacket()
+	{
+		string run = PlayInCity(Replies(login => { InFamily(login); login["player"]["vip"] = 6; login["player"]["vipExp"] = 5000; }, """
+			"area.familyHandler.sendMoneyPacket": {"code": 200, "leftDiamond": 0},
+			"area.familyHandler.getMoneyPacketList": [{"code": 200, "list": []}, {"code": 200, "list": []}, {"code": 200, "list": [
+			  {"packetid": 8, "uid": 10001, "nick": "玩家一", "headIcon": 1001, "vip": 6, "isrecv": 0, "tsend": 1700000100000, "nrecv": 0, "npacket": 20}]}]
+			"""),
+			OpenFamily, "frames 5", "call FamilyUI RankOnClick", "frames 3", "call FamilyMoneyPacketContent SendMoneyPacketOnClick", "frames 2",
+			Step("send", "call SendMoneyPacketDialog YesButtonOnClick", "frames 5", "call AutoDialog CloseButtonOnClick", "frames 5"));
+		string sent = Section(run, "send");
+		Assert.Contains("pomelo request area.familyHandler.sendMoneyPacket {\"diamond\":100,\"num\":20}", sent);
+		Assert.Contains(Family + "familyMoneyPacketContent/table/999991/playerNameLabel : \"玩家一\"", sent);
+		Assert.Contains(Family + "familyMoneyPacketContent/table/999991/descriptionLabel : \"已领取0/20\"", sent);
+	}
+
+	[Fact]
 	public void WorldChatShowsTheWorldAndTheMessageThePlayerSent()
 	{
 		const string table = Chat + "chatScrollView/chatTable/";

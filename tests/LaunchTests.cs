@@ -17,6 +17,7 @@ public class LaunchTests
 		Assert.Contains("pomelo request connector.entryHandler.entry {\"deviceid\"", run);
 		Assert.Contains("CityUIScene/myCityLabel : \"玩家一村\"", run);
 		Assert.Contains("StoreHouseResourceItem(Clone)/count : \"200\"", run);
+		Assert.DoesNotContain("BundleRequestFinished", run);
 	}
 
 	[Fact]

@@ -221,7 +221,7 @@ public class MailTaskRankingTests
 		string info = After(family, "pomelo request area.rankHandler.getFamilyInfo {\"teamid\":501}");
 		Assert.Contains("PlayerInfoUIScene/familyNameLabel : \"桃园\"", info);
 		Assert.Contains("PlayerInfoUIScene/familyOwnerNameLabel : \"张三\"", info);
-		Assert.Contains("PlayerInfoUIScene/familyMemberCountLabel : \"3/20\"", info);
+		Assert.Contains("PlayerInfoUIScene/familyMemberCountLabel : \"3/25\"", info);
 		Assert.Contains("PlayerInfoUIScene/familyFightingLabel : \"40\"", info);
 		Assert.Contains("PlayerInfoUIScene/familyIdLabel : \"家族ID：501\"", info);
 	}

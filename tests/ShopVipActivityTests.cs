@@ -225,6 +225,29 @@ public class ShopVipActivityTests
 		Assert.Contains("SecretShopUIScene/remainingRefreshCostLabel : \"10\"", confirmed);
 	}
 
+	[Fact]
+	public void TheExclusiveAndTheSecretShopEachSellASecondWare()
+	{
+		string run = Play(Replies(routes: """
+				"area.shopHandler.buyTraderItem": {"code": 200, "reward": {"type": [3], "id": [1006], "num": [1]}, "leftDiamond": 80, "nTraderBuy": 1},
+				"area.shopHandler.buyMysticItem": {"code": 200, "reward": {"type": [1], "id": [9997], "num": [500]}, "leftDiamond": 50, "nMysticBuy": 1}
+				"""),
+			"call CityUI ButtonExclusiveShopOnClick", "frames 10", "screen",
+			"-- trader", "call ExclusiveShopItem#1 ItemOnClick", "frames 2", "call AutoDialog YesButtonOnClick", "frames 10", "call ExclusiveShopUI CloseOnClick", "frames 5",
+			"call CityUI ButtonSecretShopOnClick", "frames 5", "screen",
+			"-- secret", "call SecretShopItem#1 ItemOnClick", "frames 2", "call AutoDialog YesButtonOnClick", "frames 10", "screen");
+
+		Assert.Contains("ExclusiveShopUIScene/grid/ExclusiveShopItem(Clone)/titleLabel : \"小麦x100\"", Before(run, "-- trader"));
+		Assert.Contains("ExclusiveShopUIScene/grid/ExclusiveShopItem(Clone)/titleLabel : \"行军令x1\"", Before(run, "-- trader"));
+		string trader = Section(run, "trader");
+		Assert.Contains("pomelo request area.shopHandler.buyTraderItem {\"id\":2}", trader);
+		Assert.Contains("SecretShopUIScene/grid/SecretShopItem(Clone)/titleLabel : \"改名卡x1\"", trader);
+		Assert.Contains("SecretShopUIScene/grid/SecretShopItem(Clone)/titleLabel : \"勾玉x500\"", trader);
+		string secret = Section(run, "secret");
+		Assert.Contains("pomelo request area.shopHandler.buyMysticItem {\"id\":2}", secret);
+		Assert.Contains("SecretShopUIScene/leftBuyCountLabel : \"今日剩余购买次数：9\"", secret);
+	}
+
 	// ---- recharge and gift bags: the payment stays unpaid ----
 
 	[Fact]
@@ -268,7 +291,7 @@ public class ShopVipActivityTests
 		Assert.Contains("RechargeUIScene/itemList0/rewardPrompt : \"额外赠送3元宝\"", run);
 		Assert.Contains("RechargeUIScene/itemList1/rewardPrompt : \"额外赠送60元宝\"", run);
 		Assert.Contains("RechargeUIScene/promptLabel : \"限时充值奖励剩余0天0小时5", run);
-		Assert.Contains("RechargeUIScene/tipLabel1 : \"已达到最高VIP等级\"", run);
+		Assert.Contains("RechargeUIScene/tipLabel2 : \"200\"", run);
 	}
 
 	[Fact]
@@ -349,8 +372,8 @@ public class ShopVipActivityTests
 
 		string opened = Before(run, "-- gift");
 		Assert.Contains("VipUIScene/currentVipLabel : \"VIP1\"", opened);
-		Assert.Contains("VipUIScene/sliderValueLabel : \"100/100\"", opened);
-		Assert.Contains("VipUIScene/tipLabel1 : \"已达到最高VIP等级\"", opened);
+		Assert.Contains("VipUIScene/sliderValueLabel : \"100/300\"", opened);
+		Assert.Contains("VipUIScene/tipLabel2 : \"200\"", opened);
 		Assert.Contains("VipUIScene/grid/001/titleLabel : \"VIP1特权\"", opened);
 		Assert.Contains("每日可多刷新1次集市", opened);
 		Assert.Contains("VipUIScene/grid/001/rewardList0/iconRoot/CommonIconItem(Clone)/iconSprite : [resource_9999]", opened);
@@ -378,6 +401,23 @@ public class ShopVipActivityTests
 		string recharge = Section(run, "recharge");
 		Assert.DoesNotContain("VipUIScene/", recharge);
 		Assert.Contains("RechargeUIScene/currentVipLabel : \"VIP0\"", recharge);
+	}
+
+	[Fact]
+	public void TheVipScreenHoldsAPageForEachLevelUpToTheHighest()
+	{
+		string run = Play(Replies(login => { login["player"]["vip"] = 8; login["player"]["vipExp"] = 20000; }),
+			"call CityUI ButtonRechargeOnClick", "frames 5", "call RechargeUI VipInfoOnClick", "frames 5", "screen",
+			"-- gift", "call VipInfoItem#-1 ButtonRewardOnlick", "frames 10", "screen");
+
+		string opened = Before(run, "-- gift");
+		Assert.Contains("VipUIScene/currentVipLabel : \"VIP8\"", opened);
+		Assert.Contains("VipUIScene/sliderValueLabel : \"20000/20000\"", opened);
+		Assert.Contains("VipUIScene/tipLabel1 : \"已达到最高VIP等级\"", opened);
+		for (int vip = 1; vip <= 8; vip++)
+			Assert.Contains($"VipUIScene/grid/00{vip}/titleLabel : \"VIP{vip}特权\"", opened);
+		Assert.Contains("神秘商店常驻开放", opened);
+		Assert.Contains("pomelo request area.playerHandler.gainVipGift {\"vip\":8}", Section(run, "gift"));
 	}
 
 	// ---- activities ----
@@ -418,9 +458,9 @@ public class ShopVipActivityTests
 			pushes: """[{"route": "onJobProgress", "after": "area.activityHandler.jobReward", "body": {"code": 200, "jobid": 2, "num": 3}}]""");
 		string run = Play(replies,
 			"call CityUI ButtonActivityOnClick", "frames 10", "call ActivitySummaryItem#1 ItemOnClick", "frames 5", "screen",
-			"-- unfinished", "call ActivityItem#2 ButtonOnClick", "frames 5", "screen",
-			"-- done", "call ActivityItem#1 ButtonOnClick", "frames 10", "screen",
-			"-- pushed", "call ActivityItem#2 ButtonOnClick", "frames 10", "screen",
+			"-- unfinished", "call ActivityItem#3 ButtonOnClick", "frames 5", "screen",
+			"-- done", "call ActivityItem#2 ButtonOnClick", "frames 10", "screen",
+			"-- pushed", "call ActivityItem#3 ButtonOnClick", "frames 10", "screen",
 			"-- box", "call ActivityUI DailyTaskBoxOnClick", "frames 10", "screen");
 
 		string opened = Before(run, "-- unfinished");
@@ -486,8 +526,8 @@ public class ShopVipActivityTests
 	{
 		string run = Play(null,
 			"call CityUI ButtonActivityOnClick", "frames 10", "call ActivitySummaryItem#10 ItemOnClick", "frames 5", "screen",
-			"-- check in", "call ActivityItem#1 ButtonOnClick", "frames 10", "screen",
-			"-- again", "call ActivityItem#1 ButtonOnClick", "frames 10", "screen");
+			"-- check in", "call ActivityItem#2 ButtonOnClick", "frames 10", "screen",
+			"-- again", "call ActivityItem#2 ButtonOnClick", "frames 10", "screen");
 
 		string opened = Before(run, "-- check in");
 		Assert.Contains("ActivityUIScene/titleLabel : \"每月签到\"", opened);
@@ -501,14 +541,42 @@ public class ShopVipActivityTests
 	}
 
 	[Fact]
+	public void TheSecondDaysLoginRewardTheSecondOnlineRewardAndTheSecondCheckInAreReceived()
+	{
+		string run = Play(Replies(login =>
+			{
+				login["activity"]["status"] = Json("""[{"actid": 10010001, "isrecv": 1}, {"actid": 10010002, "isrecv": 0}]""");
+				login["player"]["nMonthCheckin"] = 1;
+				login["player"]["olRwID"] = 1001;
+			}, """
+				"area.activityHandler.reward": {"code": 200, "actid": 10010002, "reward": {"type": [2, 3], "id": [9999, 1], "num": [50, 1]}},
+				"area.activityHandler.onlineReward": {"code": 200, "olRwTime": 1700000100000, "olRwID": 1002, "reward": {"type": [2, 3], "id": [9999, 1], "num": [50, 1]}}
+				"""),
+			"call CityUI ButtonActivityOnClick", "frames 10", "screen",
+			"-- login", "call ActivityItem#1 ButtonOnClick", "frames 10",
+			"-- check in", "call ActivitySummaryItem#10 ItemOnClick", "frames 5", "screen", "call ActivityItem#3 ButtonOnClick", "frames 10",
+			"-- online", "call CityUI ButtonOnlineRewardOnClick", "frames 10", "screen", "call ActivityItem#5 ButtonOnClick", "frames 10", "screen");
+
+		Assert.Contains("loginRewardTable/ActivityItem(Clone)/titleLabel : \"开服第2天登录\"", Before(run, "-- login"));
+		Assert.Contains("pomelo request area.activityHandler.reward {\"actid\":10010002}", Section(run, "login"));
+		string checkIn = Section(run, "check in");
+		Assert.Contains("monthCheckInTable/ActivityItem(Clone)/titleLabel : \"签到第2天\"", checkIn);
+		Assert.Contains("pomelo request area.activityHandler.monthCheckIn {}", checkIn);
+		string online = Section(run, "online");
+		Assert.Contains("onlineRewardTable/ActivityItem(Clone)/titleLabel : \"在线0天0小时10分\"", online);
+		Assert.Contains("pomelo request area.activityHandler.onlineReward {}", online);
+		Assert.Contains("rewardDlg/itemList/GiftBagItem(Clone)/nameLabel : \"改名卡\"", online);
+	}
+
+	[Fact]
 	public void TheGrowFundPaysOutOnlyOnceBoughtAndTheCityLevelReached()
 	{
 		string run = Play(Replies(routes: """ "area.activityHandler.reward": {"code": 200, "actid": 10060001, "reward": {"type": [2], "id": [9999], "num": [50]}}"""),
 			"call CityUI ButtonGrowingFundOnClick", "frames 10", "screen",
-			"-- not bought", "call ActivityItem#2 ButtonOnClick", "frames 5", "screen",
+			"-- not bought", "call ActivityItem#3 ButtonOnClick", "frames 5", "screen",
 			"-- buy", "call ActivityUI BuyGrowFundOnClick", "frames 10",
-			"-- level not reached", "call ActivityItem#1 ButtonOnClick", "frames 5", "screen",
-			"-- receive", "call ActivityItem#2 ButtonOnClick", "frames 10", "screen");
+			"-- level not reached", "call ActivityItem#2 ButtonOnClick", "frames 5", "screen",
+			"-- receive", "call ActivityItem#3 ButtonOnClick", "frames 10", "screen");
 
 		string opened = Before(run, "-- not bought");
 		Assert.Contains("ActivityUIScene/titleLabel : \"成长基金\"", opened);
@@ -533,9 +601,9 @@ public class ShopVipActivityTests
 		string run = Play(Replies(login => login["heros"] = Json("""[{"heroid": 1001, "herolv": 2, "star": 0, "armyid": 0, "bid": 0, "sForce": 0, "sLeader": 0, "sWisdom": 0, "busy": 0}]"""),
 				routes: """ "area.activityHandler.reward": {"code": 200, "actid": 10070002, "reward": {"type": [2], "id": [9999], "num": [50]}}"""),
 			"call CityUI ButtonActivityOnClick", "frames 10", "call ActivitySummaryItem#4 ItemOnClick", "frames 5", "screen",
-			"-- city", "call ActivityItem#1 ButtonOnClick", "frames 10", "screen",
-			"-- hero", "call ActivitySummaryItem#6 ItemOnClick", "frames 5", "screen", "call ActivityItem#3 ButtonOnClick", "frames 10", "screen",
-			"-- hero level 5", "call ActivityItem#2 ButtonOnClick", "frames 10", "screen");
+			"-- city", "call ActivityItem#2 ButtonOnClick", "frames 10", "screen",
+			"-- hero", "call ActivitySummaryItem#6 ItemOnClick", "frames 5", "screen", "call ActivityItem#4 ButtonOnClick", "frames 10", "screen",
+			"-- hero level 5", "call ActivityItem#3 ButtonOnClick", "frames 10", "screen");
 
 		Assert.Contains("ActivityUIScene/cityLevelUpRewardTable/ActivityItem(Clone)/titleLabel : \"城邑升为乡镇\"\nUISystem/uiRoot/ActivityUIScene/cityLevelUpRewardTable/ActivityItem(Clone)/progressLabel : \"1/2\"", Before(run, "-- city"));
 		string city = Section(run, "city");
@@ -594,8 +662,8 @@ public class ShopVipActivityTests
 
 		string totals = Section(run, "totals");
 		Assert.Contains("pomelo request area.activityHandler.opTotalPay {}", totals);
-		Assert.Contains("RechargeActivity2UIScene/itemsTable/ActivityItem(Clone)/titleLabel : \"累计充值60元宝\"\nUISystem/uiRoot/RechargeActivity2UIScene/itemsTable/ActivityItem(Clone)/progressLabel : \"60/60\"", totals);
-		Assert.Contains("RechargeActivity2UIScene/itemsTable/ActivityItem(Clone)/progressLabel : \"60/300\"", totals);
+		Assert.Contains("RechargeActivity2UIScene/itemsTable/ActivityItem(Clone)/titleLabel : \"累计充值60元宝\"\nUISystem/uiRoot/RechargeActivity2UIScene/itemsTable/ActivityItem(Clone)/progressLabel : \"0/60\"", totals);
+		Assert.Contains("RechargeActivity2UIScene/itemsTable/ActivityItem(Clone)/progressLabel : \"0/300\"", totals);
 
 		Assert.DoesNotContain("RechargeActivity2UIScene/", Section(run, "close"));
 	}
