@@ -128,7 +128,8 @@ static class Launcher
 			.First(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && x.GetParameters().Length >= args.Length);
 		ParameterInfo[] ps = m.GetParameters();
 		object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
-		SceneLoader.ClickTab(target, method);
+		if (target is Component)
+			SceneLoader.ClickTab((Component)target, method);
 		object result = m.Invoke(target, values);
 		if (m.ReturnType != typeof(void))
 			Console.WriteLine("= " + result);

@@ -110,7 +110,7 @@ public class ArmyHeroTests
 		string replies = Replies(login => { login["army"][0]["trainLv"] = 1; login["building"].AsArray().First(b => (int)b["bid"] == 1103)["Level"] = 3; },
 			""" "area.armyHandler.trainFinishCD": {"code": 200, "leftTime": 0, "isInstant": 1, "diamond": 96, "trainLv": 2}""");
 		string run = Play(replies, ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI SoldierImageOnClick",
-			"call ArmyTrainChoosingItem#7 ItemOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick");
+			"call ArmyTrainChoosingItem ItemOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick");
 
 		Assert.Contains("pomelo request area.armyHandler.trainFinishCD {\"sid\":1,\"instant\":1}", run);
 		string after = Section(run, "last");

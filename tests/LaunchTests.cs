@@ -23,6 +23,8 @@ public class LaunchTests
 		Assert.Contains("CityUIScene/myCityLabel : \"玩家一村\"", run);
 		Assert.Contains("StoreHouseResourceItem(Clone)/count : \"200\"", run);
 		Assert.DoesNotContain("BundleRequestFinished", run);
+		// every font bundle the start loads is there
+		Assert.DoesNotContain("get null!", run);
 	}
 
 	[Fact]
@@ -54,7 +56,7 @@ public class LaunchTests
 			server.WaitForExit();
 		}
 		Assert.Contains("开始校验热更数据", run);
-		Assert.Equal("小麦 粮食 石料 木材 砖块", string.Join(" ", Regex.Matches(run, "resName : \"(.+)\"").Select(m => m.Groups[1].Value)));
+		Assert.Equal("小麦 粮食 石料 木材 砖块 木弓", string.Join(" ", Regex.Matches(run, "resName : \"(.+)\"").Select(m => m.Groups[1].Value)));
 
 		string down = Game.Play(replies, "frames 300", "screen");
 		Assert.Contains("commonDlg/contentLabel : \"更新服务器数据出错，请检查游戏版本\"", down);

@@ -83,7 +83,7 @@ public class TutorialSoundTests
 		"MainUI ButtonWorkshopOnClick", "EquipmentItem.adjustNumberControl AdjustNumberOnClick", "EquipmentItem.adjustNumberControl IncreaseOnClick",
 		"SaveDialog YesButtonOnClick",
 		"MainUI ButtonArmyOnClick", "ArmyGroupItem ButtonEnterArmyInfoOnClick", "ArmyInfoItem.adjustNumberControl IncreaseOnClick",
-		"SaveDialog YesButtonOnClick", "ArmyInfoItem ButtonChooseHeroOnClick", "HeroChoosingItem#7 TokenOnClick", "SaveDialog YesButtonOnClick",
+		"SaveDialog YesButtonOnClick", "ArmyInfoItem ButtonChooseHeroOnClick", "HeroChoosingItem TokenOnClick", "SaveDialog YesButtonOnClick",
 		"ArmyInfoUI ButtonCloseOnClick", "ArmyGroupUI ButtonAttackRobberOnClick", "frames 30", "PreBattleUI ButtonAttackOnClick",
 		"BattleUI ArmyUpOnClick PreBattleArmyItem#0", "BattleUI ArmyUpOnClick PreBattleArmyItem#1", "BattleUI ArmyUpOnClick PreBattleArmyItem#2",
 		"BattleUI StartBattleOnClick", "frames 60", "BattleUI SkipBattleOnClick", "frames 100", "BattleUI BattleResultOnClick", "BattleUI BattleFinishOnClick",

@@ -92,17 +92,18 @@ namespace UnityEngine
 				if (value == null && !skip && Wireable(t))
 				{
 					f.SetValue(c, value = SameObject(c, f.Name, t, depth) ?? Part(c, f.Name, t, depth));
-					HeldOff(c.GetType(), f.Name, value);
+					HeldOff(c, f.Name, value, depth);
 				}
 			}
 		}
 
 		// The field's object held inactive, or its component disabled, as PrefabArrays.json says the prefab held
 		// it until the code shows it ({ "CityUI": { "randomEventItem": { "active": false } } }); a sprite's atlas
-		// the art the prefab linked it to ({ "atlas": "Atlas/Person" }).
-		static void HeldOff(Type type, string field, object part)
+		// the art the prefab linked it to ({ "atlas": "Atlas/Person" }); the object of another field that it sits
+		// under, hidden with it ({ "CityUI": { "randomEventTigerMachine": { "under": "pageGameObject" } } }).
+		static void HeldOff(Component c, string field, object part, int depth)
 		{
-			System.Text.Json.JsonElement held = Prefab(type, field), flag;
+			System.Text.Json.JsonElement held = Prefab(c.GetType(), field), flag;
 			if (held.ValueKind != System.Text.Json.JsonValueKind.Object)
 				return;
 			if (held.TryGetProperty("active", out flag))
@@ -111,6 +112,13 @@ namespace UnityEngine
 				((Behaviour)part).enabledField = flag.GetBoolean();
 			if (held.TryGetProperty("atlas", out flag))
 				part.GetType().GetProperty("atlas").SetValue(part, Resources.Load(flag.GetString(), part.GetType().GetProperty("atlas").PropertyType));
+			if (held.TryGetProperty("under", out flag))
+			{
+				FieldInfo host = Cloner.SerializedFields(c.GetType()).First(x => x.Name == flag.GetString());
+				if (host.GetValue(c) == null)
+					host.SetValue(c, Part(c, host.Name, host.FieldType, depth));
+				(part as GameObject ?? ((Component)part).gameObject).transform.SetParentRaw(((GameObject)host.GetValue(c)).transform);
+			}
 		}
 
 		// A click on a screen's tab, as the prefab's toggles did: the contents that PrefabArrays.json gives a tab

@@ -138,7 +138,7 @@ public class ArtResManager : MonoBehaviour
             {
                 wwwRef.www.assetBundle.Unload(false);
             }
-            else
+            else if (wwwRef.www.assetBundle == null)
             {
                 Debug.Log("LoadFirstRequiredData " + assetFilePath + " get null!");
             }
