@@ -266,6 +266,8 @@ public class CityTests
 		string stroll = Section(run, "stroll");
 		Assert.Contains("CityUI::HandleTigerMachineRollEnd::ShopDiscount", stroll);
 		Assert.Contains("CityUIScene/randomEventItem/resourceSprite : [resource_9004]", stroll);
+		// the machine closed once it had shown its event
+		Assert.DoesNotContain("randomEventTigerMachine/", stroll);
 		Assert.Contains("pomelo request area.heroHandler.randomEvent {}", Section(run, "again"));
 	}
 

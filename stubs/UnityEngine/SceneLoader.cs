@@ -139,16 +139,17 @@ namespace UnityEngine
 		}
 
 		// The field's part on the object of the field that PrefabArrays.json names for it ({ "TaskUI": { "wrapContent": "grid" } }),
-		// or that field's own part ({ "ActivityUI": { "exchangeCodeLabel": "exchangeInput.label" } }).
+		// or that field's own part ({ "ActivityUI": { "exchangeCodeLabel": "exchangeInput.label" } }), or the component's own
+		// object ({ "RandomEventTigerMachine": { "closeScript": "this" } }).
 		static object SameObject(Component c, string field, Type t, int depth)
 		{
 			string[] host = Prefab(c.GetType(), field).ValueKind == System.Text.Json.JsonValueKind.String ? Prefab(c.GetType(), field).GetString().Split('.') : null;
 			FieldInfo hostField = host == null ? null : Cloner.SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == host[0] && Wireable(x.FieldType));
-			if (hostField == null)
+			if (hostField == null && (host == null || host[0] != "this"))
 				return null;
-			if (hostField.GetValue(c) == null)
+			if (hostField != null && hostField.GetValue(c) == null)
 				hostField.SetValue(c, Part(c, host[0], hostField.FieldType, depth));
-			object value = hostField.GetValue(c);
+			object value = hostField != null ? hostField.GetValue(c) : c.gameObject;
 			if (host.Length > 1)
 				return value.GetType().GetField(host[1]).GetValue(value);
 			GameObject go = value as GameObject ?? ((Component)value).gameObject;

@@ -1,14 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Closes (hides) a piece of UI: the target, or the object it sits on.
+/// Closes (hides) the piece of UI it sits on.
 /// </summary>
 public class UIClose : MonoBehaviour
 {
-	public GameObject target;
-
 	public void Close()
 	{
-		(target != null ? target : gameObject).SetActive(false);
+		gameObject.SetActive(false);
 	}
 }
