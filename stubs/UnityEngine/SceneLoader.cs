@@ -7,10 +7,11 @@
 // serialized lists, null or empty, hold as many wired items as the prefab's (the same file, else none).
 // Where the prefab holds a referenced component on another field's object (a UIWrapContent on its UIGrid's
 // object), the same file names that field and the component goes there; where it is that field's own part (an
-// input's label), the file names the two ("exchangeInput.label"). Where the prefab holds a field's
-// object inactive, or its component disabled, until the code shows it, the same file says so for the field
+// input's label), the file names the two ("exchangeInput.label"), and "this" is the script's own object.
+// Where the prefab holds a field's object inactive, or its component disabled, until the code shows it, the same file says so for the field
 // ({ "active": false }, { "enabled": false }), and names the tab whose click shows it ({ "tab": "ShopTabOnClick" })
-// or the atlas its sprite was linked to ({ "atlas": "Atlas/Person" }).
+// or the atlas its sprite was linked to ({ "atlas": "Atlas/Person" }), or the field whose object it sits under
+// ({ "under": "pageGameObject" }).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -115,9 +116,7 @@ namespace UnityEngine
 			if (held.TryGetProperty("under", out flag))
 			{
 				FieldInfo host = Cloner.SerializedFields(c.GetType()).First(x => x.Name == flag.GetString());
-				if (host.GetValue(c) == null)
-					host.SetValue(c, Part(c, host.Name, host.FieldType, depth));
-				(part as GameObject ?? ((Component)part).gameObject).transform.SetParentRaw(((GameObject)host.GetValue(c)).transform);
+				(part as GameObject ?? ((Component)part).gameObject).transform.SetParentRaw(((GameObject)Held(c, host, depth)).transform);
 			}
 		}
 
@@ -147,9 +146,7 @@ namespace UnityEngine
 			FieldInfo hostField = host == null ? null : Cloner.SerializedFields(c.GetType()).FirstOrDefault(x => x.Name == host[0] && Wireable(x.FieldType));
 			if (hostField == null && (host == null || host[0] != "this"))
 				return null;
-			if (hostField != null && hostField.GetValue(c) == null)
-				hostField.SetValue(c, Part(c, host[0], hostField.FieldType, depth));
-			object value = hostField != null ? hostField.GetValue(c) : c.gameObject;
+			object value = hostField != null ? Held(c, hostField, depth) : c.gameObject;
 			if (host.Length > 1)
 				return value.GetType().GetField(host[1]).GetValue(value);
 			GameObject go = value as GameObject ?? ((Component)value).gameObject;
@@ -159,6 +156,14 @@ namespace UnityEngine
 			if (part == null)
 				Wire(part = go.AddComponentRaw(t), depth - 1);
 			return part;
+		}
+
+		// What another field of the component holds, wired now if it is not yet.
+		static object Held(Component c, FieldInfo f, int depth)
+		{
+			if (f.GetValue(c) == null)
+				f.SetValue(c, Part(c, f.Name, f.FieldType, depth));
+			return f.GetValue(c);
 		}
 
 		// The prefabs' arrays that the code indexes: for a script's array field, how many slots its prefab
