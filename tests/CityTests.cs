@@ -189,6 +189,8 @@ public class CityTests
 		Assert.Contains("populationNumberItem/numberLabel : \"39/50\"", detail);
 		Assert.Contains("workerNumberItem/numberLabel : \"9\"", detail);
 		Assert.Contains("2.WorkerDetailItem/nameLabel : \"农夫\"", detail);
+		// each hero quality of the hero table is named
+		Assert.DoesNotContain("CityDetailSubItem/nameLabel : \"hero_quality_", detail);
 		// the next level needs the house at level 2; it is at 1
 		Assert.Contains("cityLevelUpBuildingItems0/titleLabel : \"[683a01]民居[-]\"", detail);
 		Assert.Contains("cityLevelUpBuildingItems0/stateSprite : [ui_component_0009]", detail);
@@ -258,16 +260,23 @@ public class CityTests
 	[Fact]
 	public void AStrollRollsToTheServersEventAndTheNextStrollGoesOut()
 	{
-		// event 3, the shop discount: the tiger machine rolls, stops on it and shows its item
-		string run = PlayInCity(Replies(routes: """ "area.heroHandler.randomEvent": {"code": 200, "eventID": 3, "gotStuff": {}, "newAPValue": 9}"""),
-			Step("stroll", "call CityUI CityComponentRandomEventOnClick", "frames 150"),
+		// event 11, a prop (two march orders), then event 10, crazy collect: the tiger machine rolls, stops on the
+		// event's symbol and shows its item
+		string run = PlayInCity(Replies(routes: """ "area.heroHandler.randomEvent": [{"code": 200, "eventID": 11, "gotStuff": {"propID": 1006, "getNum": 2, "newNum": 2}, "newAPValue": 9},"""
+			+ """{"code": 200, "eventID": 10, "gotStuff": {}, "newAPValue": 8}]"""),
+			Step("prop", "call CityUI CityComponentRandomEventOnClick", "frames 150"),
+			Step("crazy", "call CityUI CloseRandomEventOnClick", "call CityUI CityComponentRandomEventOnClick", "frames 150"),
 			Step("again", "call CityUI CloseRandomEventOnClick", "call CityUI CityComponentRandomEventOnClick", "frames 2"));
 
-		string stroll = Section(run, "stroll");
-		Assert.Contains("CityUI::HandleTigerMachineRollEnd::ShopDiscount", stroll);
-		Assert.Contains("CityUIScene/randomEventItem/resourceSprite : [resource_9004]", stroll);
+		string prop = Section(run, "prop");
+		Assert.Contains("CityUI::HandleTigerMachineRollEnd::GetProp", prop);
+		Assert.Contains("CityUIScene/randomEventItem/eventLabel : \"意外获得行军令x2\"", prop);
 		// the machine closed once it had shown its event
-		Assert.DoesNotContain("randomEventTigerMachine/", stroll);
+		Assert.DoesNotContain("randomEventTigerMachine/", prop);
+		string crazy = Section(run, "crazy");
+		Assert.Contains("CityUI::HandleTigerMachineRollEnd::CrazyCollect", crazy);
+		Assert.Contains("CityUIScene/randomEventItem/eventLabel : \"百姓热情高涨，快去疯狂采集吧！\"", crazy);
+		Assert.DoesNotContain("randomEventTigerMachine/", crazy);
 		Assert.Contains("pomelo request area.heroHandler.randomEvent {}", Section(run, "again"));
 	}
 

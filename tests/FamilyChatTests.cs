@@ -398,6 +398,20 @@ public class FamilyChatTests
 	}
 
 	[Fact]
+	public void TheChiefLevelsUpALevel2FamilyWithItsActiveness()
+	{
+		string run = PlayInCity(Replies(InFamily, ChiefOfFamily.Replace("\"lv\": 1, \"activeness\": 30", "\"lv\": 2, \"activeness\": 300")
+			+ ", \"area.familyHandler.upgrade\": {\"code\": 200}"),
+			OpenFamily, "frames 5", Step("up", "call FamilyUI ButtonLevelUpOnClick", "frames 5", "call FamilyUI ManageTabOnClick", "frames 2"));
+		string up = Section(run, "up");
+		Assert.Contains("pomelo request area.familyHandler.upgrade {}", up);
+		Assert.Contains(Family + "inFamilyContentTitleLabel : \"3级  桃园\"", up);
+		Assert.Contains(Family + "levelUpInfoLabel : \"还需300活跃度升到4级\"", up);
+		Assert.Contains(Family + "familyMemberCountLabel : \"成员 2/30\"", up);
+		Assert.Contains(Family + "checkItemList0/numberLabel : \"110\"", up);
+	}
+
+	[Fact]
 	public void AVip6MemberSendsAMoneyPacket()
 	{
 		string run = PlayInCity(Replies(login => { InFamily(login); login["player"]["vip"] = 6; login["player"]["vipExp"] = 5000; }, """

@@ -93,6 +93,8 @@ public class Prop {
 			data.ID = propData.ID;
 			data.ResourceType = (int)ResourceType.Prop_ResourceProp;
 			data.Quality = propData.Quality;
+			//a prop can turn up in the city's stroll: the slot machine holds a slot for each resource with a pickup weight
+			data.PickupWeight = 1;
 			data.ConsumeResourceList = new List<Pair<int, int>>();
 			return data;
 		}
