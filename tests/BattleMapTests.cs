@@ -161,8 +161,8 @@ public class BattleMapTests
 	public void TheWorldMapShowsAStatesCitiesAndACitysSummary()
 	{
 		string run = PlayInCity(null, "call CityUI ButtonWorldMapOnClick", "frames 10", Step("world"),
-			"call WorldMapUI StateItemOnClick StateItem{stateId=1}", "frames 10", Step("state"),
-			"call StateCityItem#1 ItemOnClick", "frames 10", Step("city"));
+			"call WorldMapUI StateItemOnClick StateItem{stateId=1}", "frames 10", Step("state"), Step("back", "call WorldMapUI CloseButtonOnClick"),
+			"call WorldMapUI StateItemOnClick StateItem{stateId=1}", "frames 10", "call StateCityItem#1 ItemOnClick", "frames 10", Step("city"));
 
 		Assert.Contains("pomelo request area.siegeHandler.getMyFamilyCityData {}", run);
 		string world = Section(run, "world");
@@ -172,9 +172,11 @@ public class BattleMapTests
 		Assert.Contains("pomelo request area.siegeHandler.getStateCityData {\"state\":1}", run);
 		string state = Section(run, "state");
 		Assert.Contains("worldMapUI/titleLabel : \"冀州\"", state);
-		Assert.Contains("worldMapUI/stateCityItems0/cityNameLabel : \"邺城\"", state);
-		Assert.Contains("worldMapUI/stateCityItems0/cityLordLabel : \"<白波>\"", state);
-		Assert.Contains("worldMapUI/stateCityItems1/cityNameLabel : \"宛城\"", state);
+		Assert.Contains("worldMapUI/citiesObj/stateCityItems0/cityNameLabel : \"邺城\"", state);
+		Assert.Contains("worldMapUI/citiesObj/stateCityItems0/cityLordLabel : \"<白波>\"", state);
+		Assert.Contains("worldMapUI/citiesObj/stateCityItems1/cityNameLabel : \"宛城\"", state);
+		// back on the states page no city is listed
+		Assert.DoesNotContain("stateCityItems", Section(run, "back"));
 
 		Assert.Contains("pomelo request area.siegeHandler.getCitySummary {\"cityid\":102,", run);
 		string city = Section(run, "city");

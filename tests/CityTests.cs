@@ -389,7 +389,7 @@ public class CityTests
 		string used = Section(run, "used");
 		Assert.Contains("pomelo request area.playerHandler.useProp {\"propID\":1006,\"useNum\":1}", used);
 		Assert.DoesNotContain("worldMapUI", used);
-		Assert.Contains("worldMapUI/stateCityItems1/cityNameLabel : \"宛城\"", Section(run, "migration"));
+		Assert.Contains("worldMapUI/citiesObj/stateCityItems1/cityNameLabel : \"宛城\"", Section(run, "migration"));
 		Assert.Contains("pomelo request area.cityHandler.useMigrationProp {\"propID\":2,\"cityid\":102}", Section(run, "moved"));
 		Assert.DoesNotContain("stockPropGrid/2/", Section(run, "moved"));
 	}

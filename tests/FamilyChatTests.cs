@@ -46,18 +46,18 @@ public class FamilyChatTests
 			Step("close", "call FamilyUI BlackOnClick", "frames 2"));
 		string list = Section(run, "list");
 		Assert.Contains("pomelo request area.familyHandler.searchAll {}", list);
-		Assert.Contains(Family + "familyItemTable/FamilyItem(Clone)/nameLabel : \"1级  桃园\"", list);
-		Assert.Contains(Family + "familyItemTable/FamilyItem(Clone)/requireCityLevelLabel : \"城池5级以上可加入\"", list);
+		Assert.Contains(Family + "familyListObject/familyItemTable/FamilyItem(Clone)/nameLabel : \"1级  桃园\"", list);
+		Assert.Contains(Family + "familyListObject/familyItemTable/FamilyItem(Clone)/requireCityLevelLabel : \"城池5级以上可加入\"", list);
 
 		string joined = Section(run, "join");
 		Assert.Contains("pomelo request area.familyHandler.join {\"teamid\":501}", joined);
 		Assert.Contains("pomelo request area.familyHandler.getInfo {\"chatTime\":-1}", joined);
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"成功加入家族\"", joined);
-		Assert.Contains(Family + "inFamilyContentTitleLabel : \"1级  桃园\"", joined);
-		Assert.Contains(Family + "familyMemberCountLabel : \"成员 2/20\"", joined);
-		Assert.Contains(Family + "familyMemberItemTable/0/memberNameLabel : \"刘备\"", joined);
-		Assert.Contains(Family + "familyMemberItemTable/0/roleLabel : \"族长\"", joined);
-		Assert.Contains(Family + "dismissLabel : \"退出家族\"", joined);
+		Assert.Contains(Family + "inFamilyContent/inFamilyContentTitleLabel : \"1级  桃园\"", joined);
+		Assert.Contains(Family + "inFamilyContent/familyMemberCountLabel : \"成员 2/20\"", joined);
+		Assert.Contains(Family + "inFamilyContent/familyMemberItemTable/0/memberNameLabel : \"刘备\"", joined);
+		Assert.Contains(Family + "inFamilyContent/familyMemberItemTable/0/roleLabel : \"族长\"", joined);
+		Assert.Contains(Family + "inFamilyContent/dismissLabel : \"退出家族\"", joined);
 		Assert.Contains("/CommonChatItem(Clone)/wordsLabel : \"欢迎新成员\"", joined);
 		Assert.DoesNotContain(Family, Section(run, "close"));
 	}
@@ -77,9 +77,9 @@ public class FamilyChatTests
 		Assert.Contains("pomelo request area.familyHandler.create {\"icon\":0,\"name\":\"蜀汉\"}", created);
 		Assert.Contains("pomelo request area.familyHandler.changeIcon {\"icon\":0,\"outline\":0,\"iconStr\":\"\"}", created);
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"家族创建成功\"", created);
-		Assert.Contains(Family + "familyIDLabel : \"家族ID\n503\"", created);
-		Assert.Contains(Family + "familyMemberItemTable/0/roleLabel : \"族长\"", created);
-		Assert.Contains(Family + "dismissLabel : \"解散家族\"", created);
+		Assert.Contains(Family + "inFamilyContent/familyIDLabel : \"家族ID\n503\"", created);
+		Assert.Contains(Family + "inFamilyContent/familyMemberItemTable/0/roleLabel : \"族长\"", created);
+		Assert.Contains(Family + "inFamilyContent/dismissLabel : \"解散家族\"", created);
 	}
 
 	[Fact]
@@ -98,14 +98,14 @@ public class FamilyChatTests
 		Assert.DoesNotContain("DynamicAtlasProvider", tab);
 		Assert.Contains("pomelo request area.familyHandler.getLog {}", tab);
 		Assert.Contains(Family + "checkInLogLabel : \"刘备创建了家族\n玩家一加入了家族\n\"", tab);
-		Assert.Contains(Family + "checkItemList0/prizeResource : [resource_9995]", tab);
-		Assert.Contains(Family + "checkItemList3/prizeSoldier : [army_1]", tab);
-		Assert.Contains(Family + "levelUpSliderLabel : \"30/100\"", tab);
+		Assert.Contains(Family + "inFamilyContent/checkItemList0/prizeResource : [resource_9995]", tab);
+		Assert.Contains(Family + "inFamilyContent/checkItemList3/prizeSoldier : [army_1]", tab);
+		Assert.Contains(Family + "inFamilyContent/levelUpSliderLabel : \"30/100\"", tab);
 
 		string checkedIn = Section(run, "check in");
 		Assert.Contains("pomelo request area.familyHandler.checkIn {}", checkedIn);
-		Assert.Contains(Family + "levelUpSliderLabel : \"40/100\"", checkedIn);
-		Assert.Contains(Family + "levelUpInfoLabel : \"还需60活跃度升到2级\"", checkedIn);
+		Assert.Contains(Family + "inFamilyContent/levelUpSliderLabel : \"40/100\"", checkedIn);
+		Assert.Contains(Family + "inFamilyContent/levelUpInfoLabel : \"还需60活跃度升到2级\"", checkedIn);
 		Assert.Contains(Family + "checkInLogLabel : \"刘备创建了家族\n玩家一加入了家族\n玩家一完成了签到\n\"", checkedIn);
 		Assert.Contains("MainUIScene/expand/StoreHouseResourceItem(Clone)/count : \"250\"", checkedIn);
 	}
@@ -134,14 +134,14 @@ public class FamilyChatTests
 			Step("confirm", "call AutoDialog YesButtonOnClick", "frames 3"));
 		string shop = Section(run, "shop");
 		Assert.Contains("pomelo request area.familyHandler.getShopData {}", shop);
-		Assert.Contains(Family + "familyShopContent/familyCoinLabel : \"30\"", shop);
-		Assert.Contains(Family + "familyShopContent/grid/001/itemNameLabel : \"小麦x100\"", shop);
-		Assert.Contains(Family + "familyShopContent/grid/001/itemCostCountLabel : \"20\"", shop);
-		Assert.Contains(Family + "familyShopContent/grid/002/itemNameLabel : \"金币x500\"", shop);
+		Assert.Contains(Family + "pageGameObject/familyShopContent/familyCoinLabel : \"30\"", shop);
+		Assert.Contains(Family + "pageGameObject/familyShopContent/grid/001/itemNameLabel : \"小麦x100\"", shop);
+		Assert.Contains(Family + "pageGameObject/familyShopContent/grid/001/itemCostCountLabel : \"20\"", shop);
+		Assert.Contains(Family + "pageGameObject/familyShopContent/grid/002/itemNameLabel : \"金币x500\"", shop);
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"确定购买吗？\n当前拥有200\"", Section(run, "buy"));
 		string bought = Section(run, "confirm");
 		Assert.Contains("pomelo request area.familyHandler.buyShopItem {\"pos\":1,\"rid\":1002,\"num\":100}", bought);
-		Assert.Contains(Family + "familyShopContent/familyCoinLabel : \"10\"", bought);
+		Assert.Contains(Family + "pageGameObject/familyShopContent/familyCoinLabel : \"10\"", bought);
 		Assert.Contains("MainUIScene/expand/StoreHouseResourceItem(Clone)/count : \"300\"", bought);
 	}
 
@@ -173,7 +173,7 @@ public class FamilyChatTests
 		string grabbed = Section(run, "grab");
 		Assert.Contains("pomelo request area.familyHandler.receiveMoneyPacket {\"packetid\":7}", grabbed);
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"抢到30元宝\"", grabbed);
-		Assert.Contains(packet + "pressedButtonLabel : \"已领取\"", grabbed);
+		Assert.Contains(packet + "receiveButton/pressedObject : \"已领取\"", grabbed);
 		string detail = Section(run, "detail");
 		Assert.Contains("pomelo request area.familyHandler.getMoneyPacketDetail {\"packetid\":7}", detail);
 		Assert.Contains(packet + "descriptionLabel : \"已领取2/20\"", detail);
@@ -195,7 +195,7 @@ public class FamilyChatTests
 		Assert.Contains("pomelo request area.familyHandler.getMoneyPacketDetail {\"packetid\":7}", refused);
 		Assert.DoesNotContain("UISystem/commonDlg/contentLabel : \"抢到", refused);
 		Assert.Contains("999992/descriptionLabel : \"已领取20/20\"", refused);
-		Assert.Contains("999992/pressedButtonLabel : \"已抢完\"", refused);
+		Assert.Contains("999992/receiveButton/pressedObject : \"已抢完\"", refused);
 		Assert.DoesNotContain("area.familyHandler.receiveMoneyPacket", Section(run, "again"));
 	}
 
@@ -211,7 +211,7 @@ public class FamilyChatTests
 			// the list is refilled twice more (the screen shown again, its manage tab): 关羽 is back in the older item
 			Step("kick", "call UIEventTrigger#-2 OnClick", "frames 5", "call PlayerInfoUI ButtonKickFamilyMemberOnClick"),
 			Step("kicked", "call AutoDialog YesButtonOnClick", "frames 5"));
-		Assert.Contains(Family + "familyMemberItemTable/10002/memberNameLabel : \"关羽\"", Section(run, "members"));
+		Assert.Contains(Family + "inFamilyContent/familyMemberItemTable/10002/memberNameLabel : \"关羽\"", Section(run, "members"));
 		string member = Section(run, "member");
 		Assert.Contains("pomelo request area.playerHandler.getPlayerInfo {\"uid\":10003}", member);
 		Assert.Contains("PlayerInfoUIScene/playerNameLabel : \"关羽\"", member);
@@ -254,7 +254,7 @@ public class FamilyChatTests
 			""";
 		string old = info.Replace("CHAT", """[{"uid": 10002, "nick": "刘备", "words": "欢迎新成员", "time": 1700000050000, "headIcon": 1001, "vip": 1}]""");
 		string newer = info.Replace("CHAT", """[{"uid": 10002, "nick": "刘备", "words": "明天一起攻城", "time": 1700000200000, "headIcon": 1001, "vip": 1}]""");
-		const string table = Family + "chatContentTable/";
+		const string table = Family + "inFamilyContent/chatContentTable/";
 		// the family is asked for at login, when the screen opens, and when the server pushes new family chat
 		string run = PlayInCity(Replies(InFamily, "\"area.familyHandler.getInfo\": [" + old + ", " + old + ", " + newer + "]",
 			"""[{"route": "onFamilyChat", "after": "area.familyHandler.speak", "body": {}}]"""),
@@ -278,8 +278,16 @@ public class FamilyChatTests
 		string run = PlayInCity(Replies(InFamily), Step("enemies", OpenFamily, "frames 5", "call FamilyUI EnemyOnClick", "frames 3"));
 		string enemies = Section(run, "enemies");
 		Assert.Contains("pomelo request area.familyHandler.getEnemyLog {}", enemies);
-		Assert.Contains(Family + "familyEnemyLogContent/table/FamilyEnemyLogItem(Clone)/logLabel : "
+		Assert.Contains(Family + "pageGameObject/familyEnemyLogContent/table/FamilyEnemyLogItem(Clone)/logLabel : "
 			+ "\"[ffff00][u][url=f502]赤壁[/url][/u][-]的[ff7733][u][url=p10005]吕布[/url][/u][-]攻打了我们的城池\"", enemies);
+	}
+
+	[Fact]
+	public void TheFamilyPageReopenedOnTheEnemyTabAsksForTheEnemyLogAgain()
+	{
+		string run = PlayInCity(Replies(InFamily), OpenFamily, "frames 5", "call FamilyUI EnemyOnClick", "frames 3", "call FamilyUI BlackOnClick", "frames 2",
+			Step("reopened", OpenFamily, "frames 5"));
+		Assert.Contains("pomelo request area.familyHandler.getEnemyLog {}", Section(run, "reopened"));
 	}
 
 	const string TeamMembers = """
@@ -336,7 +344,7 @@ public class FamilyChatTests
 		Assert.DoesNotContain(Family, Widgets(left));
 		string again = Section(run, "again");
 		Assert.Contains("pomelo request area.familyHandler.searchAll {}", again);
-		Assert.Contains(Family + "familyItemTable/FamilyItem(Clone)/nameLabel : \"1级  赤壁\"", again);
+		Assert.Contains(Family + "familyListObject/familyItemTable/FamilyItem(Clone)/nameLabel : \"1级  赤壁\"", again);
 	}
 
 	[Fact]
@@ -365,8 +373,8 @@ public class FamilyChatTests
 		Assert.Contains("pomelo request area.familyHandler.join {\"teamid\":501}", refused);
 		Assert.DoesNotContain("area.familyHandler.getInfo", refused);
 		Assert.DoesNotContain("成功加入家族", refused);
-		Assert.DoesNotContain(Family + "inFamilyContentTitleLabel", refused);
-		Assert.Contains(Family + "familyItemTable/FamilyItem(Clone)/nameLabel : \"1级  桃园\"", refused);
+		Assert.DoesNotContain(Family + "inFamilyContent/inFamilyContentTitleLabel", refused);
+		Assert.Contains(Family + "familyListObject/familyItemTable/FamilyItem(Clone)/nameLabel : \"1级  桃园\"", refused);
 	}
 
 	[Fact]
@@ -384,17 +392,17 @@ public class FamilyChatTests
 			Step("join", "call UIEventTrigger#-1 OnClick", "call FamilyUI ButtonJoinFamilyOnClick", "frames 5", "call FamilyUI CheckInTabOnClick", "frames 2"));
 		string found = Section(run, "found");
 		Assert.Contains("pomelo request area.familyHandler.searchById {\"teamid\":504}", found);
-		Assert.Contains(Family + "familyItemTable/FamilyItem(Clone)/nameLabel : \"2级  铜雀\"", found);
-		Assert.Contains(Family + "familyItemTable/FamilyItem(Clone)/memeberCountLabel : \"21/25\"", found);
-		Assert.Contains(Family + "familyItemTable/FamilyItem(Clone)/familyIconContent/iconSprite : [resource_1005]", found);
+		Assert.Contains(Family + "familyListObject/familyItemTable/FamilyItem(Clone)/nameLabel : \"2级  铜雀\"", found);
+		Assert.Contains(Family + "familyListObject/familyItemTable/FamilyItem(Clone)/memeberCountLabel : \"21/25\"", found);
+		Assert.Contains(Family + "familyListObject/familyItemTable/FamilyItem(Clone)/familyIconContent/iconSprite : [resource_1005]", found);
 
 		string joined = Section(run, "join");
 		Assert.Contains("pomelo request area.familyHandler.join {\"teamid\":504}", joined);
-		Assert.Contains(Family + "inFamilyContentTitleLabel : \"2级  铜雀\"", joined);
-		Assert.Contains(Family + "familyMemberItemTable/0/memberNameLabel : \"曹丕\"", joined);
-		Assert.Contains(Family + "familyMemberCountLabel : \"成员 21/25\"", joined);
-		Assert.Contains(Family + "levelUpInfoLabel : \"还需180活跃度升到3级\"", joined);
-		Assert.Contains(Family + "checkItemList0/numberLabel : \"80\"", joined);
+		Assert.Contains(Family + "inFamilyContent/inFamilyContentTitleLabel : \"2级  铜雀\"", joined);
+		Assert.Contains(Family + "inFamilyContent/familyMemberItemTable/0/memberNameLabel : \"曹丕\"", joined);
+		Assert.Contains(Family + "inFamilyContent/familyMemberCountLabel : \"成员 21/25\"", joined);
+		Assert.Contains(Family + "inFamilyContent/levelUpInfoLabel : \"还需180活跃度升到3级\"", joined);
+		Assert.Contains(Family + "inFamilyContent/checkItemList0/numberLabel : \"80\"", joined);
 	}
 
 	[Fact]
@@ -402,15 +410,18 @@ public class FamilyChatTests
 	{
 		string run = PlayInCity(Replies(login => { InFamily(login); login["player"]["vip"] = 6; login["player"]["vipExp"] = 5000; }, """
 			"area.familyHandler.sendMoneyPacket": {"code": 200, "leftDiamond": 0},
-			"area.familyHandler.getMoneyPacketList": [{"code": 200, "list": []}, {"code": 200, "list": []}, {"code": 200, "list": [
-			  {"packetid": 8, "uid": 10001, "nick": "玩家一", "headIcon": 1001, "vip": 6, "isrecv": 0, "tsend": 1700000100000, "nrecv": 0, "npacket": 20}]}]
-			"""),
+			"area.familyHandler.getMoneyPacketList": [{"code": 200, "list": [EMPTIED]}, {"code": 200, "list": [EMPTIED]}, {"code": 200, "list": [
+			  {"packetid": 8, "uid": 10001, "nick": "玩家一", "headIcon": 1001, "vip": 6, "isrecv": 0, "tsend": 1700000100000, "nrecv": 0, "npacket": 20}, EMPTIED]}]
+			""".Replace("EMPTIED", """{"packetid": 7, "uid": 10002, "nick": "刘备", "headIcon": 1001, "vip": 1, "isrecv": 0, "tsend": 1700000000000, "nrecv": 20, "npacket": 20}""")),
 			OpenFamily, "frames 5", "call FamilyUI RankOnClick", "frames 3", "call FamilyMoneyPacketContent SendMoneyPacketOnClick", "frames 2",
 			Step("send", "call SendMoneyPacketDialog YesButtonOnClick", "frames 5", "call AutoDialog CloseButtonOnClick", "frames 5"));
 		string sent = Section(run, "send");
 		Assert.Contains("pomelo request area.familyHandler.sendMoneyPacket {\"diamond\":100,\"num\":20}", sent);
 		Assert.Contains(Family + "familyMoneyPacketContent/table/999991/playerNameLabel : \"玩家一\"", sent);
 		Assert.Contains(Family + "familyMoneyPacketContent/table/999991/descriptionLabel : \"已领取0/20\"", sent);
+		// the new packet, shown by the item that showed the emptied one, offers its grab button
+		Assert.DoesNotContain("999991/receiveButton/pressedObject", sent);
+		Assert.Contains("999992/receiveButton/pressedObject : \"已抢完\"", sent);
 	}
 
 	[Fact]

@@ -444,7 +444,7 @@ public class ShopVipActivityTests
 		string opened = Before(run, "-- receive");
 		Assert.Contains("ActivityUIScene/activitySummaryGrid/ActivitySummaryItem(Clone)/nameLabel : \"每月签到\"", opened);
 		Assert.Contains("ActivityUIScene/titleLabel : \"开服登录\"", opened);
-		Assert.Contains("ActivityUIScene/loginRewardTable/ActivityItem(Clone)/titleLabel : \"开服第1天登录\"", opened);
+		Assert.Contains("ActivityUIScene/loginRewardRegion/loginRewardTable/ActivityItem(Clone)/titleLabel : \"开服第1天登录\"", opened);
 
 		string receive = Section(run, "receive");
 		Assert.Contains("pomelo request area.activityHandler.reward {\"actid\":10010001}", receive);
@@ -468,15 +468,16 @@ public class ShopVipActivityTests
 			pushes: """[{"route": "onJobProgress", "after": "area.activityHandler.jobReward", "body": {"code": 200, "jobid": 2, "num": 3}}]""");
 		string run = Play(replies,
 			"call CityUI ButtonActivityOnClick", "frames 10", "call ActivitySummaryItem#1 ItemOnClick", "frames 5", "screen",
-			"-- unfinished", "call ActivityItem#3 ButtonOnClick", "frames 5", "screen",
-			"-- done", "call ActivityItem#2 ButtonOnClick", "frames 10", "screen",
-			"-- pushed", "call ActivityItem#3 ButtonOnClick", "frames 10", "screen",
+			"-- unfinished", "call ActivityItem#1 ButtonOnClick", "frames 5", "screen",
+			"-- done", "call ActivityItem#0 ButtonOnClick", "frames 10", "screen",
+			"-- pushed", "call ActivityItem#1 ButtonOnClick", "frames 10", "screen",
 			"-- box", "call ActivityUI DailyTaskBoxOnClick", "frames 10", "screen");
 
 		string opened = Before(run, "-- unfinished");
 		Assert.Contains("ActivityUIScene/taskPromptLabel : \"完成1个任务可开启宝箱\"", opened);
-		Assert.Contains("ActivityUIScene/dailyTaskTable/ActivityItem(Clone)/titleLabel : \"巡城1次\"\nUISystem/uiRoot/ActivityUIScene/dailyTaskTable/ActivityItem(Clone)/progressLabel : \"1/1\"", opened);
-		Assert.Contains("ActivityUIScene/dailyTaskTable/ActivityItem(Clone)/titleLabel : \"击败山贼3次\"\nUISystem/uiRoot/ActivityUIScene/dailyTaskTable/ActivityItem(Clone)/progressLabel : \"0/3\"", opened);
+		Assert.DoesNotContain("loginRewardTable", opened);
+		Assert.Contains("ActivityUIScene/activityPageDailyTask/dailyTaskTable/ActivityItem(Clone)/titleLabel : \"巡城1次\"\nUISystem/uiRoot/ActivityUIScene/activityPageDailyTask/dailyTaskTable/ActivityItem(Clone)/progressLabel : \"1/1\"", opened);
+		Assert.Contains("ActivityUIScene/activityPageDailyTask/dailyTaskTable/ActivityItem(Clone)/titleLabel : \"击败山贼3次\"\nUISystem/uiRoot/ActivityUIScene/activityPageDailyTask/dailyTaskTable/ActivityItem(Clone)/progressLabel : \"0/3\"", opened);
 
 		string unfinished = Section(run, "unfinished");
 		Assert.DoesNotContain("pomelo request", unfinished);
@@ -485,7 +486,7 @@ public class ShopVipActivityTests
 		string done = Section(run, "done");
 		Assert.Contains("pomelo request area.activityHandler.jobReward {\"jobid\":1}", done);
 		Assert.Contains("pomelo push onJobProgress", done);
-		Assert.Contains("ActivityItem(Clone)/titleLabel : \"击败山贼3次\"\nUISystem/uiRoot/ActivityUIScene/dailyTaskTable/ActivityItem(Clone)/progressLabel : \"3/3\"", done);
+		Assert.Contains("ActivityItem(Clone)/titleLabel : \"击败山贼3次\"\nUISystem/uiRoot/ActivityUIScene/activityPageDailyTask/dailyTaskTable/ActivityItem(Clone)/progressLabel : \"3/3\"", done);
 
 		string pushed = Section(run, "pushed");
 		Assert.Contains("pomelo request area.activityHandler.jobReward {\"jobid\":2}", pushed);
@@ -508,7 +509,7 @@ public class ShopVipActivityTests
 
 		string opened = Before(run, "-- receive");
 		Assert.Contains("ActivityUIScene/titleLabel : \"在线奖励\"", opened);
-		Assert.Contains("ActivityUIScene/onlineRewardTable/ActivityItem(Clone)/titleLabel : \"在线0天0小时5分\"", opened);
+		Assert.Contains("ActivityUIScene/onlineRewardRegion/onlineRewardTable/ActivityItem(Clone)/titleLabel : \"在线0天0小时5分\"", opened);
 
 		string receive = Section(run, "receive");
 		Assert.Contains("pomelo request area.activityHandler.onlineReward {}", receive);
@@ -526,7 +527,7 @@ public class ShopVipActivityTests
 			"call CityUI ButtonOnlineRewardOnClick", "frames 10", "screen",
 			"-- receive", "call ActivityItem ButtonOnClick", "frames 10", "screen");
 
-		Assert.Contains("ActivityUIScene/onlineRewardTable/ActivityItem(Clone)/progressLabel : \"0天0小时4分\"", Before(run, "-- receive"));
+		Assert.Contains("ActivityUIScene/onlineRewardRegion/onlineRewardTable/ActivityItem(Clone)/progressLabel : \"0天0小时4分\"", Before(run, "-- receive"));
 		string receive = Section(run, "receive");
 		Assert.DoesNotContain("pomelo request", receive);
 		Assert.Contains("commonDlg/contentLabel : \"尚未完成\"", receive);
@@ -537,12 +538,12 @@ public class ShopVipActivityTests
 	{
 		string run = Play(null,
 			"call CityUI ButtonActivityOnClick", "frames 10", "call ActivitySummaryItem#10 ItemOnClick", "frames 5", "screen",
-			"-- check in", "call ActivityItem#2 ButtonOnClick", "frames 10", "screen",
-			"-- again", "call ActivityItem#2 ButtonOnClick", "frames 10", "screen");
+			"-- check in", "call ActivityItem#0 ButtonOnClick", "frames 10", "screen",
+			"-- again", "call ActivityItem#0 ButtonOnClick", "frames 10", "screen");
 
 		string opened = Before(run, "-- check in");
 		Assert.Contains("ActivityUIScene/titleLabel : \"每月签到\"", opened);
-		Assert.Contains("ActivityUIScene/monthCheckInTable/ActivityItem(Clone)/titleLabel : \"签到第1天\"", opened);
+		Assert.Contains("ActivityUIScene/monthCheckInRegion/monthCheckInTable/ActivityItem(Clone)/titleLabel : \"签到第1天\"", opened);
 		string checkIn = Section(run, "check in");
 		Assert.Contains("pomelo request area.activityHandler.monthCheckIn {}", checkIn);
 		Assert.Contains("rewardDlg/itemList/GiftBagItem(Clone)/numLabel : \"x100\"", checkIn);
@@ -565,8 +566,8 @@ public class ShopVipActivityTests
 				"""),
 			"call CityUI ButtonActivityOnClick", "frames 10", "screen",
 			"-- login", "call ActivityItem#1 ButtonOnClick", "frames 10",
-			"-- check in", "call ActivitySummaryItem#10 ItemOnClick", "frames 5", "screen", "call ActivityItem#3 ButtonOnClick", "frames 10",
-			"-- online", "call CityUI ButtonOnlineRewardOnClick", "frames 10", "screen", "call ActivityItem#5 ButtonOnClick", "frames 10", "screen");
+			"-- check in", "call ActivitySummaryItem#10 ItemOnClick", "frames 5", "screen", "call ActivityItem#1 ButtonOnClick", "frames 10",
+			"-- online", "call CityUI ButtonOnlineRewardOnClick", "frames 10", "screen", "call ActivityItem#1 ButtonOnClick", "frames 10", "screen");
 
 		Assert.Contains("loginRewardTable/ActivityItem(Clone)/titleLabel : \"开服第2天登录\"", Before(run, "-- login"));
 		Assert.Contains("pomelo request area.activityHandler.reward {\"actid\":10010002}", Section(run, "login"));
@@ -584,15 +585,15 @@ public class ShopVipActivityTests
 	{
 		string run = Play(Replies(routes: """ "area.activityHandler.reward": {"code": 200, "actid": 10060001, "reward": {"type": [2], "id": [9999], "num": [50]}}"""),
 			"call CityUI ButtonGrowingFundOnClick", "frames 10", "screen",
-			"-- not bought", "call ActivityItem#3 ButtonOnClick", "frames 5", "screen",
+			"-- not bought", "call ActivityItem#1 ButtonOnClick", "frames 5", "screen",
 			"-- buy", "call ActivityUI BuyGrowFundOnClick", "frames 10",
-			"-- level not reached", "call ActivityItem#2 ButtonOnClick", "frames 5", "screen",
-			"-- receive", "call ActivityItem#3 ButtonOnClick", "frames 10", "screen");
+			"-- level not reached", "call ActivityItem#0 ButtonOnClick", "frames 5", "screen",
+			"-- receive", "call ActivityItem#1 ButtonOnClick", "frames 10", "screen");
 
 		string opened = Before(run, "-- not bought");
 		Assert.Contains("ActivityUIScene/titleLabel : \"成长基金\"", opened);
-		Assert.Contains("ActivityUIScene/growFundTable/ActivityItem(Clone)/titleLabel : \"城邑达到2级\"\nUISystem/uiRoot/ActivityUIScene/growFundTable/ActivityItem(Clone)/progressLabel : \"1/2\"", opened);
-		Assert.Contains("ActivityUIScene/growFundTable/ActivityItem(Clone)/titleLabel : \"城邑达到1级\"\nUISystem/uiRoot/ActivityUIScene/growFundTable/ActivityItem(Clone)/progressLabel : \"1/1\"", opened);
+		Assert.Contains("ActivityUIScene/activityPageGrowFund/growFundTable/ActivityItem(Clone)/titleLabel : \"城邑达到2级\"\nUISystem/uiRoot/ActivityUIScene/activityPageGrowFund/growFundTable/ActivityItem(Clone)/progressLabel : \"1/2\"", opened);
+		Assert.Contains("ActivityUIScene/activityPageGrowFund/growFundTable/ActivityItem(Clone)/titleLabel : \"城邑达到1级\"\nUISystem/uiRoot/ActivityUIScene/activityPageGrowFund/growFundTable/ActivityItem(Clone)/progressLabel : \"1/1\"", opened);
 
 		string notBought = Section(run, "not bought");
 		Assert.DoesNotContain("pomelo request", notBought);
@@ -612,18 +613,18 @@ public class ShopVipActivityTests
 		string run = Play(Replies(login => login["heros"] = Json("""[{"heroid": 1001, "herolv": 2, "star": 0, "armyid": 0, "bid": 0, "sForce": 0, "sLeader": 0, "sWisdom": 0, "busy": 0}]"""),
 				routes: """ "area.activityHandler.reward": {"code": 200, "actid": 10070002, "reward": {"type": [2], "id": [9999], "num": [50]}}"""),
 			"call CityUI ButtonActivityOnClick", "frames 10", "call ActivitySummaryItem#4 ItemOnClick", "frames 5", "screen",
-			"-- city", "call ActivityItem#2 ButtonOnClick", "frames 10", "screen",
-			"-- hero", "call ActivitySummaryItem#6 ItemOnClick", "frames 5", "screen", "call ActivityItem#4 ButtonOnClick", "frames 10", "screen",
-			"-- hero level 5", "call ActivityItem#3 ButtonOnClick", "frames 10", "screen");
+			"-- city", "call ActivityItem#0 ButtonOnClick", "frames 10", "screen",
+			"-- hero", "call ActivitySummaryItem#6 ItemOnClick", "frames 5", "screen", "call ActivityItem#1 ButtonOnClick", "frames 10", "screen",
+			"-- hero level 5", "call ActivityItem#0 ButtonOnClick", "frames 10", "screen");
 
-		Assert.Contains("ActivityUIScene/cityLevelUpRewardTable/ActivityItem(Clone)/titleLabel : \"城邑升为乡镇\"\nUISystem/uiRoot/ActivityUIScene/cityLevelUpRewardTable/ActivityItem(Clone)/progressLabel : \"1/2\"", Before(run, "-- city"));
+		Assert.Contains("ActivityUIScene/cityLevelUpRewardRegion/cityLevelUpRewardTable/ActivityItem(Clone)/titleLabel : \"城邑升为乡镇\"\nUISystem/uiRoot/ActivityUIScene/cityLevelUpRewardRegion/cityLevelUpRewardTable/ActivityItem(Clone)/progressLabel : \"1/2\"", Before(run, "-- city"));
 		string city = Section(run, "city");
 		Assert.DoesNotContain("pomelo request", city);
 		Assert.Contains("commonDlg/contentLabel : \"尚未完成\"", city);
 
 		string hero = Section(run, "hero");
-		Assert.Contains("ActivityUIScene/heroLevelUpRewardTable/ActivityItem(Clone)/titleLabel : \"[大法尼章] 达到5级\"\nUISystem/uiRoot/ActivityUIScene/heroLevelUpRewardTable/ActivityItem(Clone)/progressLabel : \"0/1\"", hero);
-		Assert.Contains("ActivityUIScene/heroLevelUpRewardTable/ActivityItem(Clone)/titleLabel : \"[大法尼章] 达到2级\"\nUISystem/uiRoot/ActivityUIScene/heroLevelUpRewardTable/ActivityItem(Clone)/progressLabel : \"1/1\"", hero);
+		Assert.Contains("ActivityUIScene/heroLevelUpRewardRegion/heroLevelUpRewardTable/ActivityItem(Clone)/titleLabel : \"[大法尼章] 达到5级\"\nUISystem/uiRoot/ActivityUIScene/heroLevelUpRewardRegion/heroLevelUpRewardTable/ActivityItem(Clone)/progressLabel : \"0/1\"", hero);
+		Assert.Contains("ActivityUIScene/heroLevelUpRewardRegion/heroLevelUpRewardTable/ActivityItem(Clone)/titleLabel : \"[大法尼章] 达到2级\"\nUISystem/uiRoot/ActivityUIScene/heroLevelUpRewardRegion/heroLevelUpRewardTable/ActivityItem(Clone)/progressLabel : \"1/1\"", hero);
 		Assert.Contains("pomelo request area.activityHandler.reward {\"actid\":10070002}", hero);
 		Assert.Contains("rewardDlg/itemList/GiftBagItem(Clone)/numLabel : \"x50\"", hero);
 

@@ -7,11 +7,13 @@
 // serialized lists, null or empty, hold as many wired items as the prefab's (the same file, else none).
 // Where the prefab holds a referenced component on another field's object (a UIWrapContent on its UIGrid's
 // object), the same file names that field and the component goes there; where it is that field's own part (an
-// input's label), the file names the two ("exchangeInput.label"), and "this" is the script's own object.
+// input's label) or sits on that part's object (a button's pressed look), the file names the two
+// ("exchangeInput.label"), and "this" is the script's own object.
 // Where the prefab holds a field's object inactive, or its component disabled, until the code shows it, the same file says so for the field
 // ({ "active": false }, { "enabled": false }), and names the tab whose click shows it ({ "tab": "ShopTabOnClick" })
 // or the atlas its sprite was linked to ({ "atlas": "Atlas/Person" }), or the field whose object it sits under
-// ({ "under": "pageGameObject" }).
+// ({ "under": "pageGameObject" }); for an array's slots or a list's items, that object also gives their count
+// ({ "length": 9, "under": "citiesObj" }).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -77,7 +79,7 @@ namespace UnityEngine
 					if (!skip && Wireable(t.GetElementType()))
 						for (int i = 0; i < ((Array)value).Length; i++)
 							if (((Array)value).GetValue(i) == null)
-								((Array)value).SetValue(Part(c, f.Name + i, t.GetElementType(), depth), i);
+								((Array)value).SetValue(HeldOff(c, f.Name, Part(c, f.Name + i, t.GetElementType(), depth), depth), i);
 					continue;
 				}
 				// a list's items, like an array's slots, are the prefab's when PrefabArrays.json sizes it
@@ -87,26 +89,24 @@ namespace UnityEngine
 					f.SetValue(c, list);
 					if (!skip && list.Count == 0 && Wireable(t.GetGenericArguments()[0]))
 						for (int i = 0; i < ArrayLength(c.GetType(), f.Name); i++)
-							list.Add(Part(c, f.Name + i, t.GetGenericArguments()[0], depth));
+							list.Add(HeldOff(c, f.Name, Part(c, f.Name + i, t.GetGenericArguments()[0], depth), depth));
 					continue;
 				}
 				if (value == null && !skip && Wireable(t))
-				{
-					f.SetValue(c, value = SameObject(c, f.Name, t, depth) ?? Part(c, f.Name, t, depth));
-					HeldOff(c, f.Name, value, depth);
-				}
+					f.SetValue(c, HeldOff(c, f.Name, SameObject(c, f.Name, t, depth) ?? Part(c, f.Name, t, depth), depth));
 			}
 		}
 
 		// The field's object held inactive, or its component disabled, as PrefabArrays.json says the prefab held
 		// it until the code shows it ({ "CityUI": { "randomEventItem": { "active": false } } }); a sprite's atlas
 		// the art the prefab linked it to ({ "atlas": "Atlas/Person" }); the object of another field that it sits
-		// under, hidden with it ({ "CityUI": { "randomEventTigerMachine": { "under": "pageGameObject" } } }).
-		static void HeldOff(Component c, string field, object part, int depth)
+		// under, hidden with it ({ "CityUI": { "randomEventTigerMachine": { "under": "pageGameObject" } } }); each of an
+		// array's slots or a list's items alike.
+		static object HeldOff(Component c, string field, object part, int depth)
 		{
 			System.Text.Json.JsonElement held = Prefab(c.GetType(), field), flag;
 			if (held.ValueKind != System.Text.Json.JsonValueKind.Object)
-				return;
+				return part;
 			if (held.TryGetProperty("active", out flag))
 				(part as GameObject ?? ((Component)part).gameObject).activeSelfField = flag.GetBoolean();
 			if (held.TryGetProperty("enabled", out flag))
@@ -118,6 +118,7 @@ namespace UnityEngine
 				FieldInfo host = Cloner.SerializedFields(c.GetType()).First(x => x.Name == flag.GetString());
 				(part as GameObject ?? ((Component)part).gameObject).transform.SetParentRaw(((GameObject)Held(c, host, depth)).transform);
 			}
+			return part;
 		}
 
 		// A click on a screen's tab, as the prefab's toggles did: the contents that PrefabArrays.json gives a tab
@@ -138,7 +139,7 @@ namespace UnityEngine
 		}
 
 		// The field's part on the object of the field that PrefabArrays.json names for it ({ "TaskUI": { "wrapContent": "grid" } }),
-		// or that field's own part ({ "ActivityUI": { "exchangeCodeLabel": "exchangeInput.label" } }), or the component's own
+		// or that field's own part, or the part on that part's object ({ "ActivityUI": { "exchangeCodeLabel": "exchangeInput.label" } }), or the component's own
 		// object ({ "RandomEventTigerMachine": { "closeScript": "this" } }).
 		static object SameObject(Component c, string field, Type t, int depth)
 		{
@@ -148,7 +149,7 @@ namespace UnityEngine
 				return null;
 			object value = hostField != null ? Held(c, hostField, depth) : c.gameObject;
 			if (host.Length > 1)
-				return value.GetType().GetField(host[1]).GetValue(value);
+				value = value.GetType().GetField(host[1]).GetValue(value);
 			GameObject go = value as GameObject ?? ((Component)value).gameObject;
 			if (t == typeof(GameObject))
 				return go;
@@ -167,12 +168,14 @@ namespace UnityEngine
 		}
 
 		// The prefabs' arrays that the code indexes: for a script's array field, how many slots its prefab
-		// holds ({ "CityContent": { "cityLevelTextures": 3 } }, in 002_Assets/PrefabArrays.json); others are empty.
+		// holds ({ "CityContent": { "cityLevelTextures": 3 } }, in 002_Assets/PrefabArrays.json, or "length" beside its holds); others are empty.
 		static Dictionary<string, Dictionary<string, System.Text.Json.JsonElement>> arrayLengths;
 
 		static int ArrayLength(Type type, string field)
 		{
 			System.Text.Json.JsonElement length = Prefab(type, field);
+			if (length.ValueKind == System.Text.Json.JsonValueKind.Object)
+				length.TryGetProperty("length", out length);
 			return length.ValueKind == System.Text.Json.JsonValueKind.Number ? length.GetInt32() : 0;
 		}
 
