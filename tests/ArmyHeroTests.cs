@@ -96,7 +96,7 @@ public class ArmyHeroTests
 		Assert.Contains("ArmyTrainingUIScene/nextHPLabel : \"110\"", run);
 		Assert.Contains("requiredResourceItemList0/numberLabel : \"100\"", run);
 		Assert.Contains("pomelo request area.armyHandler.train {\"sid\":1}", run);
-		Assert.Contains("ArmyTrainingUIScene/timerLabel : \"04:", run);
+		Assert.Contains("ArmyTrainingUIScene/sliderContent/timerLabel : \"04:", run);
 		Assert.Contains("pomelo request area.armyHandler.trainFinishCD {\"sid\":1,\"instant\":1}", run);
 		string after = Section(run, "last");
 		Assert.Contains("ArmyTrainingUIScene/currentLevelLabel : \"步兵2级\"", after);
@@ -117,6 +117,7 @@ public class ArmyHeroTests
 		Assert.Contains("ArmyTrainingUIScene/currentLevelLabel : \"步兵3级\"", after);
 		Assert.Contains("ArmyTrainingUIScene/currentHPLabel : \"120\"", after);
 		Assert.Contains("ArmyTrainingUIScene/nextLevelLabel : \"步兵4级\"", after);
+		Assert.Contains("ArmyTrainingUIScene/requiredResourceItemList0/numberLabel : \"300\"", after);
 	}
 
 	[Fact]
@@ -156,7 +157,7 @@ public class ArmyHeroTests
 		Assert.Contains("ArmyAcademyResearchItem(Clone)/nameLabel : \"步兵进阶为精锐\"", run);
 		Assert.Contains("ArmyAcademyResearchItem(Clone)/timeLabel : \"0天0小时5分\"", run);
 		Assert.Contains("pomelo request area.armyHandler.startResearch {\"sid\":1,\"type\":1,\"value\":1}", run);
-		Assert.Contains("ArmyAcademyUIScene/currentResearchLabel : \"正在研究：步兵进阶为精锐\"", run);
+		Assert.Contains("ArmyAcademyUIScene/currentResearchContent/currentResearchLabel : \"正在研究：步兵进阶为精锐\"", run);
 		Assert.Contains("pomelo request area.armyHandler.finishResearch {\"sid\":1,\"type\":1,\"value\":1,\"instant\":1}", run);
 		Assert.Contains("ArmyGroupItem(Clone)/soldierNameLabel : \"精锐步兵\"", Section(run, "last"));
 	}

@@ -74,8 +74,8 @@ public class CityTests
 
 		string building = Section(run, "building");
 		Assert.Contains("pomelo request area.buildingHandler.upgrade {\"bid\":1001}", building);
-		Assert.Contains("BuildingUIScene/buildSpeedUpPriceLabel : \"2\"", building);
-		Assert.Contains("BuildingUIScene/buildingSpeedUpButtonLabel : \"加速\"", building);
+		Assert.Contains("BuildingUIScene/buildSpeedUpContent/buildSpeedUpPriceLabel : \"2\"", building);
+		Assert.Contains("BuildingUIScene/buildSpeedUpContent/buildingSpeedUpButtonLabel : \"加速\"", building);
 
 		string upgraded = Section(run, "upgraded");
 		Assert.Contains("pomelo request area.buildingHandler.finishCD {\"bid\":1001,\"instant\":1}", upgraded);
@@ -115,7 +115,7 @@ public class CityTests
 
 		string house = Section(run, "house");
 		Assert.Contains("BuildingItem_1001/titleLabel : \"民居 1级\"", house);
-		Assert.Contains("BuildingUIScene/buildSpeedUpPriceLabel : \"2\"", house);
+		Assert.Contains("BuildingUIScene/buildSpeedUpContent/buildSpeedUpPriceLabel : \"2\"", house);
 		Assert.Contains("commonDlg/contentLabel : \"元宝不足\"", Section(run, "speedup"));
 		string other = Section(run, "other");
 		Assert.Contains("diamondCostDialog/contentLabel : \"民居正在建造，是否花费元宝立即完成？\"", other);
@@ -147,7 +147,7 @@ public class CityTests
 		string going = Section(run, "going");
 		Assert.Equal(1, Count(run, "pomelo request area.buildingHandler.finishCD {\"bid\":1102,\"instant\":0}"));
 		Assert.Contains("BuildingItem_1102/titleLabel : \"演武场\"", going);
-		Assert.Matches("BuildingUIScene/leftTimeLabel : \"0[45]:", going);
+		Assert.Matches("BuildingUIScene/buildTimeInfo/leftTimeLabel : \"0[45]:", going);
 	}
 
 	[Fact]

@@ -70,7 +70,7 @@ public class ShopVipActivityTests
 		Assert.DoesNotContain("commonDlg/", Section(run, "sold out"));
 		string diamonds = Section(run, "diamonds");
 		Assert.Contains("commonDlg/contentLabel : \"元宝不足\"", diamonds);
-		Assert.Contains("commonDlg/yesButtonLabel : \"前往\"", diamonds);
+		Assert.Contains("commonDlg/yesButton/yesButtonLabel : \"前往\"", diamonds);
 		string jump = Section(run, "jump");
 		Assert.Contains("RechargeUIScene/itemList0/moneyNumberLabel : \"￥6\"", jump);
 		Assert.DoesNotContain("MarketUIScene/", jump);
@@ -411,6 +411,18 @@ public class ShopVipActivityTests
 
 		Assert.Contains("= 002 (GameObject)", run);
 		Assert.Contains("= 001 (GameObject)", After(run, "= 002 (GameObject)"));
+	}
+
+	[Fact]
+	public void TheVipScreenOpensOnThePlayersLevel()
+	{
+		// the centred page, and the arrows' alpha: a shown arrow pulses down to 0.5, a hidden one stays at 0
+		string Open(int vip, int vipExp) => Play(Replies(login => { login["player"]["vip"] = vip; login["player"]["vipExp"] = vipExp; }),
+			"call CityUI ButtonRechargeOnClick", "frames 5", "call RechargeUI VipInfoOnClick", "frames 5", "call VipUI.centerOnChild get_centeredObject",
+			"call VipUI.arrowIndicatorItem.arrowLeftSprite get_value", "call VipUI.arrowIndicatorItem.arrowRightSprite get_value");
+
+		Assert.Contains("= 002 (GameObject)\n= 0.5\n= 0.5\n", Open(2, 300));
+		Assert.Contains("= 008 (GameObject)\n= 0.5\n= 0\n", Open(8, 20000));
 	}
 
 	[Fact]

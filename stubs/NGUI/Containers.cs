@@ -1,6 +1,7 @@
 // Stand-in for NGUI's containers: UIGrid, UITable, UIScrollView, UIWrapContent, UICenterOnChild and
 // UIDragScrollView. Their items are the children of their Transform; repositioning sorts the children
-// (in the Transform's own order) as the sorting asks, and does no layout math beyond what callers read back.
+// (in the Transform's own order) as the sorting asks, and does no layout math beyond what callers read back:
+// a grid's items lie in a row, one cell apart.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,7 +66,13 @@ public class UIGrid : MonoBehaviour
 			sorting == Sorting.Custom ? onCustomSort : null);
 	}
 
-	public void Reposition() { ChildSorter.Apply(transform, GetChildList()); }
+	public void Reposition()
+	{
+		List<Transform> items = GetChildList();
+		ChildSorter.Apply(transform, items);
+		for (int i = 0; i < items.Count; i++)
+			items[i].localPosition = new Vector3(i * cellWidth, 0f, 0f);
+	}
 }
 
 public class UITable : MonoBehaviour
@@ -231,12 +238,16 @@ public class UICenterOnChild : MonoBehaviour
 			onCenter(centeredObject);
 	}
 
-	// Centers on the centered child again, or on the first active child when it is gone.
+	// Centers on the active child nearest the centre of the scroll view's panel (its clip region moved by its
+	// clip offset); nothing without a scroll view.
 	public void Recenter()
 	{
-		Transform target = centeredObject != null && centeredObject.activeSelf && centeredObject.transform.parent == transform
-			? centeredObject.transform
-			: transform.Cast<Transform>().FirstOrDefault(t => t.gameObject.activeSelf);
+		var view = (UIScrollView)gameObject.GetComponentInParent(typeof(UIScrollView));
+		if (view == null)
+			return;
+		UIPanel p = view.panel;
+		Vector3 centre = p.transform.TransformPoint(p.baseClipRegion.x + p.clipOffset.x, p.baseClipRegion.y + p.clipOffset.y, 0f);
+		Transform target = transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).OrderBy(t => (t.position - centre).sqrMagnitude).FirstOrDefault();
 		if (target != null)
 			CenterOn(target);
 	}

@@ -374,8 +374,8 @@ public class Soldier : Population
 				Player.YuanBao = Convert.ToInt32(data["diamond"]);
 			}
 
-			Level = Convert.ToInt32(data["trainLv"]);
 			StopTraining();
+			Level = Convert.ToInt32(data["trainLv"]);
 		}
 	}
 	#endregion
