@@ -91,12 +91,15 @@ public class ArmyHeroTests
 	public void ASoldierTypeIsTrainedAndItsTrainingBoughtOff()
 	{
 		string run = Play(null, ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI SoldierImageOnClick",
-			"call ArmyTrainChoosingItem ItemOnClick", "call ArmyTrainingUI ButtonUpgradeOnClick", "screen", "call ArmyTrainingUI ButtonUpgradeOnClick");
+			Step("chosen", "call ArmyTrainChoosingItem ItemOnClick"), Step("training", "call ArmyTrainingUI ButtonUpgradeOnClick"), "call ArmyTrainingUI ButtonUpgradeOnClick");
 
 		Assert.Contains("ArmyTrainingUIScene/nextHPLabel : \"110\"", run);
-		Assert.Contains("requiredResourceItemList0/numberLabel : \"100\"", run);
-		Assert.Contains("pomelo request area.armyHandler.train {\"sid\":1}", run);
-		Assert.Contains("ArmyTrainingUIScene/sliderContent/timerLabel : \"04:", run);
+		Assert.Contains("requiredResourceItemList0/numberLabel : \"100\"", Section(run, "chosen"));
+		string training = Section(run, "training");
+		Assert.Contains("pomelo request area.armyHandler.train {\"sid\":1}", training);
+		Assert.Contains("ArmyTrainingUIScene/sliderContent/timerLabel : \"04:", training);
+		// the costs are not shown while the soldier trains
+		Assert.DoesNotContain("requiredResourceItemList0", training);
 		Assert.Contains("pomelo request area.armyHandler.trainFinishCD {\"sid\":1,\"instant\":1}", run);
 		string after = Section(run, "last");
 		Assert.Contains("ArmyTrainingUIScene/currentLevelLabel : \"步兵2级\"", after);
@@ -117,7 +120,7 @@ public class ArmyHeroTests
 		Assert.Contains("ArmyTrainingUIScene/currentLevelLabel : \"步兵3级\"", after);
 		Assert.Contains("ArmyTrainingUIScene/currentHPLabel : \"120\"", after);
 		Assert.Contains("ArmyTrainingUIScene/nextLevelLabel : \"步兵4级\"", after);
-		Assert.Contains("ArmyTrainingUIScene/requiredResourceItemList0/numberLabel : \"300\"", after);
+		Assert.Contains("ArmyTrainingUIScene/resourceContent/requiredResourceItemList0/numberLabel : \"300\"", after);
 	}
 
 	[Fact]

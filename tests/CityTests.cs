@@ -431,5 +431,7 @@ public class CityTests
 
 		foreach (var e in events)
 			Assert.Contains("PortralUIScene/randomEventItem/" + e.shows, Section(run, e.id.ToString()));
+		// the hero's name shows with the hero only
+		Assert.DoesNotContain("heroNameLabel", Section(run, "7"));
 	}
 }

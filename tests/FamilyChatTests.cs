@@ -413,10 +413,10 @@ public class FamilyChatTests
 			OpenFamily, "frames 5", Step("up", "call FamilyUI ButtonLevelUpOnClick", "frames 5", "call FamilyUI ManageTabOnClick", "frames 2"));
 		string up = Section(run, "up");
 		Assert.Contains("pomelo request area.familyHandler.upgrade {}", up);
-		Assert.Contains(Family + "inFamilyContentTitleLabel : \"3级  桃园\"", up);
-		Assert.Contains(Family + "levelUpInfoLabel : \"还需300活跃度升到4级\"", up);
-		Assert.Contains(Family + "familyMemberCountLabel : \"成员 2/30\"", up);
-		Assert.Contains(Family + "checkItemList0/numberLabel : \"110\"", up);
+		Assert.Contains(Family + "inFamilyContent/inFamilyContentTitleLabel : \"3级  桃园\"", up);
+		Assert.Contains(Family + "inFamilyContent/levelUpInfoLabel : \"还需300活跃度升到4级\"", up);
+		Assert.Contains(Family + "inFamilyContent/familyMemberCountLabel : \"成员 2/30\"", up);
+		Assert.Contains(Family + "inFamilyContent/checkItemList0/numberLabel : \"110\"", up);
 	}
 
 	[Fact]

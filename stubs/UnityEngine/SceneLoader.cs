@@ -8,7 +8,8 @@
 // Where the prefab holds a referenced component on another field's object (a UIWrapContent on its UIGrid's
 // object), the same file names that field and the component goes there; where it is that field's own part (an
 // input's label) or sits on that part's object (a button's pressed look), the file names the two
-// ("exchangeInput.label"), and "this" is the script's own object.
+// ("exchangeInput.label"), and "this" is the script's own object; an array named so holds that one part (a sprite
+// list for the atlas that is the item's own sprite: "dynamicSprites": "outlineSprite").
 // Where the prefab holds a field's object inactive, or its component disabled, until the code shows it, the same file says so for the field
 // ({ "active": false }, { "enabled": false }), and names the tab whose click shows it ({ "tab": "ShopTabOnClick" })
 // or the atlas its sprite was linked to ({ "atlas": "Atlas/Person" }), or the field whose object it sits under
@@ -79,7 +80,7 @@ namespace UnityEngine
 					if (!skip && Wireable(t.GetElementType()))
 						for (int i = 0; i < ((Array)value).Length; i++)
 							if (((Array)value).GetValue(i) == null)
-								((Array)value).SetValue(HeldOff(c, f.Name, Part(c, f.Name + i, t.GetElementType(), depth), depth), i);
+								((Array)value).SetValue(HeldOff(c, f.Name, SameObject(c, f.Name, t.GetElementType(), depth) ?? Part(c, f.Name + i, t.GetElementType(), depth), depth), i);
 					continue;
 				}
 				// a list's items, like an array's slots, are the prefab's when PrefabArrays.json sizes it
@@ -115,8 +116,8 @@ namespace UnityEngine
 				part.GetType().GetProperty("atlas").SetValue(part, Resources.Load(flag.GetString(), part.GetType().GetProperty("atlas").PropertyType));
 			if (held.TryGetProperty("under", out flag))
 			{
-				FieldInfo host = Cloner.SerializedFields(c.GetType()).First(x => x.Name == flag.GetString());
-				(part as GameObject ?? ((Component)part).gameObject).transform.SetParentRaw(((GameObject)Held(c, host, depth)).transform);
+				object host = Held(c, Cloner.SerializedFields(c.GetType()).First(x => x.Name == flag.GetString()), depth);
+				(part as GameObject ?? ((Component)part).gameObject).transform.SetParentRaw((host as GameObject ?? ((Component)host).gameObject).transform);
 			}
 			return part;
 		}
@@ -168,7 +169,8 @@ namespace UnityEngine
 		}
 
 		// The prefabs' arrays that the code indexes: for a script's array field, how many slots its prefab
-		// holds ({ "CityContent": { "cityLevelTextures": 3 } }, in 002_Assets/PrefabArrays.json, or "length" beside its holds); others are empty.
+		// holds ({ "CityContent": { "cityLevelTextures": 3 } }, in 002_Assets/PrefabArrays.json, or "length" beside its holds, or
+		// one for another field's part); others are empty.
 		static Dictionary<string, Dictionary<string, System.Text.Json.JsonElement>> arrayLengths;
 
 		static int ArrayLength(Type type, string field)
@@ -176,7 +178,7 @@ namespace UnityEngine
 			System.Text.Json.JsonElement length = Prefab(type, field);
 			if (length.ValueKind == System.Text.Json.JsonValueKind.Object)
 				length.TryGetProperty("length", out length);
-			return length.ValueKind == System.Text.Json.JsonValueKind.Number ? length.GetInt32() : 0;
+			return length.ValueKind == System.Text.Json.JsonValueKind.Number ? length.GetInt32() : length.ValueKind == System.Text.Json.JsonValueKind.String ? 1 : 0;
 		}
 
 		static System.Text.Json.JsonElement Prefab(Type type, string field)
