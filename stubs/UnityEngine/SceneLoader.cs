@@ -109,7 +109,7 @@ namespace UnityEngine
 			if (held.ValueKind != System.Text.Json.JsonValueKind.Object)
 				return part;
 			if (held.TryGetProperty("active", out flag))
-				(part as GameObject ?? ((Component)part).gameObject).activeSelfField = flag.GetBoolean();
+				ObjectOf(part).activeSelfField = flag.GetBoolean();
 			if (held.TryGetProperty("enabled", out flag))
 				((Behaviour)part).enabledField = flag.GetBoolean();
 			if (held.TryGetProperty("atlas", out flag))
@@ -117,7 +117,7 @@ namespace UnityEngine
 			if (held.TryGetProperty("under", out flag))
 			{
 				object host = Held(c, Cloner.SerializedFields(c.GetType()).First(x => x.Name == flag.GetString()), depth);
-				(part as GameObject ?? ((Component)part).gameObject).transform.SetParentRaw((host as GameObject ?? ((Component)host).gameObject).transform);
+				ObjectOf(part).transform.SetParentRaw(ObjectOf(host).transform);
 			}
 			return part;
 		}
@@ -130,7 +130,7 @@ namespace UnityEngine
 			List<FieldInfo> contents = Cloner.SerializedFields(screen.GetType()).Where(f => Tab(screen.GetType(), f.Name) != null).ToList();
 			if (contents.Any(f => Tab(screen.GetType(), f.Name) == handler))
 				foreach (FieldInfo f in contents)
-					(f.GetValue(screen) as GameObject ?? ((Component)f.GetValue(screen)).gameObject).SetActive(Tab(screen.GetType(), f.Name) == handler);
+					ObjectOf(f.GetValue(screen)).SetActive(Tab(screen.GetType(), f.Name) == handler);
 		}
 
 		static string Tab(Type type, string field)
@@ -151,7 +151,7 @@ namespace UnityEngine
 			object value = hostField != null ? Held(c, hostField, depth) : c.gameObject;
 			if (host.Length > 1)
 				value = value.GetType().GetField(host[1]).GetValue(value);
-			GameObject go = value as GameObject ?? ((Component)value).gameObject;
+			GameObject go = ObjectOf(value);
 			if (t == typeof(GameObject))
 				return go;
 			Component part = go.GetComponent(t);
@@ -193,6 +193,12 @@ namespace UnityEngine
 			Dictionary<string, System.Text.Json.JsonElement> fields;
 			System.Text.Json.JsonElement value;
 			return arrayLengths.TryGetValue(type.Name, out fields) && fields.TryGetValue(field, out value) ? value : default(System.Text.Json.JsonElement);
+		}
+
+		// A part's object: the part itself when it is one, else the object holding the component.
+		static GameObject ObjectOf(object part)
+		{
+			return part as GameObject ?? ((Component)part).gameObject;
 		}
 
 		static bool Wireable(Type t)
