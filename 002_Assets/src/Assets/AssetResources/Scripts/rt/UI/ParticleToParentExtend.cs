@@ -90,7 +90,7 @@ public class ParticleToParentExtend : MonoBehaviour
 
 			for(int i = 0; i < mRenders.Length; ++i)
 			{
-				mRenders[i].material.SetVector("_Offset", mParentTransform.position);
+				(mForceMaterial ? mRenders[i].material : mRenders[i].sharedMaterial).SetVector("_Offset", mParentTransform.position);
 				if(mPanel != null && mPanel.clipping == UIDrawCall.Clipping.SoftClip)
 				{
 					if(mForceMaterial)
