@@ -120,7 +120,7 @@ public class ArtResManager : MonoBehaviour
         // Wait for download to complete
         yield return wwwRef.www;
 
-        if (!isLoadFromLocal)
+        if (!isLoadFromLocal && string.IsNullOrEmpty(wwwRef.www.error) && wwwRef.www.bytes != null && wwwRef.www.bytes.Length > 0)
         {
             EnsureFolderExist(localPath, Application.persistentDataPath);
             System.IO.File.WriteAllBytes(localPath, wwwRef.www.bytes);
@@ -253,6 +253,8 @@ public class ArtResManager : MonoBehaviour
     /// <param name="bundle"></param>
     private static void HeroBundleLoaded(string error, string key, AssetBundle bundle)
     {
+        if (bundle == null)
+            return;
         UnityEngine.Object obj = bundle.Load(key, typeof(Texture));
         if (obj == null)
         {
@@ -313,6 +315,8 @@ public class ArtResManager : MonoBehaviour
 
     private static void CityLevelBundleLoaded(string error, string textureName, AssetBundle bundle)
     {
+        if (bundle == null)
+            return;
         // Exception handle
         UnityEngine.Object obj = bundle.Load(textureName, typeof(Texture));
         Texture texture = obj as Texture;
@@ -376,6 +380,8 @@ public class ArtResManager : MonoBehaviour
 
     private static void MapBundleLoaded(string error, string textureName, AssetBundle bundle)
     {
+        if (bundle == null)
+            return;
         UnityEngine.Object obj = bundle.Load(textureName, typeof(Texture));
         Texture texture = obj as Texture;
         if (texture != null)
@@ -394,6 +400,7 @@ public class ArtResManager : MonoBehaviour
             UnLoadRes(bundle);
         }
         mapAssetBundle.Clear();
+        loadedMapIndex = -1;
     }
     #endregion
 
@@ -445,7 +452,7 @@ public class ArtResManager : MonoBehaviour
                     filePath = string.Format("{0}/ArtRes/HeroImage/{1}.unity3d", Application.persistentDataPath, default_hero_sprite_name);
 
                     bundle = AssetBundle.CreateFromFile(filePath);
-                    heroAssetBundleDict.Add(key, bundle);
+                    heroAssetBundleDict[key] = bundle;
                 }
 
             }
