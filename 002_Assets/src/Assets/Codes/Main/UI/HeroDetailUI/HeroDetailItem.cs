@@ -325,6 +325,12 @@ public class HeroDetailItem : MonoBehaviour
 	{
 		evolveButtonLabel.text = TextManager.GetText("evolve");
 		whichHero.Event_ELevelChanged += this.ELevelChanged;
+		whichHero.Event_LevelChanged += LevelChanged;
+		whichHero.Event_StateChanged += StateChanged;
+		whichHero.Event_FinalPropertyChanged += FinalPropertyChanged;
+		GameSystem.Resources[ResourceId.GouYu].Event_CountChanged +=ResourceChanged;
+		GameSystem.Resources[ResourceId.Gold].Event_Unlocked += ResourceChanged;
+		Refresh();
 		upgradeRegion.SetActive(true);		
 	}
 	
