@@ -88,7 +88,7 @@ public class EquipmentItem : MonoBehaviour
 			qualityIndex = UISystem.Instance.workshopUI.qualityColorList.Count - 1;
 		}
 
-		outlineSprite.spriteName = UISystem.Instance.heroUI.outlineSpriteList[Equipment.ResourceData.Quality - 1].spriteName;
+		outlineSprite.spriteName = UISystem.Instance.heroUI.outlineSpriteList[qualityIndex].spriteName;
 		for (int i = 0; i < 2; i++)
 		{
 			if (i < Equipment.ResourceData.ConsumeResourceList.Count)
