@@ -477,7 +477,7 @@ public class HeroTrainingUI : BaseUI{
         {
             HeroTrainData heroTrainData = Hero.GetHeroTrainDataForAdditiveProperty(selectedPropertyChangedValue + 1);
 
-            if (Hero.currentHeroTrainData.Level < heroTrainData.Level)
+            if (Hero.currentHeroTrainData.Level < heroTrainData.Level || currentHero.Level < heroTrainData.HeroLevel)
             {
                 return;
             }
