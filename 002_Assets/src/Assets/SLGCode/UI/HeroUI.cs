@@ -171,6 +171,14 @@ public class HeroUI : BaseUI
                     //add for change heroItem's parent to grid
                     heroItem.gameObject.transform.parent = grid.gameObject.transform;
                 }
+                else if (inActiveHeroItemList.Count > 0)
+                {
+                    heroItem = inActiveHeroItemList[inActiveHeroItemList.Count - 1];
+                    inActiveHeroItemList.RemoveAt(inActiveHeroItemList.Count - 1);
+                    heroItem.gameObject.SetActive(true);
+                    heroItem.gameObject.transform.parent = grid.gameObject.transform;
+                    heroItemList.Add(heroItem);
+                }
                 else
                 {
                     GameObject heroItemObject = NGUITools.AddChild(grid.gameObject, heroItemPrefab);
