@@ -12,6 +12,7 @@ public class AdvancedPomeloClient : PomeloClient
 	public AdvancedPomeloClient(string host, int port, System.Action<string> unableConnAct, System.Action<string> loseConnAct): base(host, port)
 	{
 		this.onUnableConnectAction = unableConnAct;
+		this.onLoseConnectAction = loseConnAct;
 	}
 	
     // public method override
