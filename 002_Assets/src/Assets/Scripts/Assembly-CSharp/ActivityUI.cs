@@ -1623,6 +1623,7 @@ public class ActivityUI : BaseUI, IDynamicUIRes
 		if (this.AssetBundle != null)
 		{
 			ArtResManager.UnloadAtlasRes(ArtResManager.Activity_Res_Path, AssetBundle, true);
+			this.AssetBundle = null;
 		}
 
 		if (this.activityAtlas != null)

@@ -187,6 +187,7 @@ public class RechargeActivity2UI : BaseUI, IDynamicUIRes
         if (this.AssetBundle != null)
         {
             ArtResManager.UnloadAtlasRes(ArtResManager.Activity_Res_Path, this.AssetBundle, true);
+            this.AssetBundle = null;
         }
         if (this.activityAtlas != null)
         {

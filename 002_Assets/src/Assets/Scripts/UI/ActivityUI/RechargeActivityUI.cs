@@ -226,6 +226,7 @@ public class RechargeActivityUI : BaseUI, IDynamicUIRes
         if (this.AssetBundle != null)
         {
             ArtResManager.UnloadAtlasRes(ArtResManager.Activity_Res_Path, this.AssetBundle, true);
+            this.AssetBundle = null;
         }
         if (this.activityAtlas != null)
         {
