@@ -333,6 +333,13 @@ public class GameManager : MonoBehaviour
             serverInfoReceived = true;
             NetworkManager.Instance.ActiveGame(1);
         }
+        else
+        {
+            NetworkWaitingMask.ShowMask(false, "idfa_deviceid_replace");
+            NetworkWaitingMask.ShowMask(true, "QueryServerAddress");
+            queryServerAddressFailed = true;
+            queryServerAddressTimer = 2;
+        }
     }
 
     void RequestServerInfo()
