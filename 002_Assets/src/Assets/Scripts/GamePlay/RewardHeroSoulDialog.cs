@@ -22,6 +22,7 @@ public class RewardHeroSoulDialog : BaseUI
 			return;
 		}
 		
+		this.closeCallback = closeCallback;
 		SetPageVisible(true, 0, 0);
 		SoundSystem.Instance.PlayUISFX(sfxClipName.sfx_gain_resource);
 		
