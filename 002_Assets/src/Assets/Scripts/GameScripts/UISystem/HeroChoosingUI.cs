@@ -679,6 +679,7 @@ public class HeroChoosingUI : BaseUI
 
     public void SelectHeroForFamilyTeam(HeroChoosingIntermediate whichIntermediate)
     {
+        selectedHeroChoosingIntermediates.Clear();
         selectedHeroChoosingIntermediates.Add(whichIntermediate);
         mNeedSpecialDispatchHeros.Clear();
 
