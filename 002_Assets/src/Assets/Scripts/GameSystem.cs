@@ -1693,6 +1693,6 @@ public class GameSystem : MonoBehaviour {
 	}
 	private void OnCustomApplicationResume(string paused){
 		Debug.Log("OnCustomApplicationResume:" + paused.ToString());
-		OnApplicationPause(paused.Equals("resume"));
+		OnApplicationPause(paused.Equals("pause"));
 	}
 }
