@@ -72,7 +72,10 @@ public class NetworkWaitingMask : MonoBehaviour
 		}
 		else
 		{
-			requestCount--;
+			if(requestCount > 0)
+			{
+				requestCount--;
+			}
 		}
 		
 		if(requestCount > 0)
