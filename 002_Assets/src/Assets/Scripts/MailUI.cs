@@ -488,6 +488,8 @@ public class MailUI : BaseUI {
 					ReadFinish();
 				}
 			}
+		} else if (isReadingAllAttachmentMail) {
+			isReadingAllAttachmentMail = false;
 		}
 	}
 	
@@ -519,7 +521,7 @@ public class MailUI : BaseUI {
 	public void TabAllOnClick ()
 	{
 		SoundSystem.Instance.PlayUISFX (sfxClipName.sfx_button_press);
-		SwitchTab (MailTab.System);
+		SwitchTab (MailTab.All);
 	}
 	
 	public void TabSystemOnClick ()
