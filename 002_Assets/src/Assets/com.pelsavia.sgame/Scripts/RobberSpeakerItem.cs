@@ -85,6 +85,7 @@ public class RobberSpeakerItem : MonoBehaviour {
 
         timerForSayDuration = 13;
 
+        UpdateFunc -= RenewDurationTimer;
         UpdateFunc += RenewDurationTimer;
     }
 

@@ -101,6 +101,7 @@ public class GirlHelperItem : MonoBehaviour
             tipLabel.text = wordsToUse[RandomTool.IntRange(first, last)];
         }
         timerForSayDuration = 6.0f;
+        UpdateFunc -= RenewDurationTimer;
         UpdateFunc += RenewDurationTimer;
     }
 

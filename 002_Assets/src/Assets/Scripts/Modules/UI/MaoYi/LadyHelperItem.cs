@@ -100,6 +100,7 @@ public class LadyHelperItem : MonoBehaviour {
         tipLabel.text = words[GOLib.Tool.RandomTool.IntRange(min, max)];
 
         timerForSayDuration = 6.0f;
+        UpdateFunc -= RenewDurationTimer;
         UpdateFunc += RenewDurationTimer;
     }
 
