@@ -255,6 +255,10 @@ public class WorldMapUI : BaseUI, IDynamicUIRes
             {
                 stateItem.IsMyLocateState = true;
             }
+            if (openStates.Contains(stateItem.stateId))
+            {
+                stateItem.IsOpenState = true;
+            }
 
             if (stateItem.stateId == declareWarState && UISystem.Instance.attackCityUI.AttackCityState!=AttackCityState.Result)
             {
