@@ -497,7 +497,7 @@ public class Hero : Population
             skillImpactedSoldierIdList.Clear();
             for (int i = 0; i < heroSkillList.Count; i++)
             {
-                if (heroSkillList[i].IsLocked)
+                if (!heroSkillList[i].IsLocked)
                 {
                     if (heroSkillList[i].skillData.BuildingRestrictionArray.Length > 0)
                     {
