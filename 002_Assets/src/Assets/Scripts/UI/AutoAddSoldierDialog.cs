@@ -236,6 +236,9 @@ public class AutoAddSoldierDialog : FixedDialog {
 	
 	private void Update(){
 		if(mNeedUpdate){
+			mCurrentSoldierCount = mSoldier.PopulationCount;
+			mMaxSoldierCount = mSoldier.MaxSoldierCount;
+
 			CheckRequirement();
 			
 			mNeedUpdate = false;
