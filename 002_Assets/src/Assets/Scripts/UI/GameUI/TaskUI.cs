@@ -525,6 +525,7 @@ public class TaskUI : BaseUI
         if (NetworkManager.CODE_OK == code)
         {
             JsonArray tasks = data["tasks"] as JsonArray;
+            bool currentListChanged = false;
 
             foreach (JsonObject taskData in tasks)
             {
@@ -564,10 +565,17 @@ public class TaskUI : BaseUI
                         if (!exist)
                         {
                             whichList.Add(newTask);
-                            RefreshTaskList(whichList);
+                            if (whichList == mCurrentSelectedTaskList)
+                            {
+                                currentListChanged = true;
+                            }
                         }
                     }
                 }
+            }
+            if (currentListChanged)
+            {
+                RefreshTaskList(mCurrentSelectedTaskList);
             }
         }
     }
