@@ -45,6 +45,11 @@ public class TaskHeadIconForScaleItem : MonoBehaviour {
                 width = iconSprite.GetAtlasSprite().width;
                 height = iconSprite.GetAtlasSprite().height;
             }
+            else
+            {
+                width = originalLength;
+                height = originalLength;
+            }
             widget = iconSprite;
         }
         else
