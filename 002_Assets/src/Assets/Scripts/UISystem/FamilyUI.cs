@@ -1397,6 +1397,7 @@ public class FamilyUI : BaseUI {
             NetworkManager.QuitFamilyTeam(Player.FamilyId, Convert.ToInt32(oldHero.Id), (jsonData) => {
                 if (Convert.ToInt32(jsonData["code"]) == NetworkManager.CODE_OK) {
                     if (heroWaitForJoin != null) {
+                        hasHeroNeedToJoinTeam = true;
                         mFinishCallback = (a, b) => {
                             if (finishCallback != null) {
                                 finishCallback(a, b);
@@ -1594,7 +1595,9 @@ public class FamilyUI : BaseUI {
                 
                 if (member.playerId == Player.UID) {
                     Player.FamilyTeamState = member.familyTeamState;
-                    if (GameSystem.MyFamilyTeamStorage.CurrentHero.Id != playerHero.Id) {
+                    if (GameSystem.MyFamilyTeamStorage.CurrentHero == null) {
+                        GameSystem.MyFamilyTeamStorage.AddHero(GameSystem.Heros[playerHero.Id]);
+                    } else if (GameSystem.MyFamilyTeamStorage.CurrentHero.Id != playerHero.Id) {
                         GameSystem.MyFamilyTeamStorage.RemoveHero(GameSystem.MyFamilyTeamStorage.CurrentHero);
                         GameSystem.MyFamilyTeamStorage.AddHero(GameSystem.Heros[playerHero.Id]);
                     }
