@@ -49,6 +49,7 @@ public class NetworkManager {
 
     readonly Queue<CallBackItem> callBackItems = new Queue<CallBackItem>();
     readonly HashSet<string> openRequests = new HashSet<string>();
+    readonly List<CallBackItem> pendingItems = new List<CallBackItem>();
 
     #region connection
     public void QueryServerAddress(Action<JsonObject> callback) {
@@ -162,7 +163,9 @@ public class NetworkManager {
     void Connect(string host, int port, Action onConnected, Action<JsonObject> onFailed) {
         Close();
         client = new AdvancedPomeloClient(host, port, OnUnableConnect, OnLoseConnect);
-        if (!client.connect(new JsonObject(), delegate(JsonObject handshake) { onConnected(); })) {
+        if (!client.connect(new JsonObject(), delegate(JsonObject handshake) {
+            Enqueue(new CallBackItem(delegate(JsonObject h) { onConnected(); }, handshake, "connect", null, false));
+        })) {
             client = null;
             Enqueue(new CallBackItem(onFailed, Failed("unable to connect to " + host + ":" + port), "connect", null, false));
         }
@@ -174,6 +177,16 @@ public class NetworkManager {
 
     void OnLoseConnect(string error) {
         Debug.LogWarning("NetworkManager: connection lost: " + error);
+        List<CallBackItem> lost;
+        lock (pendingItems) {
+            lost = new List<CallBackItem>(pendingItems);
+            pendingItems.Clear();
+        }
+        for (int i = 0; i < lost.Count; i++) {
+            CallBackItem item = lost[i];
+            item.data = Failed("connection lost: " + error);
+            Enqueue(item);
+        }
     }
 
     void ListenPushes() {
@@ -233,7 +246,17 @@ public class NetworkManager {
             Enqueue(item);
             return;
         }
+        lock (pendingItems) {
+            pendingItems.Add(item);
+        }
         client.request(route, msg, delegate(JsonObject data) {
+            bool open;
+            lock (pendingItems) {
+                open = pendingItems.Remove(item);
+            }
+            if (!open) {
+                return;
+            }
             item.data = data;
             Enqueue(item);
         });
