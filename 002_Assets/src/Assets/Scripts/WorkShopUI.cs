@@ -314,7 +314,7 @@ public class WorkShopUI : BaseUI
 		
 		script.Resource = whichResource;
 		script.gameObject.name = System.Convert.ToInt32(whichResource.Id).ToString();
-		stockPropItemList.Add(script);
+		whichList.Add(script);
 		mExistedStockResourceDict.Add(whichResource.Id, true);
 	}
 
@@ -416,7 +416,7 @@ public class WorkShopUI : BaseUI
 				for (int i = 0; i < pair.Value.ResearchList.Count; i++)
 				{
 					if (pair.Value.ResearchList[i].AcademyData.Warbook != 0)
-						mBookIdToArmyResearchDict.Add((ResourceId)pair.Value.ResearchList[i].AcademyData.Warbook, pair.Value.ResearchList[i]);
+						mBookIdToArmyResearchDict[(ResourceId)pair.Value.ResearchList[i].AcademyData.Warbook] = pair.Value.ResearchList[i];
 				}
 			}
 		}
@@ -454,7 +454,7 @@ public class WorkShopUI : BaseUI
 		
 		script.Equipment = whichResource;
 		itemGO.name = System.Convert.ToInt32(whichResource.Id).ToString();
-		produceEquipmentItemList.Add(script);
+		whichList.Add(script);
 		mExistedProduceResourceDict.Add(whichResource.Id, true);
 	}
 
