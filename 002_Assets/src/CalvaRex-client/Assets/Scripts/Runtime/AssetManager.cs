@@ -42,6 +42,8 @@ public class AssetManager
 
     private static bool zipExtracted = false;
 
+    private static bool artExtractSucceeded = false;
+
     public static System.Action Event_ProcessHotDataFinish;
 
     public static System.Action<int> Event_ArtVersionChanged;
@@ -114,6 +116,10 @@ public class AssetManager
                 }
 
                 string entryFileName = zipEntry.Name;
+                if (!Path.GetFullPath(Path.Combine(outFolder, entryFileName)).StartsWith(Path.GetFullPath(outFolder).TrimEnd('/', '\\') + Path.DirectorySeparatorChar))
+                {
+                    continue;
+                }
 
                 byte[] buffer = new byte[4096];
                 Stream zipStream = zf.GetInputStream(zipEntry);
@@ -268,9 +274,6 @@ public class AssetManager
                 AndroidInterfaces.CallStartCopyAssetBundles(firstTime);
             else
                 CopyStandaloneResource();
-
-            // 更新本地美术版本
-            updateArtVersion();
         }
         else
         {
@@ -387,7 +390,16 @@ public class AssetManager
         GameManager.Phase = GamePhase.UnzipLocalData;
 
         string bundleDestinPath = PERSISTENT_DATA_PATH + "/ArtBundles.zip";
-        ExtractZipFile(bundleDestinPath, null, PERSISTENT_DATA_PATH);
+        try
+        {
+            ExtractZipFile(bundleDestinPath, null, PERSISTENT_DATA_PATH);
+            artExtractSucceeded = true;
+        }
+        catch (System.Exception e)
+        {
+            artExtractSucceeded = false;
+            Debug.LogError(e);
+        }
         zipExtracted = true;
 
         Debug.Log("解包美术资源完成");
@@ -396,6 +408,9 @@ public class AssetManager
     // 主线程触发
     public static void OnZipExtracted()
     {
+        // 更新本地美术版本
+        if (artExtractSucceeded)
+            updateArtVersion();
         COPIED_DATA_VERSION = LOCAL_DATA_VERSION;
         if (Event_DataVersionChanged != null)
             Event_DataVersionChanged(COPIED_DATA_VERSION);
@@ -482,6 +497,8 @@ public class AssetManager
                     catch (System.Exception e)
                     {
                         Debug.LogError(e);
+                        isVerifySucceeded = false;
+                        break;
                     }
                 }
                 else
