@@ -136,7 +136,7 @@ public class ArmyInfoUI : BaseUI
 	{
 		var soldierStorage = whichItem.Soldier;
 		
-		ArmyInfoItem armyInfoItem = soldierStorage.InvadeSoldierStorage.ArmyInfoItem;
+		ArmyInfoItem armyInfoItem = GameSystem.AttackCityMode ? soldierStorage.AttackCityPreparedSoldierStorage.ArmyInfoItem : soldierStorage.InvadeSoldierStorage.ArmyInfoItem;
 		
 		gridPanel.clipOffset = new Vector2(armyInfoItem.gameObject.transform.localPosition.x, 0);
 		gridPanel.transform.localPosition = new Vector3(-armyInfoItem.gameObject.transform.localPosition.x , gridPanel.transform.localPosition.y,gridPanel.transform.localPosition.z);
