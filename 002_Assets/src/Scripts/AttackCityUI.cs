@@ -1003,6 +1003,7 @@ public class AttackCityUI : BaseUI
         }
         else     //本回合轮到你
         {
+            acPlayIndex -= acProgressDatas[0].roundId - 1;
             progressStarted = true;
             defenceArmy.SetActive(true);
             attackArmy.SetActive(true);
@@ -1088,7 +1089,7 @@ public class AttackCityUI : BaseUI
                 usedAttackProgressItemList[i].ShowResult();
             }
             RefreshProgressFightForce(acPlayIndex);
-            CitySummary.Instance.RefreshLogs(acPlayIndex);
+            CitySummary.Instance.RefreshLogs(acProgressDatas[acPlayIndex].roundId - 1);
             acPlayIndex++;
             if (acPlayIndex < acProgressDatas.Count)
             {
