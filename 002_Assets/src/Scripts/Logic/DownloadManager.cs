@@ -29,6 +29,7 @@ public class DownloadManager
 	
 	private bool verifyFileDownloaded = false;
 	private bool fileDownloaded = false;
+	private bool fileDownloadFailed = false;
 	private System.Action<SimpleJson.JsonObject> verifyFileDownloadCallback;
 	private System.Action<string> fileDownloadCallback;
 		
@@ -43,6 +44,12 @@ public class DownloadManager
 			{
 				verifyFileDownloadCallback(verifyFileObject);
 			}
+		}
+
+		if (fileDownloadFailed)
+		{
+			fileDownloadFailed = false;
+			UISystem.ShowDialog(TextManager.GetText("sync_server_data_error"), null, ConfirmStyle.NoButton, XiaoChanStyle.normal, null, null, "", "", true);
 		}
 
 		if (fileDownloaded)
@@ -142,6 +149,8 @@ public class DownloadManager
 			Debug.Log(sender);
 			if(e.Error == null)
 				fileDownloaded = true;
+			else
+				fileDownloadFailed = true;
 		});
 		wc.DownloadFileAsync(new Uri(address), AssetManager.PERSISTENT_DATA_PATH+"/"+dataFile);
 	}
