@@ -1058,7 +1058,7 @@ public class PreBattleUI : BaseUI
 					
 				robber.soldiers.Clear();
 				robber.ress.Clear();
-				enemySoldierPos.Clear();
+				robber.armyPos.Clear();
 				robber.totalSoldierCount = 0;
 				foreach(SimpleJson.JsonObject armyJsonObj in armyDatas){
 					if(Convert.ToInt32(armyJsonObj["pos"])<=0)
