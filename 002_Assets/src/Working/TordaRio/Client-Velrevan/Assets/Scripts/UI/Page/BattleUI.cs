@@ -947,6 +947,7 @@ public class BattleUI : BaseUI
     public void InitReplayMyArmys()
     {
         int index = 0;
+        int soldierIndex = 0;
         List<Soldier> soldiers = UISystem.Instance.preBattleUI.CurrentOriginMyArmys;
         foreach (Soldier soldier in soldiers)
         {
@@ -970,7 +971,7 @@ public class BattleUI : BaseUI
                     myArmy.gameObject.SetActive(true);
                     myArmy.Run = false;
                     myArmy.Soldier = soldier;
-                    myArmy.Pos = UISystem.Instance.preBattleUI.MySoldierPos[index];
+                    myArmy.Pos = UISystem.Instance.preBattleUI.MySoldierPos[soldierIndex];
                     myArmy.Reset();
 
                     myArmyPos.x = -ARMY_INIT_POS_X;
@@ -981,6 +982,8 @@ public class BattleUI : BaseUI
                     ++index;
                 }
             }
+
+            ++soldierIndex;
         }
 
         for (; index < Constant.PK_ARMY_MAX_COUNT; index++)
@@ -1000,7 +1003,7 @@ public class BattleUI : BaseUI
             }
         }
 
-        int soldierIndex = 0;
+        soldierIndex = 0;
         foreach (BattleArmyItem army in armyOrder)
         {
             if (army != null && army.gameObject.activeSelf)
