@@ -88,6 +88,17 @@ public class ArmyHeroTests
 	}
 
 	[Fact]
+	public void AutoAddCountsTheSoldiersRecruitedWhileItIsOpen()
+	{
+		string replies = Replies(login => { SetResource(login, 2006, 5); SetResource(login, 1001, 200); },
+			""" "area.armyHandler.autoAddSoldier": {"code": 200, "resChange": {"1001": 0, "1005": 270, "2006": 0}, "soldier": {"sid": 1, "num": 30}}""");
+		string run = Play(replies, Army, ArmyInfo, "call ArmyInfoItem ButtonAutoAddSoldierOnClick", Recruit, "screen", "call AutoAddSoldierDialog YesButtonOnClick");
+
+		Assert.Contains("autoAddSoldierDialog/soldierCountLabel : \"89\"", run);
+		Assert.Contains("pomelo request area.armyHandler.autoAddSoldier {\"sid\":1,\"num\":89}", run);
+	}
+
+	[Fact]
 	public void ASoldierTypeIsTrainedAndItsTrainingBoughtOff()
 	{
 		string run = Play(null, ArmyTraining, "call HelpTipOnceDialog CloseButtonOnClick", "call ArmyTrainingUI SoldierImageOnClick",

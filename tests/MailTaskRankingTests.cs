@@ -75,6 +75,11 @@ public class MailTaskRankingTests
 		string notice = After(run, "pomelo request area.mailHandler.readMail {\"mailid\":3}");
 		Assert.DoesNotContain(MailTable, notice);
 		Assert.Contains("\n= 2\n", notice);
+		// the all tab lists each kind of mail
+		run = PlayInCity(MailList.Replace("READ", "{\"code\": 200}"), "call CityUI ButtonMailOnClick", "frames 5", Step("all", "call MailUI TabAllOnClick"));
+		string all = Section(run, "all");
+		Assert.Contains(MailTable + "\"开服礼包\"", all);
+		Assert.Contains(MailTable + "\"防守战报\"", all);
 	}
 
 	[Fact]
@@ -112,6 +117,16 @@ public class MailTaskRankingTests
 		Assert.Contains("resName : \"木材\"\nUISystem/uiRoot/MainUIScene/expand/StoreHouseResourceItem(Clone)/count : \"330\"", reads);
 		Assert.Contains(MailTable + "\"通知\"", reads);
 		Assert.DoesNotContain(MailTable + "\"粮草\"", reads);
+	}
+
+	[Fact]
+	public void ARefusedReadWhileTakingAllLeavesTheMailsOpenable()
+	{
+		string run = PlayInCity(MailList.Replace("READ", "{\"code\": 500}"),
+			"call CityUI ButtonMailOnClick", "frames 5", "call MailUI ButtonReadAllAttachmentMailOnClick", "frames 30",
+			Step("open", "call MailItem#1 OnClick", "frames 2"));
+		Assert.Equal(1, Count(run, "pomelo request area.mailHandler.readMail"));
+		Assert.Contains("MailUIScene/mailTitleLabel : \"开服礼包\"", Section(run, "open"));
 	}
 
 	// ---------------------------------------------------------------- tasks
@@ -180,6 +195,10 @@ public class MailTaskRankingTests
 			Step("tasks", "call CityUI ButtonTaskOnClick", "call TaskUI MinorTaskTabOnclick", "frames 2"));
 		Assert.Contains("pomelo push onNewTask", run);
 		Assert.Contains("TaskUIScene/grid/TaskItem(Clone)/titleUnpressedlabel : \"升级城池\"", Section(run, "tasks"));
+		// pushed while the major tab is shown, the minor task leaves that tab's list as it is
+		run = PlayInCity(replies, "call CityUI ButtonTaskOnClick", "frames 2", "call CityUI ButtonMailOnClick", "frames 5", Step("major", "call MailUI CloseOnClick", "frames 2"));
+		Assert.Contains("TaskUIScene/grid/TaskItem(Clone)/titlePressedLabel : \"扩建主城\"", Section(run, "major"));
+		Assert.DoesNotContain("升级城池", Section(run, "major"));
 	}
 
 	[Fact]
