@@ -265,6 +265,14 @@ public class ArmyHeroTests
 		Assert.Contains("wrapContent/1/forceLabel : \"[bb2424]88[-][009900][-]\"", after);
 		Assert.Contains("wrapContent/1/soulSummaryLabel : \"5/80\"", after);
 		Assert.DoesNotContain("heroEvolutionDialog", after);
+
+		// a hero not yet gained is summoned from his souls: his page shows him gained, at level 1
+		replies = Replies(login => { login["heroSoul"] = Json("""[{"sid": 1002, "num": 45}]"""); SetResource(login, 9998, 30000); },
+			""" "area.heroHandler.evolve": {"code": 200, "star": 0, "spiritNum": 5, "goldNum": 1000}""");
+		after = Section(Play(replies, Heroes, "call HeroUI ButtonOnClick_A", "call HeroItem#1 HeroItemOnClick", HeroDetail + " ButtonEvolveOnClick",
+			"call UISystem.goldCostDialog YesButtonOnClick"), "last");
+		Assert.Contains("wrapContent/1/levelLabel : \"1\"", after);
+		Assert.Contains("wrapContent/1/heroStateLabel : \"空闲\"", after);
 	}
 
 	[Fact]

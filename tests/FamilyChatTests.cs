@@ -329,6 +329,17 @@ public class FamilyChatTests
 		string quit = Section(run, "quit");
 		Assert.Contains("UISystem/commonDlg/contentLabel : \"武将还在家族队伍中，不能退出家族\"", quit);
 		Assert.DoesNotContain("area.familyHandler.quit", quit);
+
+		// a hero free at login whom the pushed team state lists is held in the team
+		run = PlayInCity(Replies(login =>
+			{
+				InFamily(login);
+				login["heros"] = Json("""[{"heroid": 1001, "herolv": 1, "star": 0, "armyid": 0, "bid": 0, "sForce": 0, "sLeader": 0, "sWisdom": 0, "busy": 0}]""");
+			},
+			"\"area.familyHandler.getTeamData\": " + TeamMembers.Replace("STATE", "0"),
+			"""[{"route": "onFamilyTeamState", "after": "area.familyHandler.getMoneyPacketList", "body": {}}]"""),
+			Step("open", OpenFamily, "frames 5"));
+		Assert.Contains(Family + "buttonNormalLabel : \"退出队伍\"", Section(run, "open"));
 	}
 
 	[Fact]
