@@ -187,4 +187,13 @@ public class TutorialSoundTests
 		string[] said = Said(run);
 		Assert.Equal(new[] { "= True", "= True", "= True", "= True", "= False", "= False" }, said);
 	}
+
+	[Fact]
+	public void TheDevicesResumeMessageWakesTheGame()
+	{
+		string run = PlayInCity(null, "call GameSystem OnCustomApplicationPause pause", Step("resumed", "call GameSystem OnCustomApplicationResume resume", "frames 5"));
+		string resumed = Section(run, "resumed");
+		Assert.Contains("OnCustomApplicationResume:resume\nOnApplicationPause:False", resumed);
+		Assert.Contains("pomelo request area.playerHandler.getServerTime", resumed);
+	}
 }
