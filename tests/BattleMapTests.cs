@@ -400,6 +400,17 @@ public class BattleMapTests
 	}
 
 	[Fact]
+	public void ActionPointsAreRefreshedAgainAfterARefusedRefresh()
+	{
+		string run = PlayInCity(Replies(login => { login["player"]["apValue"] = 20; login["player"]["apTime"] = 1700000000000 - 400000; },
+			""" "area.playerHandler.refreshAP": [{"code": 500, "msg": "busy"}, {"code": 200, "lastAPValue": 21, "lastAPTime": 1700000000000, "serverTime": 1700000000000}]"""),
+			"call MainUI ButtonArmyOnClick", "frames 10", Step("army"));
+
+		Assert.Equal(2, run.Split("pomelo request area.playerHandler.refreshAP").Length - 1);
+		Assert.Contains("ArmyGroupUIScene/apLabel : \"21/30\"", Section(run, "army"));
+	}
+
+	[Fact]
 	public void WithoutActionPointsOrASweepCardARobberIsNeitherAttackedNorSwept()
 	{
 		string run = PlayInCity(Replies(login =>

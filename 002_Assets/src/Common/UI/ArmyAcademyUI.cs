@@ -404,10 +404,10 @@ public class ArmyAcademyUI : BaseUI
     {
         if (CurrentResearch != null)
         {
+            UpdateBottom();
+
             currentResearchContent.SetActive(false);
             noResearchContent.SetActive(true);
-
-            UpdateBottom();
 
             UpdateFunc -= UpdateSlider;
             UpdateFunc -= UpdateCostLabel;

@@ -1570,11 +1570,11 @@ public class Player
     {
         int code = Convert.ToInt32(data["code"]);
         Debug.Log(string.Format("RefreshAPFinish --------------- with code:{0} data:{1}", code, data));
+        Instance.isRefreshing = false;
         if (NetworkManager.CODE_OK == code)
         {
             APFloat = Convert.ToSingle(data["lastAPValue"]);
             APLastSyncTimes = Convert.ToInt64(data["lastAPTime"]);
-            Instance.isRefreshing = false;
             GameSystem.GameStartServerTime = Convert.ToInt64(data["serverTime"]);
             GameSystem.GameStartLocalTime = DateTime.Now;
         }

@@ -28,8 +28,8 @@ public class TaskItem : MonoBehaviour {
                 task.Event_TaskProcessChanged += UpdateTaskRedPoint;
                 task.Event_TaskReadChanged += UpdateTaskRedPoint;
                 UISystem.Instance.taskUI.Event_CurrentTaskChanged += UpdateSelectedState;
+                UpdateAll();
             }
-            UpdateAll();
         }
     }
 

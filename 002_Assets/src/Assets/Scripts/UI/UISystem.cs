@@ -287,9 +287,9 @@ public class UISystem : MonoBehaviour
 		{
 			result &= popPage.FireCanEvent(popPage.Event_CanQuitQueue);
 			
+			++index;
 			topPageIndex = PageCount - index - 1;
 			popPage = GetPageAt(topPageIndex);
-			++index;
 		}
 		
 		if (result)
