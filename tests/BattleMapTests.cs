@@ -406,7 +406,7 @@ public class BattleMapTests
 			""" "area.playerHandler.refreshAP": [{"code": 500, "msg": "busy"}, {"code": 200, "lastAPValue": 21, "lastAPTime": 1700000000000, "serverTime": 1700000000000}]"""),
 			"call MainUI ButtonArmyOnClick", "frames 10", Step("army"));
 
-		Assert.Equal(2, run.Split("pomelo request area.playerHandler.refreshAP").Length - 1);
+		Assert.Equal(2, Count(run, "pomelo request area.playerHandler.refreshAP"));
 		Assert.Contains("ArmyGroupUIScene/apLabel : \"21/30\"", Section(run, "army"));
 	}
 
